@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class BluePrintSpawner : SpecialLootSpawner {
+
+	protected override bool  SpawnObject()
+	{
+        // Blueprint spawns always happen; the base class still drops them in boss missions.
+        return true;
+	}
+}

@@ -1,0 +1,167 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SpyEquipScreen : MonoBehaviour
+{
+    public Spy[] AllSpys;
+
+    public Spy SpyToReplace;
+
+    public SpyCard SpyCardPrefab;
+
+    public RectTransform ScrollViewContent;
+
+    public GameObject SpyEquipScreenObj;
+
+    public GameObject CharacterSelectScreen;
+
+    public GameObject HQButton;
+
+    public GameObject BackButton;
+
+    public Text NoAgentsMessageTitle;
+
+    public Text NoAgentsMessage;
+
+    public float HeightOffset = 800f;
+
+    private List<SpyCard> spawnedCard = new List<SpyCard>();
+
+    private bool selected;
+
+    private float clickTime;
+
+    private float halfSizeY;
+
+    private bool replaceSpy;
+
+    private int slotIndex;
+
+    private const float HOLDTIME = 0.5f;
+
+    public void OnEnable()
+    {
+        BackButton.SetActive(value: true);
+        HQButton.GetComponent<RectTransform>().anchorMin = new Vector2(1f, 0f);
+        HQButton.GetComponent<RectTransform>().anchorMax = new Vector2(1f, 0f);
+        HQButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(330f, HQButton.GetComponent<RectTransform>().anchoredPosition.y);
+    }
+
+    public void SetSlotIndex(int index)
+    {
+        slotIndex = index;
+    }
+
+    /// <summary>
+    /// replace selects whether EquipSpy swaps out SpyToReplace or fills the slot set by
+    /// SetSlotIndex.
+    /// </summary>
+    public void SelectSlot(bool replace)
+    {
+        replaceSpy = replace;
+        SpyEquipScreenObj.SetActive(value: true);
+        CharacterSelectScreen.SetActive(value: false);
+        int num = 0;
+        for (int i = 0; i < AllSpys.Length; i++)
+        {
+            if (AllSpys[i].CurrentEquippedState == Spy.EquippedState.NOT_EQUIPPED)
+            {
+                num++;
+                // Content starts tall enough for one card, so it grows by HeightOffset only from
+                // the second free spy on; it never shrinks, so repeated opens keep growing it.
+                if (num > 1)
+                {
+                    ScrollViewContent.sizeDelta = new Vector3(ScrollViewContent.sizeDelta.x, ScrollViewContent.sizeDelta.y + HeightOffset);
+                }
+            }
+        }
+        if (num == 0)
+        {
+            NoAgentsMessageTitle.gameObject.SetActive(value: true);
+            NoAgentsMessage.gameObject.SetActive(value: true);
+            // With no free spies, the notice stays up for five seconds and then the screen closes
+            // itself.
+            StartCoroutine("CloseWindow");
+        }
+        else
+        {
+            NoAgentsMessageTitle.gameObject.SetActive(value: false);
+            NoAgentsMessage.gameObject.SetActive(value: false);
+        }
+        halfSizeY = ScrollViewContent.sizeDelta.y / 2f;
+        num = 0;
+        for (int j = 0; j < AllSpys.Length; j++)
+        {
+            if (AllSpys[j].CurrentEquippedState == Spy.EquippedState.NOT_EQUIPPED)
+            {
+                SpyCard spyCard = Object.Instantiate(SpyCardPrefab);
+                spyCard.transform.SetParent(ScrollViewContent);
+                spyCard.transform.localScale = Vector3.one;
+                RectTransform component = spyCard.GetComponent<RectTransform>();
+                // Stacks cards downward from the top of the content, one HeightOffset apart, each
+                // centred in its row: the second card sits at halfSizeY - 1.5 * HeightOffset.
+                component.anchoredPosition = new Vector2((0f - component.sizeDelta.x) / 2f, halfSizeY - HeightOffset * (float)num - HeightOffset / 2f);
+                spyCard.SpyCardObject.SetActive(value: true);
+                AllSpys[j].SetUpSpyCard(spyCard, false);
+                spyCard.AssociatedSpy = AllSpys[j];
+                spyCard.Popup = false;
+                spyCard.CloseButton.SetActive(value: false);
+                spyCard.EquipScreen = this;
+                // Index is the position in spawnedCard, not in AllSpys, which is what EquipSpy
+                // looks up.
+                spyCard.Index = num;
+                spawnedCard.Add(spyCard);
+                num++;
+            }
+        }
+    }
+
+    public void Back()
+    {
+        DeleteAllCards();
+        SpyEquipScreenObj.SetActive(value: false);
+        CharacterSelectScreen.SetActive(value: true);
+        BackButton.SetActive(value: false);
+        HQButton.GetComponent<RectTransform>().anchorMin = new Vector2(0.5f, 0f);
+        HQButton.GetComponent<RectTransform>().anchorMax = new Vector2(0.5f, 0f);
+        HQButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, HQButton.GetComponent<RectTransform>().anchoredPosition.y);
+    }
+
+    public void EquipSpy(int index)
+    {
+        spawnedCard[index].AssociatedSpy.SetState(Spy.EquippedState.EQUIPPED);
+        if (replaceSpy)
+        {
+            // The new spy takes over the replaced spy's slot; the old one is cleared to slot -1
+            // and unequipped.
+            spawnedCard[index].AssociatedSpy.SetSlotIndex(SpyToReplace.SlotIndex);
+            SpyToReplace.SetSlotIndex(-1);
+            SpyToReplace.SetState(Spy.EquippedState.NOT_EQUIPPED);
+            SpyToReplace = null;
+        }
+        else
+        {
+            spawnedCard[index].AssociatedSpy.SetSlotIndex(slotIndex);
+        }
+        // Back destroys all cards, so index values from this session are invalid afterwards.
+        Back();
+    }
+
+    private void DeleteAllCards()
+    {
+        for (int i = 0; i < spawnedCard.Count; i++)
+        {
+            Object.Destroy(spawnedCard[i].gameObject);
+        }
+        spawnedCard.Clear();
+    }
+
+    private IEnumerator CloseWindow()
+    {
+        // Calls Back even if the player has already left the screen.
+        yield return new WaitForSeconds(5f);
+        Back();
+    }
+}

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SpyMissionCompleteScreen : MonoBehaviour
+{
+    public Image Portrait;
+
+    public Text GoldAmountText;
+
+    public Text XpAmountText;
+
+    public Text TotalGold;
+
+    public Text SuccessText;
+
+    public Text MissionTitle;
+
+    public Text MissionTime;
+
+    public Text Percentage;
+
+    public HqHUD HUD;
+
+    public Text CurrentLevel;
+
+    public Text CurrentXP;
+
+    public Text LevelUp;
+
+    private int goldValue;
+
+    private int xpValue;
+
+    private Spy currentSpy;
+
+    private List<Spy> missionCompleteQue = new List<Spy>();
+
+    /// <summary>
+    /// Only one result shows at a time; spies finishing while it is open are queued and shown in
+    /// order as each is dismissed.
+    /// </summary>
+    public void EnableScreen(Spy spy)
+    {
+        Debug.Log("Entered Enable Screen");
+        if (base.gameObject.activeSelf)
+        {
+            missionCompleteQue.Add(spy);
+            spy.InQueue = true;
+            Debug.Log("Added from Enable Screen - Amount: " + missionCompleteQue.Count);
+            return;
+        }
+        spy.InQueue = true;
+        if (missionCompleteQue.Count > 0)
+        {
+            // Reaching here means the screen is closed, so the head of the queue is the spy being
+            // shown now and is removed.
+            missionCompleteQue.RemoveAt(0);
+        }
+        if ((bool)spy.CurrentMission)
+        {
+            Debug.Log("Enable Screen - Calling Load Mission");
+            spy.CurrentMission.LoadMission();
+        }
+        else
+        {
+            Debug.Log("There is no current mission");
+            spy.InQueue = false;
+            return;
+        }
+        Debug.Log("Enable Screen - getting odds of success");
+        GetComponentInParent<UIAlphaAtlasFixup>().SetSprite(Portrait, spy.SpyImage);
+        float num = 0f;
+        for (int i = 0; i < spy.SpyStats.CurrentLevel - 1; i++)
+        {
+            num += spy.OddsMultiplier[i];
+        }
+        // Displayed odds add the level bonuses and base bonus to the mission odds, capped at 100%.
+        float num2 = spy.CurrentMission.OddsOfSuccess + num + spy.BaseOddsIncrease;
+        if (num2 > 1f)
+        {
+            num2 = 1f;
+        }
+        Percentage.text = Mathf.RoundToInt(num2 * 100f) + "%";
+        Debug.Log("Enable Screen - Getting Gold");
+        // The roll uses only the mission's own odds; the spy bonus matters only when it lifts the
+        // total to exactly 100%, which guarantees success.
+        if (UnityEngine.Random.value <= spy.CurrentMission.OddsOfSuccess || num2 == 1f)
+        {
+            goldValue = spy.CurrentMission.GoldReward;
+            xpValue = spy.CurrentMission.XPReward;
+            SuccessText.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.MISSION_COMPLETE);
+            SuccessText.color = Color.green;
+        }
+        else
+        {
+            goldValue = 0;
+            xpValue = 0;
+            SuccessText.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.MISSION_FAILED);
+            SuccessText.color = Color.red;
+        }
+        if (goldValue > 0)
+        {
+            GoldAmountText.text = "+ " + goldValue;
+        }
+        else
+        {
+            GoldAmountText.text = goldValue.ToString();
+        }
+        if (xpValue > 0)
+        {
+            XpAmountText.text = "+ " + xpValue;
+        }
+        else
+        {
+            // Hidden here but never reactivated in this class, so it stays hidden for later
+            // results.
+            XpAmountText.gameObject.SetActive(value: false);
+        }
+        Debug.Log("Enable Screen - Gettign XP");
+        int num3 = spy.CurrentXp + xpValue;
+        int num4 = 0;
+        if (spy.SpyStats.CurrentLevel < 10)
+        {
+            CurrentLevel.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.LVL) + " " + spy.SpyStats.CurrentLevel;
+            CurrentXP.text = spy.CurrentXp + "/" + spy.XpTillNextUpgrade[spy.SpyStats.CurrentLevel - 1];
+            // Counts levels gained, capped at level 10 (index 8 is the last step). XP landing
+            // exactly on a threshold leaves 0 and does not count: with 50 needed, 50 XP gives no
+            // level, 51 gives one.
+            for (int j = spy.SpyStats.CurrentLevel - 1; j < 9; j++)
+            {
+                if (num3 <= 0)
+                {
+                    break;
+                }
+                num3 -= spy.XpTillNextUpgrade[j];
+                if (num3 > 0)
+                {
+                    num4++;
+                    continue;
+                }
+                break;
+            }
+        }
+        else
+        {
+            CurrentLevel.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.MAX_LEVEL);
+            CurrentXP.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.MAX);
+        }
+        Debug.Log("Enable Screen - Getting Level Up Info");
+        if (spy.SpyStats.CurrentLevel < 10 && num4 > 0)
+        {
+            LevelUp.text = "+ " + num4;
+        }
+        else
+        {
+            LevelUp.gameObject.SetActive(value: false);
+        }
+        Debug.Log("Enable Screen - Finding Mission Title");
+        if (!string.IsNullOrEmpty(spy.CurrentMission.MissionTitle))
+        {
+            MissionTitle.text = TranslationManager.Singleton.GetTranslatedString((TranslationManager.TranslationType)Enum.Parse(typeof(TranslationManager.TranslationType), spy.CurrentMission.MissionTitle, true));
+        }
+        else
+        {
+            MissionTitle.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.INVESTIGATE_ENEMY_ACTIVITY);
+        }
+        Debug.Log("Enable Screen - Getting Mission Time");
+        TimeSpan timeSpan = new TimeSpan(0, 0, spy.CurrentMission.SecondsToComplete);
+        string text = timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
+        MissionTime.text = text;
+        Debug.Log("Enable Screen - Setting Current Mission to Null");
+        // Cleared so the same finished mission cannot be reported twice.
+        spy.CurrentMission = null;
+        spy.InQueue = false;
+        base.gameObject.SetActive(value: true);
+        currentSpy = spy;
+        AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.SUB_OBJECTIVE);
+    }
+
+    public void DismissScreen()
+    {
+        if (goldValue > 0)
+        {
+            // Gold is added to the saved total only on dismiss, so closing the app first loses the
+            // reward.
+            int num = PlayerPrefs.GetInt("TotalGold") + goldValue;
+            PlayerPrefs.SetInt("TotalGold", num);
+            TotalGold.text = num.ToString();
+            HUD.UpdateHudValues();
+        }
+        currentSpy.IncreaseXp(xpValue);
+        base.gameObject.SetActive(value: false);
+        // Shows the next queued spy; EnableScreen removes it from the front of the queue.
+        if (missionCompleteQue.Count > 0)
+        {
+            EnableScreen(missionCompleteQue[0]);
+        }
+    }
+}

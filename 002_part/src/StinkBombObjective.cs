@@ -1,0 +1,77 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class StinkBombObjective : CollectObjective
+{
+    public float SecsToCompleteEasy;
+
+    public float SecsToCompleteMedium;
+
+    public float SecsToCompleteHard;
+
+    public bool MissionStarted = false;
+
+    float originalTime;
+
+    public Text Timer;
+
+    public ParticleSystem StinkEffect;
+
+    public override void MissionStart()
+    {
+        // A difficulty not listed here leaves originalTime at its previous value.
+        switch (ObjectiveController.Singleton.CurrentDifficulty)
+        {
+            case ObjectiveController.Difficulty.EASY:
+                originalTime = SecsToCompleteEasy;
+                break;
+            case ObjectiveController.Difficulty.MEDIUM:
+                originalTime = SecsToCompleteMedium;
+                break;
+            case ObjectiveController.Difficulty.HARD:
+                originalTime = SecsToCompleteHard;
+                break;
+        }
+        
+        base.MissionStart();
+        Timer = PlayerStateController.Player.MissionTimer;
+        Timer.gameObject.SetActive(true);
+        MissionStarted = true;
+    }
+
+    /// <summary>
+    /// Counts down only while started and not paused. At zero it attaches the stink effect to the
+    /// player and fails the mission.
+    /// </summary>
+    public void UpdateTimer()
+    {
+        if (MissionStarted && !PauseMenu.Paused)
+        {
+            originalTime -= Time.deltaTime;
+
+            if (originalTime <= 0)
+            {
+                StinkEffect.transform.SetParent(PlayerStateController.Player.transform);
+                StinkEffect.transform.position = PlayerStateController.Player.transform.position;
+                StinkEffect.Play();
+                PlayerStateController.Player.MissionFailed();
+            }
+
+            // Clamped so the display never shows negative time.
+            originalTime = Mathf.Max(0f, originalTime);
+
+            if (Timer != null)
+            {
+                // Shown as minutes:seconds. For example, 125.7 s displays "02:05".
+                Timer.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.TIMED) + " " + Mathf.FloorToInt(originalTime / 60).ToString("00") + ":" + Mathf.FloorToInt((originalTime % 60)).ToString("00");
+            }
+            else
+            {
+                // Without a timer text the countdown stops for good.
+                MissionStarted = false;
+            }
+        }
+
+    }
+}
