@@ -11,7 +11,7 @@ public class Alan : SpySpawnDeterminer
     /// </summary>
     public Alan()
     {
-        spys = FindObjectsOfType<Spy>();
+        spys = Object.FindObjectsOfType<Spy>();
         for(int i=0; i < spys.Length; i++)
         {
             if(spys[i].TypeOfSpy == Spy.SpyType.ALAN)

@@ -302,8 +302,8 @@ public class BakedAnimChooser : MonoBehaviour {
                     activeAnim.GetComponent<MeshRenderer>().enabled = true;
                     if(!activeAnim.activeSelf)
                         activeAnim.SetActive(true);
-                    ParticleSystem[] particles = activeAnim.GetComponentsInChildren<ParticleSystem>();
-                    foreach (ParticleSystem particle in particles)
+                    ParticleSystem[] activeParticles = activeAnim.GetComponentsInChildren<ParticleSystem>();
+                    foreach (ParticleSystem particle in activeParticles)
                     {
                         particle.Play();
                     }

@@ -10,7 +10,7 @@ public class Carrie : SpySpawnDeterminer
     /// </summary>
     public Carrie()
     {
-        spys = FindObjectsOfType<Spy>();
+        spys = Object.FindObjectsOfType<Spy>();
         for (int i = 0; i < spys.Length; i++)
         {
             if (spys[i].TypeOfSpy == Spy.SpyType.CARRIE)

@@ -175,7 +175,7 @@ public class CharacterStateController : MonoBehaviour
                 ed.OnTriggerExit2D(GetComponent<Collider2D>()); // Removes any enemy detectors of dead character
             }
 
-            SpikeTrap[] spikeTraps = SpikeTrap.SpikeTraps;
+            SpikeTrap[] spikeTraps = SpikeTrap.SpikeTraps.ToArray();
             foreach (SpikeTrap s in spikeTraps)
             {
                 s.OnTriggerExit2D(GetComponent<Collider2D>());

@@ -53,7 +53,7 @@ public class EnemyClickDetection : WorldClickDetection
     {
         // A long press opens the stats and movement range. It needs a hold over 0.5 s, the pointer
         // within moveFactor of where it went down, and both characters idle.
-        if (PlayerStateController.Player && enemy.CurrentState == StateBasedEntity.State.IDLE && PlayerStateController.Player.CurrentState == StateBasedEntity.State.IDLE
+        if (PlayerStateController.Player && enemy.CurrentState == CharacterStateController.State.NORMAL && PlayerStateController.Player.CurrentState == CharacterStateController.State.NORMAL
             && PointerDown == true && Vector2.Distance(clickPos, Input.mousePosition) < moveFactor && Time.time - pointerDownTime > 0.5f)
         {
             if(TutorialManager.Singleton)

@@ -11,7 +11,13 @@ public class EnemyDetector : MonoBehaviour
 		Left,
 		Right,
 		Up,
-		Down
+		Down,
+		// The names CharacterStateController gives the same four sides: the back sides are the
+		// horizontal ones a character faces, the front sides the vertical ones.
+		BACK_LEFT = Left,
+		BACK_RIGHT = Right,
+		FRONT_LEFT = Up,
+		FRONT_RIGHT = Down
 	}
 
 	public CharacterStateController stateController;

@@ -196,7 +196,7 @@ public class PlayerInput : MonoBehaviour
                             arrow.Play("ArrowAnimation");
                             AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.ARROW);
                         }
-                        follower.StartPathSearch(destinationPos);
+                        follower.StartPathSearch(destinationPos, false);
                         CameraControl.SetDestinationPos(destinationPos);
                         if (TutorialManager.Singleton)
                             TutorialManager.Singleton.UpdateCurrentTutorial(TutorialManager.TutorialType.MOVEMENT);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WELRAVEX;
 using System;
 
 public class PlayerSound : MonoBehaviour 

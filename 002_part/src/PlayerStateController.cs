@@ -482,7 +482,7 @@ public class PlayerStateController : CharacterStateController
                 else
                 {
                     PlayerSoundCont.PlayAttack();
-                    GetComponent<CharacterAnimController>().Attack(offset.normalized);
+                    GetComponent<CharacterAnimController>().Attack(offset.normalized, false);
                 }
 
                 if (equippedGadget.ActivatedAbility == null)

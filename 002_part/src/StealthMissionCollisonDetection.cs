@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
+using Pathfinding;
 
 /// <summary>
 /// Vision trigger on an enemy. When a collider on the PlayerDetection layer stays inside it and the
