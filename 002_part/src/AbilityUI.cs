@@ -54,8 +54,11 @@ public class AbilityUI : MonoBehaviour
         if (CurrentAbility == null)
             return;
 
-        AbilityTitleText = TranslationManager.Singleton.GetTranslatedString(CurrentAbility.AbilityTitle, AbilityTitle);
-        AbilityHelpText = TranslationManager.Singleton.GetTranslatedString(CurrentAbility.AbilityHelp, AbilityHelp);
+        if (TranslationManager.Singleton)
+        {
+            AbilityTitleText = TranslationManager.Singleton.GetTranslatedString(CurrentAbility.AbilityTitle, AbilityTitle);
+            AbilityHelpText = TranslationManager.Singleton.GetTranslatedString(CurrentAbility.AbilityHelp, AbilityHelp);
+        }
 
         Image cardImage = AbilityCard.GetComponent<Image>();
         if (cardImage && CurrentAbility.AbilityUnlockSprite)

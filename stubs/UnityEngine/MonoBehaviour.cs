@@ -161,8 +161,12 @@ namespace UnityEngine
                 if (!more)
                 {
                     stack.Pop();
-                    if (stack.Count == 0) { Finish(); return; }
-                    continue;
+                    if (stack.Count > 0) continue;
+                    Finish();
+                    // a coroutine waiting on this one resumes at once
+                    foreach (Coroutine c in Engine.coroutines.ToArray())
+                        if (c.waitFor == this && !c.done) c.Advance();
+                    return;
                 }
                 object y = top.Current;
                 if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
