@@ -185,7 +185,7 @@ public class MapGenerator : MonoBehaviour
 
         Debug.Log("Seed " + Seed);
 
-        if (DungeonGenerator.Generator.DungeonFlow.GlobalPropRanges.Count > 4)
+        if (DungeonGenerator.Generator.DungeonFlow.GlobalPropRanges.Count > 5)
         {
             // Range with integer ends excludes the maximum, so this is always 1.
             int numberToCollect = UnityEngine.Random.Range(1, 2);
