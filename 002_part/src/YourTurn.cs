@@ -19,9 +19,12 @@ public class YourTurn : MonoBehaviour
 
       Sequence seq = DOTween.Sequence ();
 
+      ObjectTransform.DOScale (new Vector3 (1, 1, 1), speed).SetEase (Ease.OutElastic);
       YourTurnText.DOFade (1, 0.2f);
 
       seq.AppendInterval (speed);
+
+      seq.Append (ObjectTransform.DOScale (Vector3.zero, 0.2f));
    }
 
    public void ShowPathBlocked (TranslationManager.TranslationType text = TranslationManager.TranslationType.CANT_REACH_HERE, float speed = 2.0f)
