@@ -59,6 +59,9 @@ public class ObjectiveTests
         m.Player.Shadow = Add<SpriteRenderer>(player.transform, "Shadow");
         m.Player.MissionTimer = Add<Text>(player.transform, "Timer");
         m.Player.CombatUiFade = Add<CombatUI>(player.transform, "CombatUI");
+        m.Player.PlayerTurnNotifier = Add<YourTurn>(player.transform, "Notifier");
+        m.Player.PlayerTurnNotifier.ObjectTransform = m.Player.PlayerTurnNotifier.gameObject.AddComponent<RectTransform>();
+        m.Player.PlayerTurnNotifier.YourTurnText = Add<Text>(m.Player.PlayerTurnNotifier.transform, "Text");
         player.SetActive(true);
 
         var canvas = new GameObject("Canvas");
@@ -157,5 +160,111 @@ public class ObjectiveTests
         Engine.Step(0.1f);
         Assert.Equal("2 / 2", m.Counter.text);
         AssertCompleted(m);
+    }
+
+    [Fact]
+    public void FindAndDeliverCompletesWhenTheFoundIntelIsDelivered()
+    {
+        Engine.Reset();
+        var go = new GameObject("Objective");
+        var objective = go.AddComponent<FindAndDeliverObjective>();
+        var reciever = Add<ObjectiveReciever>(go.transform, "Reciever");
+        reciever.gameObject.AddComponent<SpriteRenderer>();
+        reciever.RecievedData = new Sprite { name = "Received" };
+        reciever.SelectTargetIcon = new GameObject("Target");
+        reciever.gameObject.SetActive(false);
+        objective.CurrentObjectiveReciever = reciever;
+        Objective prefab;
+        Prefab<FindAndDeliver>(out prefab);
+        var m = Begin(objective, prefab, 2);
+
+        // Two intel items on the active spawners, the receiver on the spare one, its node blocked.
+        var items = m.Dungeon.GetComponentsInChildren<FindAndDeliver>();
+        Assert.Equal(2, items.Length);
+        Assert.True(reciever.gameObject.activeSelf);
+        var spare = m.Dungeon.GetComponentsInChildren<ObjectiveSpawner>(true).Single(sp => !sp.gameObject.activeSelf);
+        Assert.Equal(spare.transform.position, reciever.transform.position);
+        Assert.False(AstarPath.active.GetNearest(reciever.transform.position).node.Walkable);
+
+        // Delivering with nothing found does not complete it.
+        reciever.Collect();
+        Engine.Step(0.1f);
+        Assert.Equal(TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.FIND_INTEL), m.Player.PlayerTurnNotifier.YourTurnText.text);
+        Assert.False(MissionCompleteUI.MissionCompleted);
+        foreach (var item in items)
+        {
+            item.Collect();
+            Engine.Step(0.1f);
+        }
+        Assert.Equal("2 / 2", m.Counter.text);
+        Assert.False(MissionCompleteUI.MissionCompleted);
+        reciever.Collect();
+        Engine.Step(0.1f);
+        Assert.Equal("Received", reciever.GetComponent<SpriteRenderer>().sprite.name);
+        AssertCompleted(m);
+    }
+
+    [Fact]
+    public void StinkBombTimerRunningOutFailsTheMission()
+    {
+        Engine.Reset();
+        var objective = new GameObject("Objective").AddComponent<StinkBombObjective>();
+        objective.SecsToCompleteEasy = 2f;
+        objective.StinkEffect = new GameObject("Stink").AddComponent<ParticleSystem>();
+        Objective prefab;
+        Prefab<StinkBomb>(out prefab).DefusedBombSprite = prefab.gameObject.AddComponent<Animator>();
+        var m = Begin(objective, prefab, 2);
+
+        Assert.True(m.Player.MissionTimer.gameObject.activeSelf);
+        Assert.EndsWith("00:01", m.Player.MissionTimer.text);
+        Assert.False(PauseMenu.Paused);
+        Engine.Step(1f);
+        Engine.Step(1f);
+        Assert.EndsWith("00:00", m.Player.MissionTimer.text);
+        Assert.True(PauseMenu.Paused);
+        Assert.Equal(m.Player.transform, objective.StinkEffect.transform.parent);
+        Assert.True(objective.StinkEffect.isPlaying);
+        Assert.True(m.Player.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("PassOut"));
+        Assert.False(MissionCompleteUI.MissionCompleted);
+    }
+
+    [Fact]
+    public void RetryAfterAFailedMissionStartsTheCountAgain()
+    {
+        Engine.Reset();
+        Objective prefab;
+        Prefab<PlantBugs>(out prefab).BugAnimator = prefab.gameObject.AddComponent<Animator>();
+        var objective = new GameObject("Objective").AddComponent<CollectObjective>();
+        var m = Begin(objective, prefab, 2);
+        var canvas = new GameObject("LoadingCanvas");
+        canvas.SetActive(false);
+        var loading = Add<Loading>(canvas.transform, "Loading");
+        loading.MainCanvas = canvas.AddComponent<Canvas>();
+        canvas.AddComponent<CanvasScaler>();
+        loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
+        loading.MainScreen = Add<RectTransform>(loading.transform, "MainScreen");
+        loading.CenterDisc = Add<RectTransform>(loading.transform, "CenterDisc");
+        loading.LoadingText = Add<Text>(loading.transform, "LoadingText");
+        loading.LoadingText.gameObject.AddComponent<LabelTranslator>();
+        canvas.SetActive(true);
+        var gameOver = new GameObject("GameOver");
+        gameOver.SetActive(false);
+        var gameOverUI = gameOver.AddComponent<GameOverUI>();
+
+        var items = m.Dungeon.GetComponentsInChildren<PlantBugs>();
+        items[0].Collect();
+        Engine.Step(0.1f);
+        Assert.Equal("1 / 2", m.Counter.text);
+
+        // Failed, and Retry: the mission is loaded again with the same objective.
+        gameOverUI.Retry();
+        Assert.Equal("MainInGame", Loading.Singleton.LevelToLoad);
+        Object.DestroyImmediate(m.Loot.gameObject);
+        var loot = new GameObject("LootCollected").AddComponent<LootCollected>();
+        loot.MissionComplete = m.Complete;
+        items[1].Collect();
+        Engine.Step(0.1f);
+        Assert.Equal("1 / 2", m.Counter.text);
+        Assert.False(MissionCompleteUI.MissionCompleted);
     }
 }
