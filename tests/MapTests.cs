@@ -45,7 +45,7 @@ public class MapTests
         var door = new GameObject("Doorway");
         door.transform.SetParent(tile.transform);
         door.transform.localPosition = pos;
-        door.transform.forward = forward;
+        door.transform.rotation = Quaternion.AngleAxis(90f, Vector3.Cross(Vector3.forward, forward));
         door.AddComponent<Doorway>();
     }
 
@@ -67,7 +67,7 @@ public class MapTests
         oc.CurrentDifficulty = ObjectiveController.Difficulty.EASY;
         ocGo.SetActive(true);
 
-        var flow = ScriptableObject.CreateInstance<DungeonFlow>();
+        var flow = new DungeonFlow();
         for (int i = 0; i < rangeCount; i++)
             flow.GlobalPropRanges.Add(new IntRange(0, 0));
         flow.Tiles.Add(TilePrefab("Start", false, true, false));

@@ -9,9 +9,7 @@ namespace UnityEngine
     {
         internal bool done;
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : allowSceneActivation ? 0.5f : 0.9f; } }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     public static class Application
@@ -22,19 +20,11 @@ namespace UnityEngine
         static readonly List<string> levelIndex = new List<string>();
 
         public static string loadedLevelName { get; private set; } = "";
-        public static int loadedLevel { get; private set; }
         public static bool isLoadingLevel { get { return pending.Count > 0; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string persistentDataPath { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "persistent"); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string version { get { return "1.0"; } }
 
         // what the game asked for, for the host to read
         public static bool quitRequested { get; private set; }
@@ -48,13 +38,9 @@ namespace UnityEngine
         public static void OpenURL(string url) { lastOpenedURL = url; }
 
         public static void LoadLevel(string name) { Queue(name, false); }
-        public static void LoadLevel(int index) { Queue(IndexName(index), false); }
         public static AsyncOperation LoadLevelAsync(string name) { return Queue(name, false); }
-        public static AsyncOperation LoadLevelAsync(int index) { return Queue(IndexName(index), false); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Queue(name, true); }
-        public static void LoadLevelAdditive(string name) { Queue(name, true); }
 
-        static string IndexName(int index) { return index < levelIndex.Count ? levelIndex[index] : "Level" + index; }
         static LevelLoad Queue(string name, bool additive)
         {
             var op = new LevelLoad { level = name, additive = additive };
@@ -76,7 +62,6 @@ namespace UnityEngine
                     foreach (GameObject root in Engine.objects.ToArray())
                         if (!root.keepOnLoad && root.inScene) Engine.DestroyNow(root);
                     loadedLevelName = op.level;
-                    loadedLevel = index;
                     Time.timeSinceLevelLoad = 0f;
                 }
                 op.done = true;
@@ -90,7 +75,6 @@ namespace UnityEngine
             pending.Clear();
             levelIndex.Clear();
             loadedLevelName = "";
-            loadedLevel = 0;
             quitRequested = false;
             lastOpenedURL = null;
             systemLanguage = SystemLanguage.English;
@@ -100,32 +84,20 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-        Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
-    }
+    public enum SystemLanguage { English, French, Italian, Russian, Turkish, Portuguese, Spanish, Japanese, Korean }
 
     public static class Debug
     {
         public static void Log(object message) { Write(message, LogType.Log); }
-        public static void Log(object message, Object context) { Write(message, LogType.Log); }
         public static void LogWarning(object message) { Write(message, LogType.Warning); }
-        public static void LogWarning(object message, Object context) { Write(message, LogType.Warning); }
         public static void LogError(object message) { Write(message, LogType.Error); }
-        public static void LogError(object message, Object context) { Write(message, LogType.Error); }
         public static void LogException(Exception exception)
         {
             Console.Error.WriteLine(exception);
             Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
         }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
 
         static void Write(object message, LogType type)
         {
@@ -144,11 +116,9 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static bool fullScreen { get; set; } = true;
-        public static float dpi { get { return 160f; } }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     public static class SleepTimeout
@@ -160,7 +130,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Stand-in"; } }
-        public static string deviceUniqueIdentifier { get { return "0"; } }
     }
 
     public static class QualitySettings

@@ -7,11 +7,8 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public bool orthographic = true;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public float depth;
-        public Color backgroundColor = Color.black;
-        public int cullingMask = -1;
+        public Color backgroundColor = new Color(0, 0, 0, 1);
 
         // The first enabled camera tagged MainCamera, else the first enabled camera.
         public static Camera main
@@ -23,9 +20,6 @@ namespace UnityEngine
             }
         }
 
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
         float UnitsPerPixel { get { return 2f * orthographicSize / Screen.height; } }
 
         public Vector3 WorldToScreenPoint(Vector3 p)
@@ -42,10 +36,6 @@ namespace UnityEngine
         {
             Vector3 s = WorldToScreenPoint(p);
             return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        }
-        public Vector3 ViewportToWorldPoint(Vector3 p)
-        {
-            return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
         }
     }
 }

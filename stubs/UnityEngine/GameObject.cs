@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -19,30 +18,29 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get { return tagName; } set { tagName = value ?? "Untagged"; } }
         public bool activeSelf { get { return activeSelfFlag; } }
-        public bool activeInHierarchy
+        public bool activeInHierarchy { get { return !destroyed && transform.root.gameObject.inScene && ActiveChain; } }
+        // active itself and all parents (also inside a prefab, for GetComponent*InChildren/InParent)
+        bool ActiveChain
         {
             get
             {
-                if (destroyed || !transform.root.gameObject.inScene) return false;
                 for (Transform t = transform; t != null; t = t.parent)
                     if (!t.gameObject.activeSelfFlag) return false;
                 return true;
             }
         }
-        public bool isStatic { get; set; }
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-        internal GameObject(string name, bool register)
+        public GameObject(string name)
         {
             this.name = name;
             transform = new Transform { gameObject = this };
             components.Add(transform);
             Engine.objects.Add(this);
+        }
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (Type t in components) AddComponent(t);
         }
 
         internal void ReplaceTransform(Transform t)
@@ -102,21 +100,20 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => Is(c, type)); }
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
         public T[] GetComponents<T>() { return components.Where(c => Is(c, typeof(T))).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return components.Where(c => Is(c, type)).ToArray(); }
 
         IEnumerable<Component> InChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            if (!includeInactive && !ActiveChain) yield break;
             foreach (Component c in components.ToArray()) if (Is(c, type)) yield return c;
             foreach (Transform child in transform.children.ToArray())
                 foreach (Component c in child.gameObject.InChildren(type, includeInactive)) yield return c;
         }
-        IEnumerable<Component> InParent(Type type, bool includeInactive)
+        IEnumerable<Component> InParent(Type type)
         {
             for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy)
+                if (t.gameObject.ActiveChain)
                     foreach (Component c in t.gameObject.components.ToArray()) if (Is(c, type)) yield return c;
         }
 
@@ -126,30 +123,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return InChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return InChildren(type, includeInactive).ToArray(); }
-        public T GetComponentInParent<T>() { return (T)(object)InParent(typeof(T), false).FirstOrDefault(); }
-        public Component GetComponentInParent(Type type) { return InParent(type, false).FirstOrDefault(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return InParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public T GetComponentInParent<T>() { return (T)(object)InParent(typeof(T)).FirstOrDefault(); }
+        public Component GetComponentInParent(Type type) { return InParent(type).FirstOrDefault(); }
 
         // ---- messages ----
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName) { SendMessage(methodName, null); }
+        public void SendMessage(string methodName, object value)
         {
-            if (!Send(methodName, value) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (Transform t = transform; t != null; t = t.parent) any |= t.gameObject.Send(methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (Component c in InChildren(typeof(MonoBehaviour), false)) any |= ((MonoBehaviour)c).Message(methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+            if (!Send(methodName, value)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
         internal bool Send(string methodName, object value)
         {

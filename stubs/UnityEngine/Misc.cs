@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's small pieces: attributes, enums (KeyCode, Space, HideFlags, SendMessageOptions), ScriptableObject,
+// Stand-in for UnityEngine's small pieces: attributes, enums (KeyCode, Space), ScriptableObject,
 // and the namespaces UnityEngine.SceneManagement and UnityEngine.SocialPlatforms.Impl that the game imports.
 using System;
 
@@ -32,35 +32,20 @@ namespace UnityEngine
     }
 
     public enum Space { World, Self }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Plus = 43, Minus = 45, Equals = 61,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Mouse0 = 323, Mouse1, Mouse2
-    }
+    public enum KeyCode { None = 0, Escape = 27, Plus = 43, Minus = 45, Equals = 61, P = 112 }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
-    }
+    public class ScriptableObject : Object { }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public static class SceneManager
-    {
-        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
-    }
+    // imported (SpikeTrap.cs) but not called
+    public static class SceneManager { }
 }
 
 namespace UnityEngine.SocialPlatforms.Impl
 {
-    public class UserProfile
-    {
-        public string userName { get; set; }
-    }
+    // imported (KeyCard.cs) but not called
+    public class UserProfile { }
 }

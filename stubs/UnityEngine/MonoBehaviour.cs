@@ -11,8 +11,6 @@ namespace UnityEngine
     {
         internal bool awoken, onState, started;
 
-        public bool useGUILayout { get; set; } = true;
-
         // Awake / OnEnable / OnDisable as the object's active state and `enabled` change.
         internal void Refresh()
         {
@@ -59,7 +57,7 @@ namespace UnityEngine
             if (m == null || !m.GetParameters()[0].ParameterType.IsInstanceOfType(value)) { m = FindMethod(GetType(), name, 0); args = null; }
             if (m == null) return false;
             object result = Call(this, m, args);
-            if (result is IEnumerator e && !destroyed && gameObject.activeInHierarchy) StartCoroutine(e);
+            if (result is IEnumerator e && !destroyed && gameObject.activeInHierarchy) StartCoroutine(e, name);
             return true;
         }
 

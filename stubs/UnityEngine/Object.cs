@@ -10,14 +10,11 @@ namespace UnityEngine
     public class Object
     {
         static int nextId;
-        readonly int instanceId = ++nextId;
+        int instanceId = ++nextId;
         internal bool destroyed;
         string objectName;
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
         public override int GetHashCode() { return instanceId; }
@@ -60,54 +57,41 @@ namespace UnityEngine
         }
 
         // ---- instantiate ----
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Clone(original, parent, false, Vector3.zero, Quaternion.identity, worldPositionStays);
-        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Clone(original, null, true, position, rotation);
+            return (T)Clone(original, true, position, rotation);
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Clone(original, parent, true, position, rotation);
-        }
-        public static Object Instantiate(Object original) { return Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, position, rotation); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
+        public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
 
-        static Object Clone(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation, bool worldPositionStays = false)
+        // A copy of the original's whole GameObject tree (a root object), or a shallow copy of an asset.
+        static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
                 Object copy = (Object)original.MemberwiseClone();
-                typeof(Object).GetField("instanceId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(copy, ++nextId);
+                copy.instanceId = ++nextId;
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
             var map = new Dictionary<Object, Object>();
             GameObject clone = CloneTree(source, map);
             clone.name = source.name + "(Clone)";
-            Transform t = clone.transform;
-            if (place) { t.localPosition = position; t.localRotation = rotation; }
-            else if (parent == null || worldPositionStays) { t.localPosition = source.transform.position; t.localRotation = source.transform.rotation; }
-            if (parent != null) t.SetParentSilently(parent, place || worldPositionStays);
+            clone.transform.localPosition = place ? position : source.transform.position;
+            clone.transform.localRotation = place ? rotation : source.transform.rotation;
             // fields, then messages, once the whole tree exists
             foreach (var pair in map)
                 if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map, pair.Key.GetType());
-            foreach (var pair in map)
-                if (pair.Value is GameObject go) go.inScene = true;
             clone.RefreshTree();
             return map[original];
         }
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name, false);
+            var go = new GameObject(source.name);
             go.tag = source.tag;
             go.layer = source.layer;
             go.activeSelfFlag = source.activeSelf;
@@ -144,7 +128,7 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
                     if (!engineType && !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
                     if (!Copyable(f.FieldType, engineType)) continue;
-                    f.SetValue(to, CopyValue(f.GetValue(from), map, engineType));
+                    f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
             }
         }
@@ -159,7 +143,7 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
-        static object CopyValue(object v, Dictionary<Object, Object> map, bool engineType)
+        static object CopyValue(object v, Dictionary<Object, Object> map)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
@@ -167,13 +151,13 @@ namespace UnityEngine
             if (v is Array a)
             {
                 Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) n.SetValue(CopyValue(a.GetValue(i), map, engineType), i);
+                for (int i = 0; i < a.Length; i++) n.SetValue(CopyValue(a.GetValue(i), map), i);
                 return n;
             }
             if (v is IList list)
             {
                 IList n = (IList)Activator.CreateInstance(v.GetType());
-                foreach (object item in list) n.Add(CopyValue(item, map, engineType));
+                foreach (object item in list) n.Add(CopyValue(item, map));
                 return n;
             }
             object c = Activator.CreateInstance(v.GetType(), true);
@@ -193,7 +177,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
@@ -204,14 +187,9 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObject.GetComponentsInChildren(type, includeInactive); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
         public Component GetComponentInParent(Type type) { return gameObject.GetComponentInParent(type); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return gameObject.GetComponentsInParent<T>(includeInactive); }
 
         public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessageUpwards(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -227,6 +205,5 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb && gameObject != null) mb.Refresh();
             }
         }
-        public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
     }
 }

@@ -10,13 +10,7 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
         public virtual Bounds bounds { get { return new Bounds((Vector3)((Vector2)transform.position + offset), Vector3.zero); } }
-        public bool OverlapPoint(Vector2 point)
-        {
-            Bounds b = bounds;
-            return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
-        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -25,15 +19,6 @@ namespace UnityEngine
         public override Bounds bounds
         {
             get { Vector2 c = (Vector2)transform.position + offset; return new Bounds(new Vector3(c.x, c.y, transform.position.z), size); }
-        }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        public override Bounds bounds
-        {
-            get { Vector2 c = (Vector2)transform.position + offset; return new Bounds(new Vector3(c.x, c.y, transform.position.z), Vector3.one * (radius * 2f)); }
         }
     }
 
@@ -55,47 +40,35 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public bool isKinematic;
-        public float gravityScale = 1f;
         public Vector2 velocity;
-        public float angularVelocity;
-        public float mass = 1f;
-        public bool simulated = true;
-        public Vector2 position { get { return transform.position; } set { transform.position = value; } }
-        public void MovePosition(Vector2 p) { transform.position = new Vector3(p.x, p.y, transform.position.z); }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public float fraction { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesStartInColliders { get; set; } = true;
 
         static IEnumerable<Collider2D> Colliders(int layerMask)
         {
             return Engine.FindObjects(typeof(Collider2D), false).Cast<Collider2D>()
-                .Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger));
+                .Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
         }
 
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
         {
-            return OverlapPointAll(point, layerMask).FirstOrDefault();
-        }
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            return Colliders(layerMask).Where(c => c.OverlapPoint(point)).ToArray();
+            return Colliders(layerMask).FirstOrDefault(c =>
+            {
+                Bounds b = c.bounds;
+                return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
+            });
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -115,7 +88,7 @@ namespace UnityEngine
             return Cast(origin, size, direction, distance, layerMask);
         }
 
-        // Sweeps a box (size zero for a ray) along the direction; hits sorted by distance.
+        // Sweeps a box (size zero for a ray) along the direction; hits sorted by distance (0 when starting inside).
         static RaycastHit2D[] Cast(Vector2 origin, Vector2 size, Vector2 direction, float distance, int layerMask)
         {
             Vector2 dir = direction.normalized;
@@ -125,7 +98,6 @@ namespace UnityEngine
                 Bounds b = c.bounds;
                 Vector2 min = (Vector2)b.min - size / 2f, max = (Vector2)b.max + size / 2f;
                 float tEnter = 0f, tExit = distance;
-                Vector2 normal = -dir;
                 bool miss = false;
                 for (int axis = 0; axis < 2 && !miss; axis++)
                 {
@@ -136,23 +108,12 @@ namespace UnityEngine
                     }
                     float t1 = (min[axis] - origin[axis]) / dir[axis], t2 = (max[axis] - origin[axis]) / dir[axis];
                     if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-                    if (t1 > tEnter)
-                    {
-                        tEnter = t1;
-                        normal = axis == 0 ? new Vector2(-Mathf.Sign(dir.x), 0f) : new Vector2(0f, -Mathf.Sign(dir.y));
-                    }
+                    tEnter = Mathf.Max(tEnter, t1);
                     tExit = Mathf.Min(tExit, t2);
                     if (tEnter > tExit) miss = true;
                 }
                 if (miss) continue;
-                hits.Add(new RaycastHit2D
-                {
-                    collider = c,
-                    distance = tEnter,
-                    point = origin + dir * tEnter,
-                    normal = normal,
-                    fraction = float.IsInfinity(distance) ? 0f : tEnter / distance
-                });
+                hits.Add(new RaycastHit2D { collider = c, distance = tEnter, point = origin + dir * tEnter });
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
@@ -169,13 +130,14 @@ namespace UnityEngine
         internal static void StepTriggers()
         {
             Collider2D[] all = Engine.FindObjects(typeof(Collider2D), false).Cast<Collider2D>().Where(c => c.enabled).ToArray();
+            Rigidbody2D[] bodies = all.Select(c => c.GetComponentInParent<Rigidbody2D>()).ToArray();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Length; i++)
                 for (int j = i + 1; j < all.Length; j++)
                 {
                     Collider2D a = all[i], b = all[j];
                     if (a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger)) continue;
-                    if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
+                    if ((bodies[i] == null && bodies[j] == null) || bodies[i] == bodies[j]) continue;
                     if (Overlap(a.bounds, b.bounds)) now.Add(contacts.Contains((b, a)) ? (b, a) : (a, b));
                 }
             var previous = contacts;

@@ -57,7 +57,10 @@ namespace UnityEngine
             }
             if (artTypes.Contains(systemTypeInstance.Name) && !systemTypeInstance.IsAbstract)
             {
-                var art = (Object)Activator.CreateInstance(systemTypeInstance, true);
+                // a type without a parameterless constructor (Material) gets a blank object
+                var art = systemTypeInstance.GetConstructor(Type.EmptyTypes) != null
+                    ? (Object)Activator.CreateInstance(systemTypeInstance)
+                    : (Object)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(systemTypeInstance);
                 art.name = Path.GetFileName(path);
                 return art;
             }

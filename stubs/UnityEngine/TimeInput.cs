@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine.Time, Input (with stand-in-only setters for the host), KeyCode, Touch, PlayerPrefs, Random.
+// Stand-in for UnityEngine.Time, Input (with stand-in-only setters for the host), Touch, PlayerPrefs (in memory), Random (seedable).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -9,22 +8,17 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void Advance(float dt)
         {
             frameCount++;
             unscaledDeltaTime = dt;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
@@ -33,7 +27,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = timeSinceLevelLoad = realtimeSinceStartup = 0f;
+            time = deltaTime = unscaledDeltaTime = timeSinceLevelLoad = realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
@@ -47,14 +41,8 @@ namespace UnityEngine
         static Touch[] currentTouches = new Touch[0];
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool anyKey { get { return held.Count > 0 || mouseHeld.Any(b => b); } }
-        public static bool anyKeyDown { get { return down.Count > 0 || mouseDown.Any(b => b); } }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static int touchCount { get { return currentTouches.Length; } }
         public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
-        public static Vector3 acceleration { get; private set; }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
@@ -63,9 +51,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
         public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
         public static Touch GetTouch(int index) { return currentTouches[index]; }
-        public static float GetAxis(string axisName) { return 0f; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
-        public static bool GetButtonDown(string buttonName) { return false; }
 
         // ---- stand-in only: the host presses keys, the mouse and touches; Down/Up and touches last one Step ----
         public static void SetKeyDown(KeyCode key) { held.Add(key); down.Add(key); }
@@ -96,11 +81,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -122,26 +104,24 @@ namespace UnityEngine
         public static void Save() { }
     }
 
+    // A small xorshift generator: its state is the seed, so reading `seed` after draws gives a new value.
     public static class Random
     {
-        static System.Random rng = new System.Random(0);
-        static int currentSeed;
+        static uint state = 0x9E3779B9u;
 
-        public static int seed { get { return currentSeed; } set { InitState(value); } }
-        public static void InitState(int value) { currentSeed = value; rng = new System.Random(value); }
+        public static int seed { get { return (int)state; } set { InitState(value); } }
+        internal static void InitState(int value) { state = value == 0 ? 0x9E3779B9u : (uint)value; }
 
-        public static float value { get { return (float)rng.NextDouble(); } }
-        public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-        public static Vector2 insideUnitCircle
+        static uint Next()
         {
-            get
-            {
-                float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-            }
+            state ^= state << 13;
+            state ^= state >> 17;
+            state ^= state << 5;
+            return state;
         }
-        public static Vector3 insideUnitSphere { get { Vector2 c = insideUnitCircle; return new Vector3(c.x, c.y, Range(-1f, 1f) * Mathf.Sqrt(1f - c.sqrMagnitude)); } }
-        public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
+
+        public static float value { get { return (Next() >> 8) / 16777216f; } }
+        public static int Range(int min, int max) { return max <= min ? min : min + (int)(Next() % (uint)(max - min)); }
+        public static float Range(float min, float max) { return min + value * (max - min); }
     }
 }
