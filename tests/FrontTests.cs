@@ -75,6 +75,98 @@ public class FrontTests
         Assert.True(Application.quitRequested);
     }
 
+    // ---- the settings ----
+
+    [Fact]
+    public void VolumesSetInTheSettingsSurviveARestartOfAudioControl()
+    {
+        Engine.Reset();
+        var audio = StartManagers();
+        var settings = StartSettings();
+        Assert.Equal(1f, settings.SFXSlider.value);
+        Assert.Equal(1f, settings.MusicSlider.value);
+        settings.FinishSFXDrag(); // filling the slider in Start counts as a change
+        audio.OneShotAudioSource.oneShots.Clear();
+
+        settings.SFXSlider.value = 0.3f;
+        settings.FinishSFXDrag();
+        settings.FinishSFXDrag();
+        settings.MusicSlider.value = 0.6f;
+        Assert.Equal(new[] { "Arrow" }, audio.OneShotAudioSource.oneShots.Select(c => c.name));
+        Assert.Equal(0.3f, audio.OneShotAudioSource.volume);
+        Assert.Equal(0.6f, audio.AudioSourceOBJ.volume);
+
+        UnityEngine.Object.Destroy(audio.gameObject);
+        UnityEngine.Object.Destroy(settings.gameObject);
+        Engine.Step();
+        var restarted = NewAudio();
+        restarted.gameObject.SetActive(true);
+        settings = StartSettings();
+
+        Assert.Equal(0.3f, settings.SFXSlider.value);
+        Assert.Equal(0.6f, settings.MusicSlider.value);
+        Assert.Equal(0.3f, restarted.OneShotAudioSource.volume);
+        Assert.Equal(0.6f, restarted.AudioSourceOBJ.volume);
+    }
+
+    [Fact]
+    public void ChosenLanguageIsSavedAndShownByLabelsObjectivesAndImages()
+    {
+        Engine.Reset();
+        var selector = StartLanguageScene(out Text label, out Objective objective, out LoadLanguageImage image);
+        var apply = selector.ApplyButton.GetComponent<Button>();
+        Assert.Equal("English", selector.LanguageText.text);
+        Assert.False(apply.interactable);
+        Assert.Equal("Ready", label.text);
+        Assert.Equal("en", image.targetImage.texture.name);
+
+        selector.NextLanguage();
+        Assert.Equal("Français", selector.LanguageText.text);
+        Assert.True(apply.interactable);
+        Assert.Same(selector.GreenButton, selector.ApplyButton.sprite);
+        apply.onClick.Invoke();
+
+        Assert.Equal((int)SystemLanguage.French, PlayerPrefs.GetInt("PlayerLanguage"));
+        Assert.Equal("Prêt", label.text);
+        Assert.Equal("Prêt", objective.ObjectiveText);
+        Assert.Same(french, label.font);
+        var nextScenesImage = UnityEngine.Object.Instantiate(image.gameObject).GetComponent<LoadLanguageImage>();
+        Engine.Step();
+        Assert.Equal("fr", nextScenesImage.targetImage.texture.name);
+    }
+
+    [Fact]
+    public void NextAndPreviousWrapAroundTheNineLanguages()
+    {
+        Engine.Reset();
+        PlayerPrefs.SetInt("PlayerLanguage", (int)SystemLanguage.Korean);
+        var selector = StartLanguageScene(out _, out _, out _);
+        Assert.Equal("한국어", selector.LanguageText.text);
+        Assert.False(selector.ApplyButton.GetComponent<Button>().interactable);
+
+        selector.NextLanguage();
+        Assert.Equal("English", selector.LanguageText.text);
+        Assert.True(selector.ApplyButton.GetComponent<Button>().interactable);
+        selector.PreviousLanguage();
+        Assert.Equal("한국어", selector.LanguageText.text);
+        Assert.Same(selector.GreyButton, selector.ApplyButton.sprite);
+    }
+
+    [Theory]
+    [InlineData(SystemLanguage.German, "English", "Ready")]
+    [InlineData(SystemLanguage.Italian, "Italiano", "Ready")]
+    public void ALanguageNotOfferedOrNotTranslatedShowsTheEnglishText(SystemLanguage system, string shown, string labelText)
+    {
+        Engine.Reset();
+        Application.systemLanguage = system;
+        var selector = StartLanguageScene(out Text label, out _, out LoadLanguageImage image);
+
+        Assert.Equal(shown, selector.LanguageText.text);
+        Assert.False(selector.ApplyButton.GetComponent<Button>().interactable);
+        Assert.Equal(labelText, label.text);
+        Assert.Equal(system == SystemLanguage.Italian ? "it" : "en", image.targetImage.texture.name);
+    }
+
     // ---- helpers: the scenes' objects, created inactive, fields set, then activated ----
 
     static void Escape()
@@ -104,13 +196,8 @@ public class FrontTests
         return go;
     }
 
-    // The persistent objects of the first scene: text, tutorials, audio and the Loading overlay.
-    static AudioControl StartManagers(params GameObject[] more)
+    static AudioControl NewAudio()
     {
-        var managers = Inactive("Managers");
-        managers.AddComponent<TranslationManager>();
-        managers.AddComponent<TutorialManager>();
-
         var audio = Inactive("AudioControl").AddComponent<AudioControl>();
         audio.AudioSourceOBJ = audio.gameObject.AddComponent<AudioSource>();
         audio.SecondarySource = audio.gameObject.AddComponent<AudioSource>();
@@ -118,6 +205,70 @@ public class FrontTests
         audio.MusicSoundNames = new[] { "Music/Menu", "Music/School", "Music/Factory", "Music/Chanax", "Music/Combat", "Music/Comics" };
         audio.ArrowSounds = new[] { new AudioClip { name = "Arrow" } };
         audio.Button = new[] { new AudioClip { name = "Button" } };
+        return audio;
+    }
+
+    static Settings StartSettings()
+    {
+        var panel = Inactive("SettingsPanel");
+        var settings = panel.AddComponent<Settings>();
+        settings.SFXSlider = Child(panel, "SFXSlider").AddComponent<Slider>();
+        settings.MusicSlider = Child(panel, "MusicSlider").AddComponent<Slider>();
+        settings.SFXSlider.onValueChanged.AddListener(_ => settings.SetSFXVolume());
+        settings.MusicSlider.onValueChanged.AddListener(_ => settings.SetMusicVolume());
+        panel.SetActive(true);
+        Engine.Step();
+        return settings;
+    }
+
+    static readonly Font french = new Font { name = "FrenchHeader" };
+
+    // The language page of the settings, with a label, an objective and a language image, on a
+    // table that has French for READY and nothing else but English.
+    static LanguageSelector StartLanguageScene(out Text label, out Objective objective, out LoadLanguageImage image)
+    {
+        typeof(LanguageSelector).GetField("currentIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+        Resources.Register("Translations", new TextAsset("KEY\tEnglish\tFrench\tItalian\nREADY\tReady\tPrêt\t\n"));
+        foreach (string path in new[] { "Briefing/en", "Briefing/fr", "Briefing/it" })
+            Resources.Register(path, new Texture2D { name = path.Substring(9) });
+
+        var objectives = Inactive("ObjectiveController").AddComponent<ObjectiveController>();
+        objective = Child(objectives.gameObject, "Objective").AddComponent<Objective>();
+        objective.ObjectiveTextTranslationType = TranslationManager.TranslationType.READY;
+        objectives.AllObjectives = new[] { objective };
+
+        var canvas = Inactive("SettingsCanvas");
+        canvas.AddComponent<CanvasScaler>();
+        canvas.AddComponent<UIAlphaAtlasFixup>();
+        label = Child(canvas, "Label").AddComponent<Text>();
+        label.gameObject.AddComponent<LabelTranslator>().CurrentStringIndex = TranslationManager.TranslationType.READY;
+        image = Child(canvas, "Briefing").AddComponent<LoadLanguageImage>();
+        image.english = "Briefing/en";
+        image.french = "Briefing/fr";
+        image.italian = "Briefing/it";
+        image.targetImage = image.gameObject.AddComponent<RawImage>();
+
+        var selector = Child(canvas, "LanguageSelector").AddComponent<LanguageSelector>();
+        selector.LanguageText = Child(selector.gameObject, "Language").AddComponent<Text>();
+        selector.ApplyButton = Child(selector.gameObject, "Apply").AddComponent<Image>();
+        selector.ApplyButton.gameObject.AddComponent<Button>().onClick.AddListener(selector.SetLanguage);
+        selector.GreenButton = new Sprite { name = "Green" };
+        selector.GreyButton = new Sprite { name = "Grey" };
+
+        StartManagers(objectives.gameObject, canvas);
+        TranslationManager.Singleton.LanguageFonts = new[] { new TranslationManager.LanguageFont { Language = SystemLanguage.French, HeaderFont = french } };
+        Engine.Step();
+        return selector;
+    }
+
+    // The persistent objects of the first scene: text, tutorials, audio and the Loading overlay.
+    static AudioControl StartManagers(params GameObject[] more)
+    {
+        var managers = Inactive("Managers");
+        managers.AddComponent<TranslationManager>();
+        managers.AddComponent<TutorialManager>();
+
+        var audio = NewAudio();
 
         var canvas = Inactive("LoadingCanvas");
         canvas.AddComponent<Canvas>();
