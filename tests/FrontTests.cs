@@ -167,6 +167,57 @@ public class FrontTests
         Assert.Equal(system == SystemLanguage.Italian ? "it" : "en", image.targetImage.texture.name);
     }
 
+    // ---- comics ----
+
+    [Fact]
+    public void NextWalksTheComicAndTheLastSlideMovesOnToTheLevelBehindLoading()
+    {
+        Engine.Reset();
+        var comic = StartComic("Comic1_Intro", 3, "MainInGame", out AudioControl audio);
+        Assert.Equal("Comic1_Intro/0", comic.TargetImage.texture.name);
+        Assert.Contains("Music/Comics", Tracks(audio));
+
+        Next(comic);
+        Assert.Equal("Comic1_Intro/1", comic.TargetImage.texture.name);
+        Next(comic);
+        Assert.Equal("Comic1_Intro/2", comic.TargetImage.texture.name);
+        Assert.Equal("ComicBook", Application.loadedLevelName);
+
+        comic.NextButton.onClick.Invoke();
+        Engine.Step();
+        Assert.True(Loading.Singleton.gameObject.activeSelf);
+        StepUntil(() => !Loading.Singleton.gameObject.activeSelf);
+        Assert.Equal("MainInGame", Application.loadedLevelName);
+        Assert.Contains("Music/School", Tracks(audio));
+    }
+
+    [Fact]
+    public void FinalBossComicChainsIntoTheCompletedGameComicOneSlideAClick()
+    {
+        Engine.Reset();
+        RegisterComic("Comic6_CompletedGame", 3);
+        var comic = StartComic("Comic5_FinalBoss", 2, "GumballHQ", out _);
+        Next(comic);
+        comic.NextButton.onClick.Invoke();
+        Assert.Equal("Comic6_CompletedGame", ComicController.PrefabName);
+
+        // A click and an Escape in the half second before the second comic starts.
+        comic.NextButton.onClick.Invoke();
+        Input.SetKeyUp(KeyCode.Escape);
+        StepUntil(() => comic.TargetImage.texture.name == "Comic6_CompletedGame/0", 60);
+        StepUntil(() => !Loading.Singleton.gameObject.activeSelf);
+        Assert.Equal("ComicBook", Application.loadedLevelName);
+
+        Next(comic);
+        Assert.Equal("Comic6_CompletedGame/1", comic.TargetImage.texture.name);
+        Next(comic);
+        Assert.Equal("Comic6_CompletedGame/2", comic.TargetImage.texture.name);
+        Assert.Equal("ComicBook", Application.loadedLevelName);
+
+        comic.NextButton.onClick.Invoke();
+        StepUntil(() => Application.loadedLevelName == "GumballHQ");
+    }
+
     // ---- helpers: the scenes' objects, created inactive, fields set, then activated ----
 
     static void Escape()
@@ -203,6 +254,8 @@ public class FrontTests
         audio.SecondarySource = audio.gameObject.AddComponent<AudioSource>();
         audio.OneShotAudioSource = audio.gameObject.AddComponent<AudioSource>();
         audio.MusicSoundNames = new[] { "Music/Menu", "Music/School", "Music/Factory", "Music/Chanax", "Music/Combat", "Music/Comics" };
+        foreach (string track in audio.MusicSoundNames)
+            Resources.Register(track, new AudioClip { name = track });
         audio.ArrowSounds = new[] { new AudioClip { name = "Arrow" } };
         audio.Button = new[] { new AudioClip { name = "Button" } };
         return audio;
@@ -259,6 +312,53 @@ public class FrontTests
         TranslationManager.Singleton.LanguageFonts = new[] { new TranslationManager.LanguageFont { Language = SystemLanguage.French, HeaderFont = french } };
         Engine.Step();
         return selector;
+    }
+
+    static string[] Tracks(AudioControl audio)
+    {
+        return new[] { audio.AudioSourceOBJ.clip, audio.SecondarySource.clip }.Where(c => c != null).Select(c => c.name).ToArray();
+    }
+
+    static void Next(ComicController comic)
+    {
+        comic.NextButton.onClick.Invoke();
+        for (int i = 0; i < 10; i++)
+            Engine.Step();
+    }
+
+    // A comic prefab as the asset holds it: a SlideShow with blank slides named after their place.
+    static void RegisterComic(string name, int slides)
+    {
+        var prefab = Inactive(name);
+        prefab.AddComponent<SlideShow>().Slides = Enumerable.Range(0, slides)
+            .Select(i => new SlideShow.SlideInformation { SlideTexture = new Texture2D { name = name + "/" + i } }).ToArray();
+        Resources.Register(name, prefab);
+    }
+
+    // The ComicBook scene, entered with the comic's statics set as the caller sets them.
+    static ComicController StartComic(string name, int slides, string sceneOnCompletion, out AudioControl audio)
+    {
+        ComicController.PrefabName = name;
+        ComicController.SceneOnCompletion = sceneOnCompletion;
+        RegisterComic(name, slides);
+        audio = StartManagers();
+        Application.LoadLevel("ComicBook");
+        Engine.Step();
+        var root = Inactive("ComicCanvas");
+        var comic = root.AddComponent<ComicController>();
+        comic.TargetImage = Child(root, "Slide").AddComponent<RawImage>();
+        comic.SpeechBubble = Child(root, "SpeechBubble").AddComponent<Text>();
+        comic.NextButton = Child(root, "Next").AddComponent<Button>();
+        comic.PreviousButton = Child(root, "Previous").AddComponent<Button>();
+        comic.CountDownSlider = Child(root, "CountDown").AddComponent<Image>().rectTransform;
+        comic.CanvasObjects = root.AddComponent<CanvasGroup>();
+        comic.VoAudioSource = root.AddComponent<AudioSource>();
+        comic.AmbienceAudioSource = root.AddComponent<AudioSource>();
+        comic.Flash = Child(root, "Flash").AddComponent<Image>();
+        root.SetActive(true);
+        for (int i = 0; i < 10; i++)
+            Engine.Step();
+        return comic;
     }
 
     // The persistent objects of the first scene: text, tutorials, audio and the Loading overlay.

@@ -113,7 +113,10 @@ public class ComicController : MonoBehaviour
     {
         yield return new WaitForSeconds(0.5f);
         // On this rerun PrefabName is no longer the final boss comic, so SceneOnCompletion gets
-        // preloaded.
+        // preloaded. A click or Escape in the wait must not complete it, and Start adds its Next
+        // listener again.
+        completed = false;
+        NextButton.onClick.RemoveAllListeners();
         Start();
     }
 }
