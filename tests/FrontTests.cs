@@ -153,9 +153,9 @@ public class FrontTests
     }
 
     [Theory]
-    [InlineData(SystemLanguage.German, "English", "Ready")]
-    [InlineData(SystemLanguage.Italian, "Italiano", "Ready")]
-    public void ALanguageNotOfferedOrNotTranslatedShowsTheEnglishText(SystemLanguage system, string shown, string labelText)
+    [InlineData(SystemLanguage.German, "English")]
+    [InlineData(SystemLanguage.Italian, "Italiano")]
+    public void ALanguageNotOfferedOrNotTranslatedShowsTheEnglishText(SystemLanguage system, string shown)
     {
         Engine.Reset();
         Application.systemLanguage = system;
@@ -163,7 +163,7 @@ public class FrontTests
 
         Assert.Equal(shown, selector.LanguageText.text);
         Assert.False(selector.ApplyButton.GetComponent<Button>().interactable);
-        Assert.Equal(labelText, label.text);
+        Assert.Equal("Ready", label.text);
         Assert.Equal(system == SystemLanguage.Italian ? "it" : "en", image.targetImage.texture.name);
     }
 
@@ -216,6 +216,79 @@ public class FrontTests
 
         comic.NextButton.onClick.Invoke();
         StepUntil(() => Application.loadedLevelName == "GumballHQ");
+    }
+
+    // ---- web pages and promotions ----
+
+    [Fact]
+    public void WebPageHoldsTheOverlayFallsBackToItsLocalFileAndCloses()
+    {
+        Engine.Reset();
+        StartManagers();
+        Application.LoadLevel("MainMenu");
+        Engine.Step();
+        var background = Inactive("WebViewBackground").AddComponent<WebViewBackground>();
+        var page = new GameObject("PrivacyButton").AddComponent<ShowWebText>();
+        page.url = "http://example.com/privacy";
+        page.localFile = "/privacy.html";
+        page.background = background;
+
+        page.ShowPage();
+        var view = page.GetComponent<UniWebView>();
+        Assert.Equal("file:///android_asset/Android/privacy.html", view.url);
+        Assert.Equal(Screen.height * 15 / 100, view.insets.top);
+        Assert.True(Loading.Singleton.gameObject.activeSelf);
+        StepUntil(() => !Loading.Singleton.gameObject.activeSelf);
+        Assert.False(Loading.Singleton.waitForWebView);
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+        Assert.False(background.gameObject.activeSelf);
+
+        page.ClosePage();
+        Engine.Step();
+        Assert.Null(page.GetComponent<UniWebView>());
+    }
+
+    [Theory]
+    [InlineData("Stand-in", true)]
+    [InlineData("Kindle Fire", false)]
+    public void PromotionServiceStartsAndStaysOnlyOffTheStoreDevice(string device, bool kept)
+    {
+        Engine.Reset();
+        SystemInfo.deviceModel = device;
+        var controller = new GameObject("Upsight").AddComponent<UpsightController>();
+        Engine.Step();
+        Application.LoadLevel("MainMenu");
+        Engine.Step();
+        Assert.Equal(kept, (bool)controller);
+    }
+
+    [Fact]
+    public void MoreGamesShowsTheErrorPanelOnAFailedRequestOrOfflineOnTheStoreDevice()
+    {
+        Engine.Reset();
+        var trigger = Inactive("Promotions").AddComponent<UpsightPerformanceTrigger>();
+        trigger.ButtonsPanel = Child(trigger.gameObject, "ButtonsPanel");
+        trigger.MoreGamesConnectionError = Child(trigger.gameObject, "MoreGamesConnectionError");
+        trigger.MoreGamesConnectionError.SetActive(false);
+        trigger.gameObject.SetActive(true);
+
+        trigger.MoreGames();
+        RequestFails("game_play");
+        Assert.True(trigger.ButtonsPanel.activeSelf);
+        RequestFails("game_moregames");
+        Assert.False(trigger.ButtonsPanel.activeSelf);
+        Assert.True(trigger.MoreGamesConnectionError.activeSelf);
+
+        trigger.ButtonsPanel.SetActive(true);
+        trigger.MoreGamesConnectionError.SetActive(false);
+        SystemInfo.deviceModel = "Kindle Fire";
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        trigger.MoreGames();
+        Assert.NotNull(Application.lastOpenedURL);
+        Assert.True(trigger.ButtonsPanel.activeSelf);
+        Application.internetReachability = NetworkReachability.NotReachable;
+        trigger.MoreGames();
+        Assert.True(trigger.MoreGamesConnectionError.activeSelf);
     }
 
     // ---- helpers: the scenes' objects, created inactive, fields set, then activated ----
@@ -359,6 +432,14 @@ public class FrontTests
         for (int i = 0; i < 10; i++)
             Engine.Step();
         return comic;
+    }
+
+    // The promotion service reports a failed content request (the stand-in sends none).
+    static void RequestFails(string placement)
+    {
+        var failed = (Action<string, string>)typeof(UpsightManager)
+            .GetField("contentRequestFailedEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        failed?.Invoke(placement, "no network");
     }
 
     // The persistent objects of the first scene: text, tutorials, audio and the Loading overlay.

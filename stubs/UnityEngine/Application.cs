@@ -95,6 +95,7 @@ namespace UnityEngine
             lastOpenedURL = null;
             systemLanguage = SystemLanguage.English;
             internetReachability = NetworkReachability.NotReachable;
+            SystemInfo.deviceModel = "Stand-in";
             logMessageReceived = null;
             Screen.SetResolution(1280, 720, true);
         }
@@ -159,7 +160,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceModel { get { return "Stand-in"; } }
+        public static string deviceModel { get; set; } = "Stand-in"; // set by the host: the device it runs on
         public static string deviceUniqueIdentifier { get { return "0"; } }
     }
 
