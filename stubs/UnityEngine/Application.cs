@@ -79,6 +79,7 @@ namespace UnityEngine
             lastOpenedURL = null;
             systemLanguage = SystemLanguage.English;
             internetReachability = NetworkReachability.NotReachable;
+            SystemInfo.deviceModel = "Stand-in";
             logMessageReceived = null;
             Screen.SetResolution(1280, 720, true);
         }
@@ -86,7 +87,7 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum SystemLanguage { English, French, Italian, Russian, Turkish, Portuguese, Spanish, Japanese, Korean }
+    public enum SystemLanguage { English, French, German, Italian, Russian, Turkish, Portuguese, Spanish, Japanese, Korean }
 
     public static class Debug
     {
@@ -129,7 +130,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceModel { get { return "Stand-in"; } }
+        public static string deviceModel { get; set; } = "Stand-in"; // set by the host: the device it runs on
     }
 
     public static class QualitySettings
