@@ -207,7 +207,9 @@ public class PauseMenu : MonoBehaviour
 			AudioControl.Singleton.PlayOneShot (AudioControl.SoundType.BUTTON);
 		}
 
-		Paused = wasPaused;
+		// The message box keeps the game paused; CloseMessageBOx clears it.
+		if (!OpeningMessage)
+			Paused = wasPaused;
 	}
 
 	public void OpenMessageBox ()
