@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,8 +18,7 @@ public class TrophyPauseTests
         Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(msg + trace); };
 
         var audio = new GameObject("AudioControl").AddComponent<AudioControl>();
-        audio.OneShotAudioSource = audio.gameObject.AddComponent<AudioSource>();
-        audio.AudioSourceOBJ = audio.gameObject.AddComponent<AudioSource>();
+        audio.OneShotAudioSource = audio.AudioSourceOBJ = audio.gameObject.AddComponent<AudioSource>();
         audio.Button = new[] { new AudioClip { name = "Button" } };
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         new GameObject("Translations").AddComponent<TranslationManager>();
@@ -30,12 +30,12 @@ public class TrophyPauseTests
         var loadingCanvas = new GameObject("LoadingCanvas");
         loadingCanvas.SetActive(false);
         loadingCanvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        var loading = Child(loadingCanvas, "Loading").AddComponent<Loading>();
+        var loading = Add<Loading>(loadingCanvas, "Loading");
         loading.MainCanvas = loadingCanvas.GetComponent<Canvas>();
         loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = Child(loading.gameObject, "MainScreen").AddComponent<RectTransform>();
-        loading.CenterDisc = Child(loading.gameObject, "CenterDisc").AddComponent<RectTransform>();
-        loading.LoadingText = Child(loading.gameObject, "LoadingText").AddComponent<Text>();
+        loading.MainScreen = Add<RectTransform>(loading.gameObject, "MainScreen");
+        loading.CenterDisc = Add<RectTransform>(loading.gameObject, "CenterDisc");
+        loading.LoadingText = Add<Text>(loading.gameObject, "LoadingText");
         loading.LoadingText.gameObject.AddComponent<LabelTranslator>();
         loadingCanvas.SetActive(true);
         Engine.Step();
@@ -54,9 +54,19 @@ public class TrophyPauseTests
             Engine.Step();
     }
 
+    static T Add<T>(GameObject parent, string name) where T : Component
+    {
+        return Child(parent, name).AddComponent<T>();
+    }
+
     static CanvasGroup Group(GameObject parent, string name)
     {
-        return Child(parent, name).AddComponent<RectTransform>().gameObject.AddComponent<CanvasGroup>();
+        return Add<RectTransform>(parent, name).gameObject.AddComponent<CanvasGroup>();
+    }
+
+    void NoErrors()
+    {
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     static ObjectiveController Objectives()
@@ -75,10 +85,10 @@ public class TrophyPauseTests
         popup.gameObject.AddComponent<RectTransform>();
         popup.MainGroup = popup.gameObject.AddComponent<CanvasGroup>();
         popup.MainGroup.alpha = 0;
-        popup.MainTransform = Child(popup.gameObject, "Main").AddComponent<RectTransform>();
-        popup.Shine = Child(popup.gameObject, "Shine").AddComponent<RectTransform>();
-        popup.Icon = Child(popup.gameObject, "Icon").AddComponent<Image>();
-        popup.Description = Child(popup.gameObject, "Description").AddComponent<Text>();
+        popup.MainTransform = Add<RectTransform>(popup.gameObject, "Main");
+        popup.Shine = Add<RectTransform>(popup.gameObject, "Shine");
+        popup.Icon = Add<Image>(popup.gameObject, "Icon");
+        popup.Description = Add<Text>(popup.gameObject, "Description");
         popup.TrophyIcons = new Sprite[8];
         popup.TranslatedDescs = new TranslationManager.TranslationType[8];
         for (int i = 0; i < 8; i++)
@@ -99,7 +109,7 @@ public class TrophyPauseTests
         TrophyMenuInteraction.UnlockTrophy(TrophyMenuInteraction.TrophyType.COMBAT_PRO);
         Run(0.5f);
 
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
+        NoErrors();
         Assert.Equal(1, PlayerPrefs.GetInt("COMBAT_PRO"));
         var popups = Object.FindObjectsOfType<TrophyPopUp>();
         Assert.Single(popups);
@@ -115,6 +125,19 @@ public class TrophyPauseTests
         Assert.Empty(Object.FindObjectsOfType<TrophyPopUp>());
         Assert.False(TutorialManager.Singleton.TutorialPause);
         Assert.False(TrophyMenuInteraction.TrophyRewardShowing);
+
+        // The trophy room shows the unlocked trophy; a locked one keeps its portrait.
+        var shown = new[] { TrophyMenuInteraction.TrophyType.COMBAT_PRO, TrophyMenuInteraction.TrophyType.BOX_SNAKE }.Select(type =>
+        {
+            var trophy = new GameObject(type.ToString()).AddComponent<TrophyMenuInteraction>();
+            trophy.TypeOfTrophy = type;
+            trophy.TrophyIcon = trophy.gameObject.AddComponent<SpriteRenderer>();
+            trophy.Portrait = new Sprite { name = "Portrait" };
+            trophy.UnlockedIcon = new Sprite { name = "Unlocked" };
+            return trophy.TrophyIcon;
+        }).ToArray();
+        Engine.Step();
+        Assert.Equal(new[] { "Unlocked", "Portrait" }, shown.Select(icon => icon.sprite.name));
     }
 
     PauseMenu PauseMenuInGame(out CanvasGroup hud)
@@ -122,18 +145,18 @@ public class TrophyPauseTests
         var ui = Child(canvas, "PauseMenu");
         ui.SetActive(false);
         var pause = ui.AddComponent<PauseMenu>();
-        pause.Panel = Child(ui, "Panel").AddComponent<RectTransform>();
-        pause.PauseDecal = Child(ui, "Decal").AddComponent<RectTransform>();
+        pause.Panel = Add<RectTransform>(ui, "Panel");
+        pause.PauseDecal = Add<RectTransform>(ui, "Decal");
         pause.PauseDecalGlow = pause.PauseDecal.gameObject.AddComponent<Image>();
         pause.CentrePanel = Child(ui, "CentrePanel");
-        pause.Buttons = new[] { Child(pause.CentrePanel, "Resume").AddComponent<RectTransform>() };
+        pause.Buttons = new[] { Add<RectTransform>(pause.CentrePanel, "Resume") };
         pause.CanvasGroupOBJ = ui.AddComponent<CanvasGroup>();
         pause.ButtonCanvas = Group(pause.CentrePanel, "Buttons");
-        pause.MessageBox = Child(canvas, "MessageBox").AddComponent<RectTransform>();
+        pause.MessageBox = Add<RectTransform>(canvas, "MessageBox");
         pause.MessageBox.gameObject.SetActive(false);
         hud = pause.HUD = Group(canvas, "HUD");
         pause.ObjectivePopUp = Group(canvas, "ObjectivePopUp");
-        pause.KeycardDropDown = Child(canvas, "Keycards").AddComponent<Image>();
+        pause.KeycardDropDown = Add<Image>(canvas, "Keycards");
         ui.SetActive(true);
         Engine.Step();
         return pause;
@@ -169,7 +192,7 @@ public class TrophyPauseTests
         pause.CloseMessageBOx();
         Assert.False(pause.MessageBox.gameObject.activeSelf);
         Assert.False(PauseMenu.Paused);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
+        NoErrors();
     }
 
     [Theory]
@@ -193,7 +216,7 @@ public class TrophyPauseTests
             pause.ExitToMenu();
         Run(4f);
 
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
+        NoErrors();
         Assert.False(oc);
         Assert.False(PauseMenu.Paused);
         Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -216,24 +239,19 @@ public class TrophyPauseTests
             var screen = Child(ui, "Screen" + i);
             screen.AddComponent<RectTransform>();
             window.UnlockScreens[i].Window = screen;
-            window.UnlockScreens[i].Title = Child(screen, "Title").AddComponent<Text>();
-            window.UnlockScreens[i].Decription = Child(screen, "Description").AddComponent<Text>();
-            window.UnlockScreens[i].Icon = Child(screen, "Icon").AddComponent<Image>();
+            window.UnlockScreens[i].Title = window.UnlockScreens[i].Decription = Add<Text>(screen, "Texts");
+            window.UnlockScreens[i].Icon = Add<Image>(screen, "Icon");
         }
-        window.MainBackground = Child(ui, "Background").AddComponent<RectTransform>().gameObject;
+        window.MainBackground = Add<RectTransform>(ui, "Background").gameObject;
         window.BottomPanel = Group(ui, "Bottom");
         window.RedBorder = Group(ui, "RedBorder");
         window.Bars = Group(ui, "Bars");
-        window.UnlockButton = Child(ui, "Unlock").AddComponent<Image>();
-        window.UpgradeButton = Child(ui, "Upgrade").AddComponent<Image>();
-        window.WhiteFlash = Child(ui, "Flash").AddComponent<Image>().gameObject.AddComponent<WhiteFlashAnimation>();
-        window.TopTitle = Child(ui, "TopTitle").AddComponent<Text>();
+        window.UnlockButton = window.UpgradeButton = Add<Image>(ui, "Buttons");
+        window.WhiteFlash = Add<Image>(ui, "Flash").gameObject.AddComponent<WhiteFlashAnimation>();
+        window.TopTitle = Add<Text>(ui, "TopTitle");
         window.GoldToUpdate = new Text[0];
-        window.Hud = Child(canvas, "Hud").AddComponent<HqHUD>();
-        window.Hud.HealthText = Child(window.Hud.gameObject, "Hp").AddComponent<Text>();
-        window.Hud.TPText = Child(window.Hud.gameObject, "Tp").AddComponent<Text>();
-        window.Hud.CoinsText = Child(window.Hud.gameObject, "Coins").AddComponent<Text>();
-        window.Hud.BriefcaseText = Child(window.Hud.gameObject, "Briefcases").AddComponent<Text>();
+        window.Hud = Add<HqHUD>(canvas, "Hud");
+        window.Hud.HealthText = window.Hud.TPText = window.Hud.CoinsText = window.Hud.BriefcaseText = Add<Text>(window.Hud.gameObject, "Texts");
         return window;
     }
 
@@ -266,10 +284,9 @@ public class TrophyPauseTests
         tutorial.PopUp.PopUpText = Child(tutorial.gameObject, "PopUpText");
         tutorial.PopUp.PopUpText.AddComponent<RectTransform>();
         tutorial.PopUp.Group = tutorial.PopUp.PopUpText.AddComponent<CanvasGroup>();
-        tutorial.PopUp.TextBox = Child(tutorial.PopUp.PopUpText, "Text").AddComponent<Text>();
-        tutorial.PopUp.Title = Child(tutorial.PopUp.PopUpText, "Title").AddComponent<Text>();
-        tutorial.PopUp.Portrait = Child(tutorial.PopUp.PopUpText, "Portrait").AddComponent<Image>();
-        tutorial.PopUp.NextButton = Child(tutorial.PopUp.PopUpText, "Next").AddComponent<Button>();
+        tutorial.PopUp.TextBox = tutorial.PopUp.Title = Add<Text>(tutorial.PopUp.PopUpText, "Texts");
+        tutorial.PopUp.Portrait = Add<Image>(tutorial.PopUp.PopUpText, "Portrait");
+        tutorial.PopUp.NextButton = Add<Button>(tutorial.PopUp.PopUpText, "Next");
         tutorial.UnlockTrophies = new TutorialManager.TutorialDetails[1];
         tutorial.UnlockTrophies[0].TranslatedPopUpText = TranslationManager.TranslationType.ATTACK;
         Engine.MakePrefab(tutorial.gameObject);
@@ -301,7 +318,7 @@ public class TrophyPauseTests
         window.Upgrade();
         window.CloseWindow();
         Run(3f);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
+        NoErrors();
         Assert.Equal(300, PlayerPrefs.GetInt("TotalGold"));
         Assert.Equal("Unlocked", PlayerPrefs.GetString("TrophiesUnlocked"));
         Assert.False(door.activeSelf);
@@ -311,5 +328,69 @@ public class TrophyPauseTests
         door.SetActive(true);
         TrophyRoomEntrance(window, new[] { door });
         Assert.False(door.activeSelf);
+    }
+
+    DebugConsole Console()
+    {
+        var go = new GameObject("DebugConsole");
+        go.SetActive(false);
+        var console = go.AddComponent<DebugConsole>();
+        console.Print = Add<Text>(canvas, "Log");
+        console.Menu = Child(canvas, "DebugMenu");
+        go.SetActive(true);
+        return console;
+    }
+
+    [Fact]
+    public void TheDebugConsoleLogsRevealsTheMapAndResetStartsAfresh()
+    {
+        Scene();
+        var console = Console();
+        for (int i = 1; i <= 12; i++)
+            Debug.Log("message " + i);
+        Assert.DoesNotContain("message 2\n", console.Print.text + "\n");
+        Assert.EndsWith("[Log] : message 12", console.Print.text);
+        Assert.Equal(10, console.Print.text.Split("[Log]").Length - 1);
+
+        var room = new GameObject("Room").AddComponent<TaggedDungeonPiece>();
+        var floor = Add<SpriteRenderer>(room.gameObject, "Floor");
+        floor.color = new Color(1, 1, 1, 0);
+        console.RevealRooms();
+        Run(2.5f);
+        Assert.Equal(1f, floor.color.a);
+        Assert.True(room.revealed);
+
+        PlayerPrefs.SetInt("TotalGold", 500);
+        TutorialManager.Singleton.PlayedTutorial = true;
+        TutorialManager.Singleton.PlayingHQTut = true;
+        ComicController.PrefabName = "Comic5_FinalBoss";
+        console.Reset();
+        Run(4f);
+
+        NoErrors();
+        Assert.False(PlayerPrefs.HasKey("TotalGold"));
+        Assert.False(TutorialManager.Singleton.PlayedTutorial || TutorialManager.Singleton.PlayingHQTut);
+        Assert.False(TutorialManager.Singleton.json.GetBoolean("InGameCompleted"));
+        Assert.Equal("Comic1_Intro", ComicController.PrefabName);
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+    }
+
+    [Theory]
+    [InlineData("Cheat", "TotalGold", 9999999)]
+    [InlineData("BlueGems", "Gem_Att", 199)]
+    public void CheatsWriteTheirValuesAndReturnToTheHq(string cheat, string key, int value)
+    {
+        Scene();
+        var oc = Objectives();
+        var console = Console();
+
+        console.SendMessage(cheat);
+        Run(4f);
+
+        NoErrors();
+        Assert.Equal(value, PlayerPrefs.GetInt(key));
+        Assert.False(oc);
+        Assert.False(console.Menu.activeSelf);
+        Assert.Equal("GumballHQ", Application.loadedLevelName);
     }
 }
