@@ -198,7 +198,7 @@ public class GameOverUI : MonoBehaviour
 
         
         // Each pulse waits 0.15 s in total. Pulses 0–2 play the gold sound, 3–6 the gem sound, and
-        // those past index 7 the special sound.
+        // 7 on (spy cards, blueprints) the special sound.
         for(int i=0; i<PulseObjects.Length; i++)
         {
             PulseObjects[i].DOPunchScale(scaler, 0.1f, 1);
@@ -212,7 +212,7 @@ public class GameOverUI : MonoBehaviour
             {
                 AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.TALLY_GEM);
             }
-            else if(i>7)
+            else if(i>=7)
             {
                 AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.TALLY_SPECIAL);
             }

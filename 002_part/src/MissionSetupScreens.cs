@@ -161,8 +161,7 @@ public class MissionSetupScreens : MonoBehaviour
         else
         {
             ShrinkWindow();
+            HqController.WindowOpen = false;
         }
-        // WindowOpen is cleared on every back press, even one that only steps back a screen.
-        HqController.WindowOpen = false;
     }
 }
