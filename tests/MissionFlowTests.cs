@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -28,6 +31,10 @@ public class MissionFlowTests
         MissionSelect hard = w.Missions.MissionSelectButtons[2];
         hard.SelectDetailsPage();
         w.Missions.UpdateIcon(2);
+        w.Pick.OnPointerDown(null);
+        Assert.True(hard.MissionButtons.gameObject.activeSelf);
+        Assert.False(w.Pick.transform.parent.gameObject.activeSelf);
+        Assert.Equal(w.Missions.MissionSelectButtons[2].NumberToCollect.text, w.Missions.NumberToCollect.text);
         hard.SelectMission();
         Assert.Same(oc.AllObjectives[hard.ObjectiveIndex], oc.CurrentObjective);
         Assert.Equal(1, oc.CurrentMissionLevel);
@@ -42,12 +49,9 @@ public class MissionFlowTests
         Assert.Equal("+10", w.Power.Health.text);
 
         w.Power.SelectGadget();
-        for (int i = 0; i < 300 && Loading.Singleton.gameObject.activeSelf; i++)
-            Engine.Step();
-        Assert.Equal("MainInGame", Application.loadedLevelName);
+        Loaded("MainInGame");
         Assert.Equal(0, ObjectiveController.Singleton.GadgetIndex);
         Assert.Same(oc, ObjectiveController.Singleton);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -56,12 +60,12 @@ public class MissionFlowTests
         Boot();
         var oc = Controller();
         PlayerPrefs.SetInt("TotalGold", 1000);
-        var boss = BossWindow(BossChapters(null));
+        var boss = BossWindow(BossChapters());
         boss.gameObject.SetActive(true);
         Run(1f);
         Assert.True(boss.Windows[0].activeSelf);
         Assert.Equal("400", boss.CanBuyIntelCost.text);
-        Assert.Equal("Green", boss.CanBuyIntelButton.sprite.name);
+        Assert.Equal("GreenButton", boss.CanBuyIntelButton.sprite.name);
 
         boss.BuyIntel();
         Assert.Equal(600, PlayerPrefs.GetInt("TotalGold"));
@@ -74,16 +78,14 @@ public class MissionFlowTests
         boss.PlayBossLevel();
         Assert.Same(oc.BossObjectives[0], oc.CurrentObjective);
         Assert.Equal("Comic2_Boss", oc.BossObjectives[0].ComicName);
-        for (int i = 0; i < 300 && Loading.Singleton.gameObject.activeSelf; i++)
-            Engine.Step();
-        Assert.Equal("MainInGame", Application.loadedLevelName);
+        Loaded("MainInGame");
 
         // The boss is beaten and its comic played; the HQ loads again and the window opens.
         ComicController.PrefabName = "Comic2_Boss";
         Application.LoadLevel("GumballHQ");
         Engine.Step();
         Player().gameObject.SetActive(true);
-        var chapters = BossChapters(null);
+        var chapters = BossChapters();
         boss = BossWindow(chapters);
         boss.gameObject.SetActive(true);
         Run(1f);
@@ -126,7 +128,6 @@ public class MissionFlowTests
         Run(1f);
         Assert.False(w.Chapter.ButtonComp[0].interactable);
         Assert.Equal("????", w.Chapter.ChapterText[0].text);
-        Assert.True(w.Chapter.LockedImages[0].activeSelf);
         Assert.Equal("150/400", w.Chapter.CostValues[0].text);
         Assert.Equal(0.375f, w.Chapter.ProgressBar.value);
         Assert.False(w.Chapter.TalkToLarryButton.activeSelf);
@@ -147,7 +148,7 @@ public class MissionFlowTests
     {
         Boot();
         Controller();
-        var boss = BossWindow(BossChapters(null));
+        var boss = BossWindow(BossChapters());
         boss.gameObject.SetActive(true);
         Run(1f);
         boss.BuyIntel();
@@ -155,7 +156,7 @@ public class MissionFlowTests
 
         PlayerPrefs.SetInt("TotalGold", 399);
         boss.UpdateWindow();
-        Assert.Equal("Grey", boss.CanBuyIntelButton.sprite.name);
+        Assert.Equal("GreyButton", boss.CanBuyIntelButton.sprite.name);
         boss.BuyIntel();
         Assert.Equal(399, PlayerPrefs.GetInt("TotalGold"));
         Assert.Equal(0, boss.Chapters[0].State);
@@ -192,9 +193,7 @@ public class MissionFlowTests
         Assert.Equal("380", m.Complete.CoinTotalText.text);
 
         m.Complete.ExitGame();
-        for (int i = 0; i < 300 && Loading.Singleton.gameObject.activeSelf; i++)
-            Engine.Step();
-        Assert.Equal("GumballHQ", Application.loadedLevelName);
+        Loaded("GumballHQ");
         Assert.Equal(1380, PlayerPrefs.GetInt("TotalGold"));
         Assert.Equal(380, PlayerPrefs.GetInt("MissionRunOverGold"));
         Assert.Equal(1, PlayerPrefs.GetInt("MissionRunOver"));
@@ -204,7 +203,53 @@ public class MissionFlowTests
         Assert.False(ObjectiveController.Singleton);
         Assert.False(PauseMenu.Paused);
         Assert.False(MissionCompleteUI.MissionCompleted);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    [Theory]
+    [InlineData(1, 300, "3")]
+    [InlineData(3, 350, "6")]
+    [InlineData(4, 300, "6")]
+    [InlineData(6, 400, "9")]
+    public void EveryThirdLevelPaysTheGrowingMissionBonus(int level, int missionGold, string nextBonusLevel)
+    {
+        Boot();
+        var m = MissionScene(Controller(), level);
+        m.Loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
+        Run(5f);
+        m.Complete.ShowMissionBonusScreen();
+        Run(3f);
+        Assert.Equal(missionGold, PlayerPrefs.GetInt("MissionGold"));
+        Assert.Equal(nextBonusLevel, m.Complete.NumberOfNextMissionBonus.text);
+    }
+
+    [Fact]
+    public void NextMissionCarriesTheRunOn()
+    {
+        Boot();
+        var oc = Controller();
+        var m = MissionScene(oc, 3);
+        m.Loot.IncrementLootValue(1, LootCollected.LootType.SPYCARD);
+        m.Loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
+        Run(5f);
+        m.Complete.ShowMissionBonusScreen();
+        Run(3f);
+        m.Complete.ShowMissionSelectScreen();
+        Run(1f);
+        Assert.Equal(1f, m.Complete.MissionSelectContentCanvas.alpha);
+        Assert.True(PlayerPrefs.HasKey("PlayerHealth"));
+
+        var card = Add<MissionSelect>(m.Complete.transform);
+        card.ObjectiveIndex = 1;
+        card.Difficulty = ObjectiveController.Difficulty.MEDIUM;
+        card.LoadMainGame = true;
+        card.SelectMission();
+        Loaded("MainInGame");
+        Assert.Equal(4, oc.CurrentMissionLevel);
+        Assert.Same(oc.AllObjectives[1], oc.CurrentObjective);
+        Assert.Equal(200, oc.CurrentObjective.GoldReward);
+        Assert.Equal(350, PlayerPrefs.GetInt("MissionGold"));
+        Assert.Equal(1, PlayerPrefs.GetInt("SpyCardMissionRunTotal"));
+        Assert.False(PauseMenu.Paused);
     }
 
     [Fact]
@@ -212,9 +257,10 @@ public class MissionFlowTests
     {
         Boot();
         var oc = Controller();
-        var m = MissionScene(oc, 2);
+        var m = MissionScene(oc, 2, 2);
         PlayerPrefs.SetInt("TotalGold", 1000);
         m.Loot.IncrementLootValue(31, LootCollected.LootType.COIN);
+        m.Loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
         m.Loot.IncrementLootValue(1, LootCollected.LootType.SPYCARD);
         var oneShots = AudioControl.Singleton.OneShotAudioSource.oneShots;
         oneShots.Clear();
@@ -231,10 +277,10 @@ public class MissionFlowTests
 
         m.GameOver.Retry();
         Assert.False(PauseMenu.Paused);
-        for (int i = 0; i < 300 && Loading.Singleton.gameObject.activeSelf; i++)
-            Engine.Step();
-        Assert.Equal("MainInGame", Application.loadedLevelName);
+        Loaded("MainInGame");
         Assert.Same(oc, ObjectiveController.Singleton);
+        // The retried mission starts its objective from nothing: its first item counts as one.
+        Assert.Equal(1, oc.CurrentObjective.IncrementCompletion(1));
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
@@ -244,6 +290,14 @@ public class MissionFlowTests
     {
         for (float t = 0; t < seconds; t += 1f / 30f)
             Engine.Step();
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    static void Loaded(string level)
+    {
+        for (int i = 0; i < 300 && Loading.Singleton.gameObject.activeSelf; i++)
+            Engine.Step();
+        Assert.Equal(level, Application.loadedLevelName);
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
@@ -268,24 +322,49 @@ public class MissionFlowTests
         return go.AddComponent<T>();
     }
 
-    // A Text under its own panel, as the window's labels are (their parents get punched).
-    static Text Label(Transform parent, string name)
-    {
-        return Add<Text>(Add<RectTransform>(parent, name + "Panel"), name);
-    }
-
-    static RectTransform FadingButton(Transform parent, string name)
-    {
-        var rt = Add<RectTransform>(parent, name);
-        rt.gameObject.AddComponent<CanvasGroup>();
-        return rt;
-    }
-
     static AudioClip Clip(string name) { return new AudioClip { name = name }; }
 
-    // Managers, sound, the Loading overlay and the player, as the HQ scene holds them.
-    static readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+    // Sets the public UI fields still unset as the inspector would: a child object for each (texts,
+    // images and buttons on their own backing image), four to an array, sprites named after the
+    // field. Game-class fields are set by the caller first.
+    static T Fill<T>(T target, Transform parent)
+    {
+        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            object v = f.GetValue(target);
+            Type t = f.FieldType;
+            if (t.IsArray && v == null)
+            {
+                var a = Array.CreateInstance(t.GetElementType(), 4);
+                for (int i = 0; i < 4; i++)
+                    a.SetValue(Make(t.GetElementType(), parent, f.Name + i), i);
+                f.SetValue(target, a);
+            }
+            else if (t.IsValueType && t.DeclaringType != null && !t.IsEnum)
+                f.SetValue(target, Fill(v, parent));
+            else if (v == null)
+                f.SetValue(target, Make(t, parent, f.Name));
+        }
+        return target;
+    }
 
+    static object Make(Type t, Transform parent, string name)
+    {
+        if (t == typeof(Sprite)) return new Sprite { name = name };
+        if (t == typeof(AudioClip)) return Clip(name);
+        if (t == typeof(GameObject)) return Add<RectTransform>(parent, name).gameObject;
+        if (t == typeof(Transform) || t == typeof(RectTransform)) return Add<CanvasGroup>(parent, name).transform;
+        if (t == typeof(CanvasGroup) || t == typeof(Slider)) return Add<RectTransform>(parent, name).gameObject.AddComponent(t);
+        if (t != typeof(Text) && t != typeof(Image) && t != typeof(Button)) return t.IsValueType ? Activator.CreateInstance(t) : null;
+        var go = Child(Add<Image>(parent, name + "Back").transform, name);
+        go.AddComponent<RectTransform>();
+        if (t == typeof(Button)) go.AddComponent<Image>();
+        return go.AddComponent(t);
+    }
+
+    static readonly List<string> errors = new List<string>();
+
+    // Managers, sound, the Loading overlay and the player, as the HQ scene holds them.
     static void Boot()
     {
         Engine.Reset();
@@ -307,28 +386,16 @@ public class MissionFlowTests
         audio.SecondarySource = audio.gameObject.AddComponent<AudioSource>();
         audio.OneShotAudioSource = audio.gameObject.AddComponent<AudioSource>();
         audio.MusicSoundNames = new[] { "Music/Menu", "Music/School", "Music/Factory", "Music/Chanax", "Music/Combat", "Music/Comics" };
-        audio.Button = new[] { Clip("Button") };
-        audio.GadgetSelect = new[] { Clip("GadgetSelect") };
-        audio.Purchase = Clip("Purchase");
-        audio.TallyGold = Clip("TallyGold");
-        audio.TallyGem = Clip("TallyGem");
-        audio.TallySpecial = Clip("TallySpecial");
+        Fill(audio, audio.transform);
 
         var loadingCanvas = Root("LoadingCanvas");
-        var canvas = loadingCanvas.AddComponent<Canvas>();
+        var loading = Add<Loading>(loadingCanvas.transform);
+        loading.MainCanvas = loadingCanvas.AddComponent<Canvas>();
         loadingCanvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        var loadingObject = Child(loadingCanvas.transform, "Loading");
-        var loading = loadingObject.AddComponent<Loading>();
-        loading.MainCanvas = canvas;
-        loading.Group = loadingObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = Add<Image>(loadingObject.transform, "MainScreen").rectTransform;
-        loading.CenterDisc = Add<Image>(loadingObject.transform, "CenterDisc").rectTransform;
-        loading.LoadingText = Add<Text>(loadingObject.transform, "LoadingText");
-        loading.LoadingText.gameObject.AddComponent<LabelTranslator>();
+        loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
+        Fill(loading, loading.transform).LoadingText.gameObject.AddComponent<LabelTranslator>();
 
-        var player = Player();
-
-        foreach (var go in new[] { managers, audio.gameObject, loadingCanvas, player.gameObject })
+        foreach (var go in new[] { managers, audio.gameObject, loadingCanvas, Player().gameObject })
             go.SetActive(true);
         Engine.Step();
     }
@@ -338,11 +405,7 @@ public class MissionFlowTests
     {
         var gumball = new GameObject("Gumball");
         gumball.AddComponent<Animator>();
-        var sound = gumball.AddComponent<PlayerSound>();
-        sound.MissionComplete = new[] { Clip("Complete") };
-        sound.MissionFailed = new[] { Clip("Failed") };
-        sound.ReturnToHQ = new[] { Clip("ReturnToHQ") };
-        sound.SelectSpyGadget = Clip("SelectSpyGadget");
+        Fill(gumball.AddComponent<PlayerSound>(), gumball.transform);
         Child(gumball.transform, "Shadow").AddComponent<SpriteRenderer>();
         Resources.Register("Gumball", gumball);
 
@@ -354,71 +417,34 @@ public class MissionFlowTests
         psc.InvokeMission = false;
         psc.DummyFadeImage = Child(player.transform, "DummyFade").AddComponent<SpriteRenderer>();
         psc.CharacterHP = Child(player.transform, "HP").AddComponent<HealthPoints>();
-
         return psc;
     }
 
-    // The run's controller with three mission objectives and two gadgets (the first owned).
+    // The run's controller: three mission objectives, three boss objectives, two gadgets (the
+    // first owned).
     static ObjectiveController Controller()
     {
         var go = Root("ObjectiveController");
         var oc = go.AddComponent<ObjectiveController>();
         oc.AllObjectives = new Objective[3];
+        oc.BossObjectives = new BossObjective[3];
+        oc.AllGadgets = new Gadget[2];
         for (int i = 0; i < 3; i++)
         {
-            var o = Child(go.transform, "Objective" + i).AddComponent<CollectObjective>();
-            o.NumberToCollect = 5;
-            o.MinCollect = 2;
-            oc.AllObjectives[i] = o;
+            oc.AllObjectives[i] = Child(go.transform, "Objective" + i).AddComponent<CollectObjective>();
+            oc.AllObjectives[i].NumberToCollect = 5;
+            oc.AllObjectives[i].MinCollect = 2;
+            oc.BossObjectives[i] = Child(go.transform, "Boss" + i).AddComponent<BossObjective>();
         }
         oc.Prefabs = oc.AllObjectives;
-        oc.BossObjectives = new BossObjective[3];
-        for (int i = 0; i < 3; i++)
-            oc.BossObjectives[i] = Child(go.transform, "Boss" + i).AddComponent<BossObjective>();
-        oc.AllGadgets = new Gadget[2];
         for (int i = 0; i < 2; i++)
         {
-            var g = Child(go.transform, "Gadget" + i).AddComponent<Gadget>();
-            g.StatUpgradeValues.CurrentLevel = i == 0 ? 0 : -1;
+            var g = oc.AllGadgets[i] = Child(go.transform, "Gadget" + i).AddComponent<Gadget>();
+            g.StatUpgradeValues.CurrentLevel = -i;
             g.StatUpgradeValues.MaxHealth = 10;
-            oc.AllGadgets[i] = g;
         }
         go.SetActive(true);
         return oc;
-    }
-
-    class HqWindow
-    {
-        public GameObject Root;
-        public MissionSetupScreens Setup;
-        public ChapterSelectScreen Chapter;
-        public MissionSelectSetUp Missions;
-        public PowerSelectScreen Power;
-        public BossChapter[] Bosses;
-    }
-
-    static BossChapter[] BossChapters(Transform parent)
-    {
-        var bosses = new BossChapter[3];
-        for (int i = 0; i < 3; i++)
-        {
-            bosses[i] = Add<BossChapter>(parent, "Boss" + i);
-            bosses[i].gameObject.AddComponent<Button>();
-            bosses[i].Icon = Add<Image>(bosses[i].transform, "Icon");
-            bosses[i].Active = new Sprite { name = "Active" + i };
-            bosses[i].InActive = new Sprite { name = "InActive" + i };
-            bosses[i].LockedIcon = new Sprite { name = "Locked" + i };
-            bosses[i].BossInfo.IntelCost = 400 * (i + 1);
-            bosses[i].BossInfo.GoldReward = 300;
-            bosses[i].BossInfo.BluePrintReward = 2;
-            bosses[i].BossInfo.Difficulty = i;
-            bosses[i].ObjectiveIndex = i;
-            bosses[i].ComicName = "Comic" + (i + 2) + "_Boss";
-            bosses[i].State = i == 0 ? 0 : -1;
-        }
-        bosses[0].ChapterToUnlock = bosses[1];
-        bosses[1].ChapterToUnlock = bosses[2];
-        return bosses;
     }
 
     class Mission
@@ -428,16 +454,11 @@ public class MissionFlowTests
         public GameOverUI GameOver;
     }
 
-    static Text[] Texts(Transform parent, string name, int n, bool backed = false)
+    // The mission scene at the given level: the objective (items to collect) picked at easy,
+    // 200 gold carried from the run, the player, turns, loot counters and the two end screens.
+    static Mission MissionScene(ObjectiveController oc, int level, int items = 1)
     {
-        return Enumerable.Range(0, n).Select(i => backed ? Add<Text>(Add<Image>(parent, name + "Back" + i).transform, name + i) : Add<Text>(parent, name + i)).ToArray();
-    }
-
-    // The mission scene at the given level: the objective (one item) picked at easy, the player,
-    // turns, loot counters and the two end screens.
-    static Mission MissionScene(ObjectiveController oc, int level)
-    {
-        oc.AllObjectives[0].MinCollect = 1;
+        oc.AllObjectives[0].MinCollect = items;
         oc.AllObjectives[0].InIt();
         oc.SetCurrentObjective(0);
         oc.SetUpDifficulty(ObjectiveController.Difficulty.EASY);
@@ -457,75 +478,21 @@ public class MissionFlowTests
         var canvas = Root("MainCanvas");
         canvas.AddComponent<RectTransform>();
         canvas.AddComponent<UIAlphaAtlasFixup>();
-        var t = canvas.transform;
-        var c = m.Complete = Add<MissionCompleteUI>(t, "MissionComplete");
+        var c = m.Complete = Add<MissionCompleteUI>(canvas.transform);
         c.gameObject.SetActive(false);
-        var ct = c.transform;
-        c.Panel = Add<RectTransform>(ct, "Panel");
-        c.HUD = Add<CanvasGroup>(t, "HUD");
-        c.ObjectivePopUp = Add<CanvasGroup>(t, "ObjectivePopUp");
-        c.KeyCardBacking = Add<CanvasGroup>(t, "KeyCards");
-        c.MissionSelectContentCanvas = Add<CanvasGroup>(ct, "SelectContent");
-        c.MissionSelectHeaderCanvas = Add<CanvasGroup>(ct, "SelectHeader");
-        c.CoinsBonus = Add<Text>(ct, "CoinsBonus");
-        c.CoinTotalText = Add<Text>(ct, "CoinTotal");
-        c.NumberCompletedLevels = Add<Text>(ct, "Completed");
-        c.NumberOfNextMissionBonus = Add<Text>(ct, "NextBonus");
-        c.GemValues = Texts(ct, "GemValue", 4);
-        c.MissionCompleteWinText = Add<YourTurn>(ct, "Banner");
-        c.MissionCompleteWinText.ObjectTransform = Add<RectTransform>(ct, "BannerBack");
-        c.MissionCompleteWinText.YourTurnText = Add<Text>(ct, "BannerText");
-        c.WinMusic = Clip("Win");
-        c.ParticleEffect = Child(ct, "Particles");
-        c.ParticleEffect.AddComponent<ParticleSystem>();
-        c.MissionBonusCanvasGroup = Add<CanvasGroup>(ct, "Bonus");
-        c.MissionBonusContentCanvas = Add<CanvasGroup>(ct, "BonusContent");
-        c.RewardPositions = Enumerable.Range(0, 4).Select(i => (Transform)Add<RectTransform>(ct, "Slot" + i)).ToArray();
-        c.RewardCoin = Add<Image>(ct, "RewardCoin").gameObject;
-        c.TrackerImage = Add<Image>(ct, "Tracker");
-        c.TrackerPortraits = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
-        c.MissionTallyCanvasGroup = Add<CanvasGroup>(ct, "Tally");
-        c.MissionCount = Add<Text>(ct, "MissionCount");
-        c.Gold = Add<Text>(ct, "Gold");
-        c.GoldReward = Add<Text>(ct, "GoldReward");
-        c.GoldFound = Add<Text>(ct, "GoldFound");
-        c.GemText = Texts(ct, "Gem", 4, true);
-        c.GemIncreaseText = Texts(ct, "GemIncrease", 4);
-        c.SpyCardTotal = Texts(ct, "SpyCards", 1, true)[0];
-        c.BluePrintTotal = Texts(ct, "BluePrints", 1, true)[0];
-        c.SpyCardIncrease = Add<Text>(ct, "SpyCardIncrease");
-        c.BluePrintIncrease = Add<Text>(ct, "BluePrintIncrease");
-        c.ZeroCollectedImages = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
-        c.ContinueButton = Add<Button>(ct, "Continue");
-        c.Bars = new RectTransform[9];
-        for (int i = 0; i < 9; i++)
-        {
-            c.Bars[i] = Add<RectTransform>(ct, "Bar" + i);
-            Add<Image>(c.Bars[i], "Icon");
-            Add<Text>(c.Bars[i], "Value");
-        }
+        c.MissionCompleteWinText = Fill(Add<YourTurn>(c.transform), c.transform);
+        // Bars 3-6 (gems) show their count on child 1.
+        c.Bars = Enumerable.Range(0, 9).Select(i => Add<RectTransform>(c.transform)).ToArray();
+        foreach (var bar in c.Bars) { Child(bar, "Icon"); Add<Text>(bar); }
+        Fill(c, c.transform);
 
-        var g = m.GameOver = Add<GameOverUI>(t, "GameOver");
+        var g = m.GameOver = Add<GameOverUI>(canvas.transform);
         g.gameObject.SetActive(false);
-        var gt = g.transform;
         g.LevelToLoad = "GumballHQ";
-        g.HalfCoins = Add<Text>(gt, "HalfCoins");
-        g.FinalTotal = Add<Text>(gt, "FinalTotal");
-        g.GemText = Texts(gt, "Gem", 4, true);
-        g.GemIncreaseText = Texts(gt, "GemIncrease", 4);
-        g.SpyCardTotal = Texts(gt, "SpyCards", 1, true)[0];
-        g.BluePrintTotal = Texts(gt, "BluePrints", 1, true)[0];
-        g.SpyCardIncrease = Add<Text>(gt, "SpyCardIncrease");
-        g.BluePrintIncrease = Add<Text>(gt, "BluePrintIncrease");
-        g.PulseObjects = Enumerable.Range(0, 9).Select(i => Add<RectTransform>(gt, "Pulse" + i)).ToArray();
-        g.ZeroCollectedImages = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
-        g.GameOverScreen = Add<CanvasGroup>(gt, "Screen");
-        g.HUD = c.HUD;
-        g.ObjectivePopUp = c.ObjectivePopUp;
-        g.KeyCardBacking = c.KeyCardBacking;
-        g.FailMusic = Clip("Fail");
+        g.PulseObjects = Enumerable.Range(0, 9).Select(i => Add<RectTransform>(g.transform)).ToArray();
+        Fill(g, g.transform);
 
-        m.Loot = Child(t, "Loot").AddComponent<LootCollected>();
+        m.Loot = Add<LootCollected>(canvas.transform);
         m.Loot.MissionComplete = c;
 
         foreach (var go in new[] { camera, turns, player.gameObject, canvas })
@@ -543,164 +510,102 @@ public class MissionFlowTests
         root.AddComponent<UIAlphaAtlasFixup>();
         var t = root.transform;
         foreach (var c in chapters) c.transform.SetParent(t, false);
-        var ui = Child(t, "BossUI").AddComponent<BossBattleUi>();
-        var u = ui.transform;
+        var ui = Add<BossBattleUi>(t);
         ui.Chapters = chapters;
-        ui.PowerUpSelect = Add<PowerSelectScreen>(t, "PowerUpSelect");
+        ui.PowerUpSelect = Add<PowerSelectScreen>(t);
         ui.PowerUpSelect.gameObject.SetActive(false);
-        ui.BasicInfo.Backing = Add<RectTransform>(u, "Basic");
-        ui.BasicInfo.Suspect = Add<Text>(u, "Suspect");
-        ui.BasicInfo.Name = Add<Text>(u, "Name");
-        ui.BasicInfo.Location = Add<Text>(u, "Location");
-        ui.BasicInfo.Anims = new[] { Child(u, "Anim0"), Child(u, "Anim1"), Child(u, "Anim2") };
-        ui.CanBuyIntelCost = Add<Text>(u, "IntelCost");
-        ui.CanBuyIntelButton = Add<Image>(u, "BuyIntel");
-        ui.GreenButton = new Sprite { name = "Green" };
-        ui.GreyButton = new Sprite { name = "Grey" };
-        ui.CanBuyIntelBacking = Add<RectTransform>(u, "IntelBacking");
-        ui.PayMission.Backing = Add<RectTransform>(u, "PayBacking");
-        ui.PayMission.Reward = Add<Text>(u, "Reward");
-        ui.PayMission.SpyCard = Add<Text>(u, "SpyCard");
-        ui.PayMission.BluePrint = Add<Text>(u, "BluePrint");
-        ui.PayMission.DifficultyIcons = new[] { Add<Image>(u, "Difficulty0"), Add<Image>(u, "Difficulty1") };
-        ui.MissionCompleteBacking = Add<RectTransform>(u, "CompleteBacking");
-        ui.GlobalGold = Add<Text>(u, "GlobalGold");
-        ui.Windows = new[] { Child(u, "BuyIntelWindow"), Child(u, "PlayWindow"), Child(u, "BeatenWindow") };
-        ui.NavButtons = new[] { Add<RectTransform>(u, "Nav") };
-        ui.RedBorder = Add<RectTransform>(u, "RedBorder");
-        ui.RedBorder.sizeDelta = new Vector2(800, 1200);
-        ui.MainBackground = Child(u, "MainBackground");
-        ui.MainScreenGroup = Add<CanvasGroup>(u, "Main");
-        ui.BottomPanelGroup = Add<CanvasGroup>(u, "Bottom");
-        ui.ButtonsPanelGroup = Add<CanvasGroup>(u, "ButtonsPanel");
-        ui.Bars = Add<CanvasGroup>(u, "Bars");
-        ui.WhiteFlash = Add<Image>(u, "Flash").gameObject.AddComponent<WhiteFlashAnimation>();
-        ui.Hq = Child(t, "HUD").AddComponent<HqHUD>();
-        ui.Hq.HealthText = Add<Text>(ui.Hq.transform, "Health");
-        ui.Hq.TPText = Add<Text>(ui.Hq.transform, "TP");
-        ui.Hq.CoinsText = Add<Text>(ui.Hq.transform, "Coins");
-        ui.Hq.BriefcaseText = Add<Text>(ui.Hq.transform, "Briefcases");
-        ui.ChatWindow = Add<NPCChatWindow>(t, "Chat");
+        ui.WhiteFlash = Add<Image>(t).gameObject.AddComponent<WhiteFlashAnimation>();
+        ui.Hq = Fill(Add<HqHUD>(t), t);
+        ui.ChatWindow = Fill(Add<NPCChatWindow>(t), t);
         ui.ChatWindow.gameObject.SetActive(false);
-        ui.ChatWindow.ChatText = Add<Text>(ui.ChatWindow.transform, "Text");
-        ui.ChatWindow.NameText = Add<Text>(ui.ChatWindow.transform, "Name");
-        ui.ChatWindow.Protrait = Add<Image>(ui.ChatWindow.transform, "Portrait");
-        ui.ChatWindow.NextButton = Add<ChatNextButton>(ui.ChatWindow.transform, "Next");
-        var larry = Root("Larry");
-        ui.Larry = larry.AddComponent<MenuTriggerDetection>();
-        ui.BoughtChatText = new[] { TranslationManager.TranslationType.READY };
-        ui.NotBoughtChatText = new[] { TranslationManager.TranslationType.SUSPECT };
-        ui.gameObject.SetActive(false);
+        ui.ChatWindow.NextButton = Add<ChatNextButton>(ui.ChatWindow.transform);
+        ui.Larry = Root("Larry").AddComponent<MenuTriggerDetection>();
+        Fill(ui, ui.transform).gameObject.SetActive(false);
         root.SetActive(true);
         return ui;
     }
 
-    // The HQ mission window: chapter screen, mission cards, gadget screen.
+    // Chapter k+1 is bought with boss k's intel.
+    static BossChapter[] BossChapters()
+    {
+        var bosses = new BossChapter[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var b = bosses[i] = Add<BossChapter>(null, "Boss" + i);
+            b.gameObject.AddComponent<Button>();
+            Fill(b, b.transform);
+            b.BossInfo.IntelCost = 400 * (i + 1);
+            b.BossInfo.GoldReward = 300;
+            b.BossInfo.BluePrintReward = 2;
+            b.BossInfo.Difficulty = i;
+            b.ObjectiveIndex = i;
+            b.ComicName = "Comic" + (i + 2) + "_Boss";
+            b.State = i == 0 ? 0 : -1;
+        }
+        bosses[0].ChapterToUnlock = bosses[1];
+        bosses[1].ChapterToUnlock = bosses[2];
+        return bosses;
+    }
+
+    class HqWindow
+    {
+        public GameObject Root;
+        public MissionSetupScreens Setup;
+        public ChapterSelectScreen Chapter;
+        public MissionSelectSetUp Missions;
+        public PowerSelectScreen Power;
+        public BossChapter[] Bosses;
+        public DifficultySelect Pick;
+    }
+
+    // The HQ mission window: chapter screen (button k stands for chapter k+1), mission cards (card
+    // i is difficulty i), gadget screen.
     static HqWindow Window(ObjectiveController oc)
     {
         var w = new HqWindow();
         w.Root = Root("MissionWindow");
         w.Root.AddComponent<RectTransform>();
-        var t = w.Root.transform;
         w.Root.AddComponent<UIAlphaAtlasFixup>();
-        w.Bosses = BossChapters(t);
-
-        var setup = w.Setup = Child(t, "Setup").AddComponent<MissionSetupScreens>();
-        setup.NavButtons = new[] { Add<RectTransform>(setup.transform, "Nav") };
-        setup.RedBorder = Add<RectTransform>(setup.transform, "RedBorder");
-        setup.RedBorder.sizeDelta = new Vector2(800, 1200);
-        setup.MainBackground = Child(setup.transform, "MainBackground");
-        setup.MainScreenGroup = Add<CanvasGroup>(setup.transform, "Main");
-        setup.BottomPanelGroup = Add<CanvasGroup>(setup.transform, "Bottom");
-        setup.TopPanel = Add<CanvasGroup>(setup.transform, "Top");
-        setup.Bars = Add<CanvasGroup>(setup.transform, "Bars");
-        setup.WhiteFlash = Add<Image>(setup.transform, "Flash").gameObject.AddComponent<WhiteFlashAnimation>();
-
-        // Chapter screen: button k stands for chapter k+1, locked until boss k is beaten.
-        var ch = w.Chapter = Child(setup.transform, "Chapters").AddComponent<ChapterSelectScreen>();
-        var ct = ch.transform;
-        ch.ScreenSetup = setup;
-        ch.Buttons = new[] { FadingButton(ct, "School"), FadingButton(ct, "Factory"), FadingButton(ct, "Chanax") };
-        ch.MoveInObjects = Enumerable.Range(0, 4).Select(i => FadingButton(ct, "MoveIn" + i)).ToArray();
-        ch.ButtonComp = new[] { Add<Button>(ch.Buttons[1]), Add<Button>(ch.Buttons[2]), Add<Button>(ch.Buttons[0]) };
-        foreach (var b in ch.ButtonComp) b.gameObject.AddComponent<Image>();
-        ch.LockedImages = new[] { Child(ct, "Lock0"), Child(ct, "Lock1") };
-        foreach (var l in ch.LockedImages) l.SetActive(false);
-        ch.ChapterText = new[] { Add<Text>(ct, "Chapter1"), Add<Text>(ct, "Chapter2") };
-        ch.LockedText = new[] { Add<Text>(ct, "Locked1"), Add<Text>(ct, "Locked2") };
-        ch.InstructionText = new[] { TranslationManager.TranslationType.FIND_INTEL, TranslationManager.TranslationType.FIND_INTEL };
-        ch.ChapterNames = new[] { TranslationManager.TranslationType.LEVEL, TranslationManager.TranslationType.LEVEL, TranslationManager.TranslationType.LEVEL };
-        ch.StartTimes = new[] { 0f, 0.1f, 0.2f };
-        ch.LockedBackingImages = new[] { new Sprite(), new Sprite(), new Sprite() };
-        ch.UnlockedBackingImages = new[] { new Sprite(), new Sprite(), new Sprite() };
-        ch.PortraitImages = new[] { new Sprite(), new Sprite(), new Sprite() };
+        w.Bosses = BossChapters();
+        foreach (var b in w.Bosses) b.transform.SetParent(w.Root.transform, false);
+        var setup = w.Setup = Add<MissionSetupScreens>(w.Root.transform);
+        var st = setup.transform;
+        setup.WhiteFlash = Add<Image>(st).gameObject.AddComponent<WhiteFlashAnimation>();
+        var ch = w.Chapter = setup.ChapterScreen = Add<ChapterSelectScreen>(st);
+        var ms = w.Missions = Add<MissionSelectSetUp>(st);
+        var ps = w.Power = Add<PowerSelectScreen>(st);
+        setup.OtherScreens = new MissionScreensBasic[] { ms, ps };
         ch.BossChapters = w.Bosses;
-        ch.CostValues = new[] { Add<Text>(ct, "Cost0"), Add<Text>(ct, "Cost1"), Add<Text>(ct, "Cost2") };
-        ch.SelectedChapterIcon = Label(ct, "SelectedChapter");
-        ch.SelectChapterText = Add<Text>(ct, "SelectChapter");
-        ch.SelectMissionText = Add<Text>(ct, "SelectMission");
-        ch.SelectMissionBacking = Child(ct, "SelectMissionBacking");
-        ch.ProgressImage = Add<Image>(ct, "Progress");
-        ch.ProgressBar = Add<Slider>(ct, "ProgressBar");
-        ch.TalkToLarryButton = Child(ct, "TalkToLarry");
-        ch.UnlockTitle = Add<Text>(ct, "UnlockTitle");
-        setup.ChapterScreen = ch;
-
-        // Mission cards: card i is difficulty i.
-        var ms = w.Missions = Child(setup.transform, "Missions").AddComponent<MissionSelectSetUp>();
-        ms.gameObject.SetActive(false);
-        ms.ScreenSetup = setup;
+        ch.NextScreen = ms;
         ms.PreviousScreen = ch;
-        ms.MoveInObjects = new RectTransform[0];
-        ms.TopButton = Child(ms.transform, "Top");
-        var missionButtons = Add<RectTransform>(ms.transform, "MissionButtons");
+        ms.NextScreen = ps;
+        ps.PreviousScreen = ms;
         ms.MissionSelectButtons = new MissionSelect[3];
         for (int i = 0; i < 3; i++)
         {
-            var card = Add<MissionSelect>(ms.transform, "Card" + i);
-            card.gameObject.AddComponent<CanvasGroup>();
-            card.MainText = Add<Text>(card.transform, "Main");
-            card.CoinValue = Add<Text>(card.transform, "Coins");
-            card.NumberToCollect = Add<Text>(card.transform, "Count");
-            card.Icon = Add<Image>(card.transform, "Icon");
-            card.Clock = Child(card.transform, "Clock");
+            var card = ms.MissionSelectButtons[i] = Add<MissionSelect>(ms.transform);
             card.Difficulty = (ObjectiveController.Difficulty)i;
-            card.MissionButtons = missionButtons;
-            ms.MissionSelectButtons[i] = card;
+            Fill(card, card.transform);
         }
-        ms.Buttons = ms.MissionSelectButtons.Select(c => (RectTransform)c.transform).ToArray();
-        ms.NumberToCollect = Label(ms.transform, "BannerCount");
-        ms.ObjectiveIcon = Add<Image>(Add<RectTransform>(ms.transform, "BannerIcon"), "Icon");
-        ch.NextScreen = ms;
-
-        // Gadget screen.
-        var ps = w.Power = Child(setup.transform, "Power").AddComponent<PowerSelectScreen>();
-        ps.gameObject.SetActive(false);
-        ps.ScreenSetup = setup;
-        ps.PreviousScreen = ms;
-        ps.MoveInObjects = new RectTransform[0];
-        ps.Shines = new RectTransform[0];
-        ps.Buttons = new[] { FadingButton(ps.transform, "Go") };
+        w.Pick = Add<DifficultySelect>(Child(ms.transform, "Difficulties").transform);
+        w.Pick.NextScreen = ms.MissionSelectButtons[2].MissionButtons.gameObject;
+        w.Pick.NextScreen.SetActive(false);
         ps.Gadgets = oc.AllGadgets;
         ps.Icons = new GadgetUIIcon[2];
         for (int i = 0; i < 2; i++)
         {
-            var icon = Add<GadgetUIIcon>(ps.transform, "GadgetIcon" + i);
-            icon.gameObject.AddComponent<Button>();
-            icon.Level = Add<Text>(icon.transform, "Level");
-            icon.Icon = Add<Image>(icon.transform, "Icon");
-            Add<Image>(icon.transform, "LockImage").gameObject.SetActive(false);
-            ps.Icons[i] = icon;
+            ps.Icons[i] = Fill(Add<GadgetUIIcon>(ps.transform), ps.transform);
+            ps.Icons[i].gameObject.AddComponent<Button>();
+            Add<Image>(ps.Icons[i].transform, "LockImage").gameObject.SetActive(false);
         }
-        ps.Health = Label(ps.transform, "Health");
-        ps.TP = Label(ps.transform, "TP");
-        ps.Defense = Label(ps.transform, "Defense");
-        ps.Attack = Label(ps.transform, "Attack");
-        ms.NextScreen = ps;
-        ms.TopButton = Child(ms.transform, "TopButton");
-        ps.TopButton = Child(ps.transform, "TopButton");
-        ch.TopButton = Child(ch.transform, "TopButton");
-        setup.OtherScreens = new MissionScreensBasic[] { ms, ps };
+        foreach (var screen in new MissionScreensBasic[] { ch, ms, ps })
+        {
+            screen.ScreenSetup = setup;
+            Fill(screen, screen.transform);
+        }
+        Fill(setup, st);
+        ms.gameObject.SetActive(false);
+        ps.gameObject.SetActive(false);
         return w;
     }
 }

@@ -49,6 +49,7 @@ public class GameOverUI : MonoBehaviour
     {
         // Pause is cleared here and in LoadLevel because OnEnable sets it.
         PauseMenu.Paused = false;
+        ObjectiveController.Singleton.ResetObjectives();
         Loading.Singleton.LoadLevel("MainInGame", true);
         this.gameObject.SetActive(false);
     }
