@@ -325,10 +325,11 @@ public class HqUpgrades : MonoBehaviour
             ActivateAnimCallBack();
         }
 
-        // Only CloseWithoutUnlockingCallBack is cleared on each close. UpgradeCallBack and
-        // ActivateAnimCallBack stay set until a caller replaces them.
+        // CloseWithoutUnlockingCallBack and ActivateAnimCallBack are cleared on each close, so the
+        // next owner's close never runs them. UpgradeCallBack stays set until a caller replaces it.
         StartCoroutine("ShrinkAnimation");
         CloseWithoutUnlockingCallBack = null;
+        ActivateAnimCallBack = null;
         HqController.WindowOpen = false;
     }
 }
