@@ -52,7 +52,8 @@ public class SpyCard : MonoBehaviour
             s.Append(Description.rectTransform.DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), 0.5f, 10)).AppendInterval(0.2f);
             s.Append(CurrentSuccessRate.rectTransform.DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), 0.5f, 10)).AppendInterval(0.2f);
         }
-        // Pauses the tutorial while any card exists; DismissPopUp is what clears it.
+        // Pauses the tutorial while any card exists; DismissPopUp, or for equip-screen cards
+        // SpyEquipScreen.DeleteAllCards, is what clears it.
         TutorialManager.Singleton.TutorialPause = true;
     }
 

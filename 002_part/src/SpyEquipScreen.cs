@@ -156,6 +156,8 @@ public class SpyEquipScreen : MonoBehaviour
             Object.Destroy(spawnedCard[i].gameObject);
         }
         spawnedCard.Clear();
+        // Each card set TutorialPause in its Start; these cards never pass through DismissPopUp.
+        TutorialManager.Singleton.TutorialPause = false;
     }
 
     private IEnumerator CloseWindow()

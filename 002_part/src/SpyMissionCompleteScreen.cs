@@ -110,12 +110,11 @@ public class SpyMissionCompleteScreen : MonoBehaviour
         }
         if (xpValue > 0)
         {
+            XpAmountText.gameObject.SetActive(value: true);
             XpAmountText.text = "+ " + xpValue;
         }
         else
         {
-            // Hidden here but never reactivated in this class, so it stays hidden for later
-            // results.
             XpAmountText.gameObject.SetActive(value: false);
         }
         Debug.Log("Enable Screen - Gettign XP");
@@ -126,8 +125,7 @@ public class SpyMissionCompleteScreen : MonoBehaviour
             CurrentLevel.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.LVL) + " " + spy.SpyStats.CurrentLevel;
             CurrentXP.text = spy.CurrentXp + "/" + spy.XpTillNextUpgrade[spy.SpyStats.CurrentLevel - 1];
             // Counts levels gained, capped at level 10 (index 8 is the last step). XP landing
-            // exactly on a threshold leaves 0 and does not count: with 50 needed, 50 XP gives no
-            // level, 51 gives one.
+            // exactly on a threshold counts, as in Spy.IncreaseXp: with 50 needed, 50 XP gives one.
             for (int j = spy.SpyStats.CurrentLevel - 1; j < 9; j++)
             {
                 if (num3 <= 0)
@@ -135,7 +133,7 @@ public class SpyMissionCompleteScreen : MonoBehaviour
                     break;
                 }
                 num3 -= spy.XpTillNextUpgrade[j];
-                if (num3 > 0)
+                if (num3 >= 0)
                 {
                     num4++;
                     continue;
@@ -151,6 +149,7 @@ public class SpyMissionCompleteScreen : MonoBehaviour
         Debug.Log("Enable Screen - Getting Level Up Info");
         if (spy.SpyStats.CurrentLevel < 10 && num4 > 0)
         {
+            LevelUp.gameObject.SetActive(value: true);
             LevelUp.text = "+ " + num4;
         }
         else

@@ -247,7 +247,10 @@ public class SpySelect : MonoBehaviour
         if (spy == currentSelectedSpy)
         {
             SpyDetailsScreen.CurrentLevel.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.LEVEL, SpyDetailsScreen.CurrentLevel) + " " + currentSelectedSpy.SpyStats.CurrentLevel.ToString();
-            SpyDetailsScreen.CurrentXp.text = currentSelectedSpy.CurrentXp.ToString() + "/" + currentSelectedSpy.XpTillNextUpgrade[currentSelectedSpy.SpyStats.CurrentLevel - 1].ToString();
+            if (currentSelectedSpy.SpyStats.CurrentLevel < 10)
+                SpyDetailsScreen.CurrentXp.text = currentSelectedSpy.CurrentXp.ToString() + "/" + currentSelectedSpy.XpTillNextUpgrade[currentSelectedSpy.SpyStats.CurrentLevel - 1].ToString();
+            else
+                SpyDetailsScreen.CurrentXp.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.MAX);
         }
     }
 
