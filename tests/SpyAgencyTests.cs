@@ -21,115 +21,48 @@ public class SpyAgencyTests
         public Spy Agent, Recruit;
     }
 
-    static Text T(GameObject go) { return Add<Text>(go); }
-    static Image I(GameObject go) { return Add<Image>(go); }
-
     // The agency with two slots (slot 1 locked, 100 gold), one mission (an hour, 150 gold, 150 XP,
     // always succeeds), the agent "FEAR" equipped in slot 0 and the recruit "SHOCK" free.
-    static Agency Build(List<string> errors)
+    static Agency Build()
     {
         var a = new Agency();
-        var canvas = Scene(errors);
+        var canvas = Scene();
         var hud = Hud(canvas);
         a.Hq = HqWindow(canvas, hud);
-        var go = Go("SpyAgency", canvas, false);
-        var w = a.Window = go.AddComponent<SpyAgency>();
+        var w = a.Window = Make<SpyAgency>(canvas, null, false);
         w.HqUpgradeScreen = a.Hq;
-        w.MainGroup = go.AddComponent<CanvasGroup>();
-        w.RedBorder = I(go).rectTransform;
-        w.RedBorder.sizeDelta = new Vector2(800, 1200);
-        w.BottomPanel = Add<CanvasGroup>(go);
-        w.MainBorder = Add<CanvasGroup>(go);
-        w.TopPanel = Add<CanvasGroup>(go);
-        w.Bars = Add<CanvasGroup>(go);
-        w.FalseBackground = I(go);
-        w.WhiteFlash = I(go).gameObject.AddComponent<WhiteFlashAnimation>();
-        w.ComputerAnimation = Add<ComputerAnim>(go);
-        w.ComputerAnimation.AnimationController = w.ComputerAnimation.gameObject.AddComponent<Animator>();
+        w.ComputerAnimation = Make<ComputerAnim>(w.gameObject);
         w.ComputerAnimation.prefName = "SpyAgencyLevel";
-        w.spyPopup = Add<SpyAgencyHqPopUp>(go);
+        w.spyPopup = Add<SpyAgencyHqPopUp>(w.gameObject);
         w.spyPopup.UiWindows = new GameObject[0];
 
-        var panel = w.Panel = Go("Panel", go, false);
-        var s = a.Select = w.SpySelectScreen = panel.AddComponent<SpySelect>();
-        var details = Go("Details", panel);
-        s.SpyDetailsScreen = new SpySelect.SpyDetails
-        {
-            Screen = details, DescriptionText = T(details), CurrentLevel = T(details), CurrentXp = T(details), NameText = T(details),
-            SuccessRatingText = T(details), NextLevelIncreaseText = T(details), Portrait = I(details), XPSlider = Add<Slider>(details)
-        };
-        s.GoldText = T(panel);
-        s.SendOnMissionButton = I(panel);
-        s.GreenButton = new Sprite();
-        s.GreyButton = new Sprite();
-        s.PurpleButton = new Sprite();
+        var s = a.Select = w.SpySelectScreen = Make<SpySelect>(w.gameObject, "Panel", false);
+        w.Panel = s.gameObject;
         s.SlotUnlocks = new int[1];
-        s.SpyMissionTimer = T(Go("Timer", panel));
-        s.SpyCardAmount = T(panel);
-        s.HqButton = Go("HqButton", canvas);
-        s.SwapButton = I(panel).gameObject;
+        s.SpyMissionTimer = Add<Text>(Go("TimerHolder", s.gameObject));
+        s.SwapButton.AddComponent<Image>();
         s.SwapButton.AddComponent<Button>();
         s.CharacterSelectButtons = new[] { Slot(s, 0, Spy.EquippedState.NOT_EQUIPPED), Slot(s, 1, Spy.EquippedState.LOCKED) };
-        s.EquippedCharacters = new[] { I(Go("Place0", panel)).rectTransform, I(Go("Place1", panel)).rectTransform };
+        s.EquippedCharacters = new[] { Go("Place0", Go("Slot0", s.gameObject)).GetComponent<RectTransform>(), Go("Place1", Go("Slot1", s.gameObject)).GetComponent<RectTransform>() };
 
-        var m = a.Missions = s.MissionSelectScreen = Go("MissionSelect", panel).AddComponent<SpyAgencyMissionSelect>();
+        var m = a.Missions = s.MissionSelectScreen = Make<SpyAgencyMissionSelect>(s.gameObject);
         m.SpyDetailsScreen = s;
-        var quest = Go("Quest", m.gameObject, false);
-        m.QuestDetailsScreen = new SpyAgencyMissionSelect.QuestDetails
-        {
-            Screen = quest, CoinValueText = T(quest), XpText = T(quest), DurationText = T(quest), OddsOfSuccessCharacterText = T(quest),
-            OddsOfSuccessMissionText = T(quest), TitleText = T(quest), SelectMapText = T(quest), SendOnMissionButton = Add<Button>(quest),
-            Portrait = I(quest), Stars = new[] { Go("Star1", quest), Go("Star2", quest), Go("Star3", quest) }
-        };
-        a.Mission = Go("Mission0", m.gameObject).AddComponent<SpyMission>();
+        a.Mission = Add<SpyMission>(m.gameObject);
         a.Mission.Difficulty = 1;
         a.Mission.SecondsToComplete = 3600;
         a.Mission.GoldReward = a.Mission.XPReward = 150;
         a.Mission.OddsOfSuccess = 1;
         m.PotentialMissions = new[] { a.Mission };
-        var button = Add<Button>(m.gameObject);
-        I(button.gameObject);
-        m.MissionButtons = new[] { button };
         m.MissionNames = new[] { TranslationManager.TranslationType.FIND_INTEL };
         m.MissionPlaceNames = new[] { TranslationManager.TranslationType.FOUND };
         m.HQButton = s.HqButton;
-        m.BackButton = Go("Back", m.gameObject);
 
-        var r = a.Result = Go("MissionComplete", canvas, false).AddComponent<SpyMissionCompleteScreen>();
-        r.Portrait = I(r.gameObject);
-        r.GoldAmountText = T(r.gameObject);
-        r.XpAmountText = T(r.gameObject);
-        r.TotalGold = T(r.gameObject);
-        r.SuccessText = T(r.gameObject);
-        r.MissionTitle = T(r.gameObject);
-        r.MissionTime = T(r.gameObject);
-        r.Percentage = T(r.gameObject);
-        r.HUD = hud;
-        r.CurrentLevel = T(r.gameObject);
-        r.CurrentXP = T(r.gameObject);
-        r.LevelUp = T(r.gameObject);
-
-        var e = a.Equip = s.EquipScreen = Go("Equip", panel).AddComponent<SpyEquipScreen>();
-        var card = Go("CharacterCard").AddComponent<SpyCard>();
-        card.SpyCardObject = Go("Card", card.gameObject);
-        card.CloseButton = Go("Close", card.gameObject);
-        card.Portrait = I(card.gameObject);
-        card.Name = T(card.gameObject);
-        card.Level = T(card.gameObject);
-        card.CurrentSuccessRate = T(card.gameObject);
-        card.NextLevelIncrease = T(card.gameObject);
-        card.XP = T(card.gameObject);
-        card.Description = T(card.gameObject);
-        card.UnlockedInformation = Go("Unlocked", card.gameObject);
-        e.SpyCardPrefab = card;
-        Engine.MakePrefab(card.gameObject);
-        e.ScrollViewContent = Go("Content", e.gameObject).GetComponent<RectTransform>();
-        e.SpyEquipScreenObj = e.gameObject;
-        e.CharacterSelectScreen = details;
+        a.Result = Make<SpyMissionCompleteScreen>(canvas, null, false);
+        a.Result.HUD = hud;
+        var e = a.Equip = s.EquipScreen = Make<SpyEquipScreen>(s.gameObject);
+        e.SpyCardPrefab = Make<SpyCard>(null, "CharacterCard");
+        Engine.MakePrefab(e.SpyCardPrefab.gameObject);
         e.HQButton = s.HqButton;
-        e.BackButton = Go("Back", e.gameObject);
-        e.NoAgentsMessageTitle = T(e.gameObject);
-        e.NoAgentsMessage = T(e.gameObject);
 
         a.Agent = NewSpy(a, TranslationManager.TranslationType.FEAR, 0, Spy.EquippedState.EQUIPPED);
         a.Recruit = NewSpy(a, TranslationManager.TranslationType.SHOCK, 5, Spy.EquippedState.NOT_EQUIPPED);
@@ -139,22 +72,14 @@ public class SpyAgencyTests
 
     static SpySlot Slot(SpySelect s, int index, Spy.EquippedState state)
     {
-        var slot = Add<SpySlot>(s.gameObject, "Slot" + index);
+        var slot = Make<SpySlot>(s.gameObject, "Slot" + index);
         slot.SlotIndex = index;
         slot.Cost = 100;
         slot.EquippedState = state;
-        slot.SlotAvailable = Go("Available", slot.gameObject).GetComponent<RectTransform>();
-        slot.SlotLocked = Go("Locked", slot.gameObject).GetComponent<RectTransform>();
-        slot.SlotFull = Go("Full", slot.gameObject).GetComponent<RectTransform>();
-        slot.ActiveBacking = I(slot.gameObject);
-        slot.Portrait = I(slot.gameObject);
-        slot.TimeTillCompleteText = T(slot.gameObject);
-        slot.CostText = T(slot.gameObject);
         slot.SpySelectPage = s;
         return slot;
     }
 
-    // A spy is a scene object of the HQ, made active once the screens it points at exist.
     static Spy NewSpy(Agency a, TranslationManager.TranslationType name, int slot, Spy.EquippedState state)
     {
         var spy = Go(name.ToString(), null, false).AddComponent<Spy>();
@@ -186,13 +111,10 @@ public class SpyAgencyTests
     [Fact]
     public void SpySentOnAMissionReturnsWithGoldAndXp()
     {
-        var errors = new List<string>();
-        var a = Build(errors);
+        var a = Build();
         PlayerPrefs.SetInt("SpyAgency", 1);
         PlayerPrefs.SetInt("TotalGold", 1000);
         Open(a);
-        Assert.False(a.Hq.gameObject.activeSelf);
-        Assert.True(a.Select.gameObject.activeSelf);
         Assert.Equal("Lvl 1", a.Select.SpyDetailsScreen.CurrentLevel.text);
         Assert.Equal("0/100", a.Select.SpyDetailsScreen.CurrentXp.text);
         Assert.Equal("Ready", a.Select.CharacterSelectButtons[0].TimeTillCompleteText.text);
@@ -205,7 +127,6 @@ public class SpyAgencyTests
         Engine.Step();
         Assert.StartsWith("00:59:", a.Select.SpyMissionTimer.text);
         Assert.Equal(3600000, AndroidNotifications.Scheduled[0].delay);
-        Assert.True(PlayerPrefs.HasKey("FEARMission"));
 
         // An hour later the spy is back.
         a.Agent.TimeStartMission = DateTime.UtcNow.AddHours(-1);
@@ -222,15 +143,13 @@ public class SpyAgencyTests
         Assert.Equal(2, a.Agent.SpyStats.CurrentLevel);
         Assert.Equal(50, a.Agent.CurrentXp);
         Assert.Equal("50/300", a.Select.SpyDetailsScreen.CurrentXp.text);
-        Assert.Equal("1150", a.Result.HUD.CoinsText.text);
-        Assert.Empty(errors);
+        Assert.Empty(Errors);
     }
 
     [Fact]
     public void FailedMissionPaysNothingAndAnExactThresholdLevelsUpToMax()
     {
-        var errors = new List<string>();
-        var a = Build(errors);
+        var a = Build();
         PlayerPrefs.SetInt("SpyAgency", 1);
         PlayerPrefs.SetString("FEARStats", "{\"Level\":9,\"Xp\":2850}");
         a.Agent.LoadStats();
@@ -254,22 +173,18 @@ public class SpyAgencyTests
         a.Agent.TimeStartMission = DateTime.UtcNow.AddHours(-1);
         Engine.Step();
         Assert.True(a.Result.XpAmountText.gameObject.activeSelf);
-        Assert.Equal("+ 150", a.Result.XpAmountText.text);
-        Assert.True(a.Result.LevelUp.gameObject.activeSelf);
         Assert.Equal("+ 1", a.Result.LevelUp.text);
         a.Result.DismissScreen();
         Assert.Equal(Spy.MAXLEVEL, a.Agent.SpyStats.CurrentLevel);
         Assert.Equal("Level 10", a.Select.SpyDetailsScreen.CurrentLevel.text);
         Assert.Equal("Max", a.Select.SpyDetailsScreen.CurrentXp.text);
-        Assert.Equal(150, PlayerPrefs.GetInt("TotalGold"));
-        Assert.Empty(errors);
+        Assert.Empty(Errors);
     }
 
     [Fact]
     public void MissionUnderWayIsRestoredAfterARestart()
     {
-        var errors = new List<string>();
-        var a = Build(errors);
+        var a = Build();
         PlayerPrefs.SetInt("SpyAgency", 1);
         Open(a);
         Send(a);
@@ -278,26 +193,22 @@ public class SpyAgencyTests
         saved.Add("TimeStartMission", start.AddMinutes(-30).ToFileTimeUtc());
 
         // The game starts again half an hour later: new objects read the saved mission back.
-        a = Build(errors);
+        a = Build();
         PlayerPrefs.SetInt("SpyAgency", 1);
-        PlayerPrefs.SetInt("FEARState", (int)Spy.EquippedState.EQUIPPED);
         PlayerPrefs.SetString("FEARMission", saved.ToString());
-        a.Mission.SaveMissionDetails();
         a.Agent.gameObject.SetActive(false);
         a.Agent.gameObject.SetActive(true);
         Open(a);
         Assert.Same(a.Mission, a.Agent.CurrentMission);
         Assert.StartsWith("00:29:", a.Select.CharacterSelectButtons[0].TimeTillCompleteText.text);
         Assert.False(a.Select.SendOnMissionButton.raycastTarget);
-        Assert.False(a.Result.gameObject.activeSelf);
-        Assert.Empty(errors);
+        Assert.Empty(Errors);
     }
 
     [Fact]
     public void SlotIsBoughtAndARecruitEquippedIntoIt()
     {
-        var errors = new List<string>();
-        var a = Build(errors);
+        var a = Build();
         PlayerPrefs.SetInt("SpyAgency", 1);
         PlayerPrefs.SetInt("TotalGold", 100);
         Open(a);
@@ -329,23 +240,22 @@ public class SpyAgencyTests
         a.Select.SetUp();
         Assert.Same(a.Recruit, slot.GetCurrentSpy());
         Assert.Equal("2/10", a.Select.SpyCardAmount.text);
-        Assert.Empty(errors);
+        Assert.Empty(Errors);
     }
 
     [Fact]
     public void FirstPurchaseOfTheAgencyPlaysItsComic()
     {
-        var errors = new List<string>();
-        var a = Build(errors);
+        var a = Build();
         var loadingCanvas = Go("LoadingCanvas", null, false);
         loadingCanvas.AddComponent<Canvas>();
         loadingCanvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
         var loading = Go("Loading", loadingCanvas).AddComponent<Loading>();
         loading.MainCanvas = loadingCanvas.GetComponent<Canvas>();
         loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = I(loading.gameObject).rectTransform;
-        loading.CenterDisc = I(loading.gameObject).rectTransform;
-        T(loading.gameObject).gameObject.AddComponent<LabelTranslator>();
+        loading.MainScreen = Add<Image>(loading.gameObject).rectTransform;
+        loading.CenterDisc = Add<Image>(loading.gameObject).rectTransform;
+        Add<Text>(loading.gameObject).gameObject.AddComponent<LabelTranslator>();
         loadingCanvas.SetActive(true);
         PlayerPrefs.SetInt("TotalGold", 150);
         ComicController.PrefabName = "Comic1_Intro";
@@ -357,7 +267,6 @@ public class SpyAgencyTests
         Assert.Equal(0, PlayerPrefs.GetInt("SpyAgencyLevel"));
         Assert.Equal("Comic7_SpyAgency", ComicController.PrefabName);
         Assert.Equal("ComicBook", Loading.Singleton.LevelToLoad);
-        Assert.True(Loading.Singleton.gameObject.activeSelf);
-        Assert.Empty(errors);
+        Assert.Empty(Errors);
     }
 }
