@@ -325,8 +325,8 @@ public class HqUpgrades : MonoBehaviour
             ActivateAnimCallBack();
         }
 
-        // The close callbacks are cleared on each close. UpgradeCallBack stays set until a caller
-        // replaces it.
+        // CloseWithoutUnlockingCallBack and ActivateAnimCallBack are cleared on each close, so the
+        // next owner's close never runs them. UpgradeCallBack stays set until a caller replaces it.
         StartCoroutine("ShrinkAnimation");
         CloseWithoutUnlockingCallBack = null;
         ActivateAnimCallBack = null;
