@@ -68,6 +68,8 @@ public class PlayerInput : MonoBehaviour
                     // Other sprite-bearing colliders snap to their centre and skip the
                     // nearest-graph-point snap.
                     destinationPos = tappedOnCollider.gameObject.transform.position;
+                    // A tapped HQ NPC or swap tile acts once the player stands in its trigger.
+                    if (tappedOnCollider.GetComponent<MenuTriggerDetection>()) tappedOnCollider.GetComponent<MenuTriggerDetection>().ClickedOn = true;
                 }
                 else
                 {
