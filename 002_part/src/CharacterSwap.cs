@@ -24,7 +24,7 @@ public class CharacterSwap : MenuTriggerDetection
 	/// Stay fires every physics step. Clearing Closed at once keeps the popup from reopening while
 	/// the player stands on the tile.
 	/// </summary>
-	protected virtual void OnTriggerStay2D(Collider2D collider)
+	protected override void OnTriggerStay2D(Collider2D collider)
 	{
 		if (collider.gameObject.layer == LayerMask.NameToLayer("Player") && base.Closed && ClickedOn)
 		{
@@ -35,8 +35,9 @@ public class CharacterSwap : MenuTriggerDetection
 		}
 	}
 
-	protected virtual void OnTriggerExit2D(Collider2D collider)
+	protected override void OnTriggerExit2D(Collider2D collider)
 	{
+		base.OnTriggerExit2D(collider);
 	}
 
 	public void SwapCharacterConfirmed()

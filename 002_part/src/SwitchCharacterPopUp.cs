@@ -93,7 +93,6 @@ public class SwitchCharacterPopUp : MonoBehaviour
     {
         characterSwap.SwapCharacterConfirmed();
         DismissPopup(false);
-        StartCoroutine("CompleteDismissPopup", false);
     }
 
     public void DismissPopup(bool saidNo = true)
@@ -140,12 +139,12 @@ public class SwitchCharacterPopUp : MonoBehaviour
         if (saidNo)
             PauseMenu.Paused = false;
 
-        // Only a refusal unpauses, dismisses the chat window and clears ClosingInProgress.
+        // Only a refusal unpauses and dismisses the chat window.
         if (saidNo)
         {
             characterSwap.ChatWindow.DismissWindow();
-            ClosingInProgress = false;
         }
+        ClosingInProgress = false;
 
         HqController.WindowOpen = false;
         yield return null;
