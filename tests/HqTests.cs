@@ -97,6 +97,7 @@ public class HqTests
         var mainCanvas = Root("MainCanvas");
         mainCanvas.tag = "MainCanvas";
         mainCanvas.AddComponent<Canvas>();
+        mainCanvas.AddComponent<UIAlphaAtlasFixup>();
 
         Root("Main Camera", new Vector3(0, 0, -10)).AddComponent<Camera>().tag = "MainCamera";
 
@@ -370,6 +371,44 @@ public class HqTests
         Run(0.5f);
         Assert.False(chat.gameObject.activeSelf);
         Assert.True(shop.activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void PlayingTheLastOfTheFourCharactersUnlocksQuadrupleAgent()
+    {
+        BuildHq();
+        var hq = BuildController();
+        var trophy = BuildNpc<TrophyMenuInteraction>("QuadrupleTrophy", 0, null);
+        trophy.TypeOfTrophy = TrophyMenuInteraction.TrophyType.QUADRUPLE_AGENT;
+        trophy.TrophyIcon = Child(trophy.gameObject, "Icon").AddComponent<SpriteRenderer>();
+        trophy.UnlockedIcon = new Sprite { name = "Unlocked" };
+        hq.TrophyInteraction = trophy;
+        var popUp = new GameObject("TrophyUnlocked").AddComponent<TrophyPopUp>();
+        popUp.gameObject.AddComponent<RectTransform>();
+        popUp.Shine = Child(popUp.gameObject, "Shine").AddComponent<RectTransform>();
+        popUp.MainTransform = popUp.Shine;
+        popUp.MainGroup = popUp.gameObject.AddComponent<CanvasGroup>();
+        popUp.Icon = Child(popUp.gameObject, "Icon").AddComponent<Image>();
+        popUp.Description = NewText(popUp.gameObject, "Description");
+        popUp.TrophyIcons = new Sprite[8];
+        popUp.TranslatedDescs = new TranslationManager.TranslationType[8];
+        Resources.Register("TrophyUnlocked", popUp);
+        var played = new Boomlagoon.JSON.JSONObject();
+        played.Add("Gumball", "Played");
+        played.Add("Darwin", "Played");
+        played.Add("Penny", "Played");
+        played.Add("Anais", "NotPlayed");
+        PlayerPrefs.SetString("CharactersPlayed", played.ToString());
+        PlayerPrefs.SetString("CharacterName", "Anais");
+        RegisterCharacter("Anais");
+        ActivateAll();
+        Engine.Step();
+
+        Assert.Equal("Played", Boomlagoon.JSON.JSONObject.Parse(PlayerPrefs.GetString("CharactersPlayed")).GetString("Anais"));
+        Assert.Equal(1, PlayerPrefs.GetInt("QUADRUPLE_AGENT"));
+        Assert.Same(trophy.UnlockedIcon, trophy.TrophyIcon.sprite);
+        Assert.NotNull(Object.FindObjectOfType<TrophyPopUp>());
         Assert.Empty(errors);
     }
 
