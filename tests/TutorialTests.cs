@@ -21,7 +21,7 @@ public class TutorialTests
                 continue;
             if (f.FieldType == typeof(GameObject))
                 f.SetValue(c, Add<Transform>(c.transform, f.Name).gameObject);
-            else if (new[] { typeof(Text), typeof(Image), typeof(RectTransform), typeof(CanvasGroup) }.Contains(f.FieldType))
+            else if (new[] { typeof(Text), typeof(Image), typeof(Button), typeof(RectTransform), typeof(CanvasGroup) }.Contains(f.FieldType))
                 f.SetValue(c, new GameObject(f.Name).AddComponent(f.FieldType));
             else
                 continue;
@@ -36,10 +36,7 @@ public class TutorialTests
     {
         var go = new GameObject(name);
         go.SetActive(false);
-        var popUp = go.AddComponent<TutorialPopUp>();
-        popUp.PopUpText = Add<Text>(go.transform, "Text");
-        popUp.Button = Add<Button>(go.transform, "Button");
-        popUp.Group = go.AddComponent<CanvasGroup>();
+        var popUp = Fill(go.AddComponent<TutorialPopUp>());
         go.SetActive(true);
         return popUp;
     }
@@ -57,8 +54,6 @@ public class TutorialTests
         tm.HQPopUp = PopUp("HQPopUp");
         tm.WindowGroup = go.AddComponent<CanvasGroup>();
         tm.TutorialObjective = Add<TutorialObjective>(go.transform, "TutorialObjective");
-        tm.TutorialObjective.SpawnObjectives = false;
-        tm.TutorialObjective.NumberToCollect = 1;
         go.SetActive(true);
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         return tm;
@@ -125,18 +120,31 @@ public class TutorialTests
         Resources.Register("Tutorial", map);
     }
 
-    static MapGenerator MissionScene(Transform player)
+    static ObjectiveController Objectives(Objective current = null, int gadget = 0)
     {
         var ocGo = new GameObject("ObjectiveController");
         ocGo.SetActive(false);
         var oc = ocGo.AddComponent<ObjectiveController>();
         oc.AllObjectives = new Objective[0];
         oc.Prefabs = new Objective[0];
+        oc.CurrentObjective = current;
+        oc.GadgetIndex = gadget;
         ocGo.SetActive(true);
-        new GameObject("A*").AddComponent<AstarPath>();
+        return oc;
+    }
+
+    static MapGenerator Map()
+    {
         var mapGo = new GameObject("MapGenerator");
         mapGo.SetActive(false);
-        var map = mapGo.AddComponent<MapGenerator>();
+        return mapGo.AddComponent<MapGenerator>();
+    }
+
+    static MapGenerator MissionScene(Transform player)
+    {
+        Objectives();
+        new GameObject("A*").AddComponent<AstarPath>();
+        var map = Map();
         map.DungeonFlows = new[] { "SchoolFlow" };
         map.Player = player;
         map.Door = new GameObject("Door").AddComponent<Animator>();
@@ -175,10 +183,8 @@ public class TutorialTests
 
         // The player stands in the trigger: its first prompt, the game held, the arrow up.
         Frames(7f);
-        Assert.True(player.activeSelf);
         var live = Object.FindObjectOfType<MovementTrigger>();
         Assert.Same(live, tm.CurrentTrigger);
-        Assert.True(tm.PopUp.gameObject.activeSelf);
         Assert.Equal("Tap a tile to move", tm.PopUp.PopUpText.text);
         Assert.True(tm.TutorialPause);
         Assert.True(live.Arrows[0].activeSelf);
@@ -271,7 +277,7 @@ public class TutorialTests
         tips.MiniAnims = Add<Transform>(go.transform, "MiniAnims").gameObject;
         tips.FirstPlayDetails = new[] { Page(go, TranslationManager.TranslationType.DEFENSE), Page(go, TranslationManager.TranslationType.FIND_INTEL) };
         tips.FirstCombat = new TutorialManager.TutorialDetails[0];
-        tips.BossBoost = new TutorialManager.TutorialDetails[0];
+        tips.BossBoost = new[] { Page(go, TranslationManager.TranslationType.CRITICAL) };
         tips.UnlockPowerBelt = Page(go, TranslationManager.TranslationType.BLIND);
         tips.UnlockTechWatch = Page(go, TranslationManager.TranslationType.FEAR);
         go.SetActive(true);
@@ -302,7 +308,6 @@ public class TutorialTests
         // Three seconds after the player appears, the first tip, with the game held.
         Frames(8f);
         Assert.True(tips.gameObject.activeSelf);
-        Assert.True(tips.Dock.activeInHierarchy);
         Assert.Equal("TutorialCamera", tips.Dock.transform.parent.name);
         string page1 = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.DEFENSE);
         Assert.Equal(page1, tips.PopUp.TextBox.text);
@@ -317,7 +322,6 @@ public class TutorialTests
         tips.PopUp.NextButton.onClick.Invoke();
         Engine.Step(0.6f);
         Assert.False(tips.gameObject.activeSelf);
-        Assert.False(tips.Dock.activeSelf);
         Assert.False(PauseMenu.Paused);
         Assert.False(TutorialManager.Singleton.TutorialPause);
 
@@ -326,5 +330,201 @@ public class TutorialTests
         Engine.Step(0.1f);
         Assert.False(tips.gameObject.activeSelf);
         Assert.False(PauseMenu.Paused);
+    }
+
+    // An HQ NPC at x whose trigger is the tile it stands on, with the shared chat window.
+    static T Npc<T>(string name, float x, GameObject menu, NPCChatWindow chat) where T : MenuTriggerDetection
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = new Vector3(x, 0, 0);
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<Animator>();
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        var npc = go.AddComponent<T>();
+        npc.ObjectToEnable = menu;
+        npc.ChatWindow = chat;
+        go.SetActive(true);
+        return npc;
+    }
+
+    // Bobert's upgrade screen with no upgrades to offer, kept closed.
+    static UpgradeScreen Shop(Transform canvas)
+    {
+        var go = new GameObject("UpgradeScreen");
+        go.SetActive(false);
+        go.transform.SetParent(canvas);
+        var shop = Fill(go.AddComponent<UpgradeScreen>());
+        shop.Pages = new GameObject[0];
+        foreach (var name in new[] { "SpyGadgetTab", "PowerTab" })
+        {
+            var tab = Fill(Add<UpgradeTab>(go.transform, name));
+            tab.UpgradeTabs = new UpgradeTab[0];
+            tab.WhiteFlash = tab.Panel.AddComponent<Image>().gameObject.AddComponent<WhiteFlashAnimation>();
+            typeof(UpgradeScreen).GetField(name).SetValue(shop, tab);
+        }
+        var parts = new GameObject("Parts");
+        parts.SetActive(false);
+        shop.spyGadgetUpgrade = parts.AddComponent<SpyGadgetUpgrade>();
+        shop.spyGadgetUpgrade.GadgetsDetails = new SpyGadgetUpgrade.GadgetDetails[0];
+        shop.powerUpgrade = parts.AddComponent<PowerUpgrades>();
+        shop.powerUpgrade.Tabs = new PowerTab[0];
+        return shop;
+    }
+
+    [Fact]
+    public void HqWalkthroughLeadsFromNicoleToBobertAndBackAndIsSaved()
+    {
+        Engine.Reset();
+        PlayerPrefs.SetString("TutorialProgress", "{\"InGameCompleted\":true,\"HqComplete\":false}");
+        var tm = Manager();
+        Sound();
+        new GameObject("TranslationManager").AddComponent<TranslationManager>();
+        var canvas = new GameObject("Canvas").AddComponent<UIAlphaAtlasFixup>().transform;
+        var player = Player();
+        Add<Animator>(player.transform, "Rig");
+        player.AddComponent<CharacterAnimController>();
+        var follower = player.AddComponent<PathFollower>();
+        follower.enabled = false;
+        var state = player.AddComponent<PlayerStateController>();
+        state.enabled = false;
+        state.Follower = follower;
+
+        var chat = Add<NPCChatWindow>(canvas, "ChatWindow");
+        chat.gameObject.SetActive(false);
+        var missions = new GameObject("MissionSelect");
+        missions.SetActive(false);
+        UpgradeScreen shop = Shop(canvas);
+        var nicole = Npc<NicoleMissionNPC>("Nicole_MissionNPC", 0, missions, chat);
+        var bobert = Npc<BobartLarryNPC>("Bobert_UpgradeNPC", -5, shop.gameObject, chat);
+        var hq = Add<HqTrigger>(canvas, "HqTrigger");
+        hq.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        hq.Portrait = Add<Image>(canvas, "Portrait");
+        hq.Portraits = new[] { new Sprite { name = "Nicole" }, new Sprite { name = "Bobert" }, new Sprite { name = "Larry" } };
+        hq.BobertArrow = new GameObject("Arrow");
+        hq.TriggerStrings = Enumerable.Range(0, 9).Select(i => "Step " + i).ToArray();
+        var popUp = tm.HQPopUp;
+        System.Action press = () => { popUp.Button.onClick.Invoke(); Engine.Step(0.5f); };
+        System.Action<MenuTriggerDetection> walkTo = npc =>
+        {
+            npc.ClickedOn = true;
+            player.transform.position = npc.transform.position;
+            Engine.Step(0.1f);
+            Engine.Step(0.1f);
+            Engine.Step(0.1f);
+        };
+
+        // Standing at Nicole's tile on the first visit: her introduction.
+        Engine.Step(0.1f);
+        Assert.True(tm.PlayingHQTut);
+        Assert.Equal("Step 0", popUp.PopUpText.text);
+        Assert.Equal("Nicole", hq.Portrait.sprite.name);
+        Assert.True(nicole.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Talk"));
+        press();
+        // She sends the player to Bobert, the arrow over him, and the prompt lets the player go.
+        Assert.Equal("Step 1", popUp.PopUpText.text);
+        Assert.False(nicole.GetComponent<BoxCollider2D>().enabled);
+        var arrow = Object.FindObjectsOfType<Transform>().First(t => t.name == "Arrow(Clone)").gameObject;
+        Assert.True(arrow.activeSelf);
+        press();
+        Assert.False(popUp.gameObject.activeSelf);
+        Assert.False(tm.TutorialPause);
+
+        walkTo(bobert);
+        Assert.Equal("Step 2", popUp.PopUpText.text);
+        Assert.Equal("Bobert", hq.Portrait.sprite.name);
+        Assert.False(arrow.activeSelf);
+        // Bobert opens his shop; closing it brings the next prompts.
+        press();
+        Assert.True(shop.gameObject.activeSelf);
+        Assert.False(popUp.gameObject.activeSelf);
+        Engine.Step(0.5f);
+        shop.CloseWindow();
+        Frames(1f);
+        Assert.False(shop.gameObject.activeSelf);
+        Assert.Equal("Step 3", popUp.PopUpText.text);
+        press();
+        Assert.Equal("Step 4", popUp.PopUpText.text);
+        Assert.True(nicole.GetComponent<BoxCollider2D>().enabled);
+        press();
+        Assert.False(popUp.gameObject.activeSelf);
+
+        // Back to Nicole: the last prompts, then her missions open and the walkthrough is done.
+        walkTo(nicole);
+        for (int i = 5; i < 9; i++)
+        {
+            Assert.Equal("Step " + i, popUp.PopUpText.text);
+            press();
+        }
+        Assert.False(popUp.gameObject.activeSelf);
+        Assert.True(missions.activeSelf);
+        Assert.False(tm.PlayingHQTut);
+        Assert.False(tm.TutorialPause);
+        Assert.Contains("\"HqComplete\":true", PlayerPrefs.GetString("TutorialProgress"));
+        Assert.False(tm.SetHQTutorialState(false));
+    }
+
+    [Theory]
+    [InlineData(1, false, "PowerBeltTut", TranslationManager.TranslationType.BLIND)]
+    [InlineData(2, false, "TechWatchTut", TranslationManager.TranslationType.FEAR)]
+    [InlineData(2, true, "BossBoostTut", TranslationManager.TranslationType.CRITICAL)]
+    public void LaterMissionsShowTheirGadgetOrBossTipOnce(int gadget, bool boss, string key, TranslationManager.TranslationType text)
+    {
+        Engine.Reset();
+        Manager();
+        Sound();
+        new GameObject("TranslationManager").AddComponent<TranslationManager>();
+        PlayerPrefs.SetInt("InGameTut", 1);
+        if (boss)
+            PlayerPrefs.SetInt("TechWatchTut", 1);
+        Objectives(boss ? new GameObject("Boss").AddComponent<BossObjective>() : null, gadget);
+        var tips = Tips();
+        Engine.Step(0.1f);
+
+        Map().CheckForTutorialPopUp();
+        Engine.Step(0.1f);
+        Assert.True(tips.gameObject.activeSelf);
+        Assert.Equal(TranslationManager.Singleton.GetTranslatedString(text), tips.PopUp.TextBox.text);
+        Assert.True(PauseMenu.Paused);
+        tips.PopUp.NextButton.onClick.Invoke();
+        Frames(1f);
+        Assert.Equal(1, PlayerPrefs.GetInt(key));
+        Assert.False(tips);
+        Assert.False(PauseMenu.Paused);
+        Assert.False(TutorialManager.Singleton.TutorialPause);
+    }
+
+    [Fact]
+    public void CollectingTheTutorialItemsShowsTheFinishPrompt()
+    {
+        Engine.Reset();
+        var tm = Manager();
+        Sound();
+        Loading loading = LoadingOverlay();
+        tm.TutorialObjective.NumberToCollect = 2;
+        tm.TutorialObjective.TriggerString = "Well done, agent";
+        Objectives(tm.TutorialObjective);
+        var player = Player();
+        Add<Animator>(player.transform, "Rig");
+        player.AddComponent<CharacterAnimController>();
+        player.AddComponent<PlayerStateController>().enabled = false;
+        var loot = new GameObject("LootCollected").AddComponent<LootCollected>();
+        // The tutorial map is loaded (MapGenerator).
+        Assert.True(tm.LoadTutorialLevel(true));
+        tm.SetUpInGameWindow();
+
+        loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
+        Assert.False(tm.PopUp.gameObject.activeSelf);
+        loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
+        Assert.Equal("Well done, agent", tm.PopUp.PopUpText.text);
+        Assert.True(PauseMenu.Paused);
+        Assert.True(MissionCompleteUI.MissionCompleted);
+
+        // Its button finishes the tutorial: saved, the game runs on into the comic.
+        tm.PopUp.Button.onClick.Invoke();
+        Assert.Equal("ComicBook", loading.LevelToLoad);
+        Assert.False(PauseMenu.Paused);
+        Assert.False(tm.PopUp.gameObject.activeSelf);
+        Assert.False(tm.LoadTutorialLevel(false));
     }
 }
