@@ -1,0 +1,368 @@
+using System.Collections.Generic;
+using DG.Tweening;
+using Pathfinding;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 16: a turn on a small mission map — tap to move, wait or defend, attack, the enemies' turns,
+// a kill and a faint. The host's part here also plays the Animator: it calls the animation events
+// (AnimEventDetector.OnHit/OnDefend) and the state callbacks (AnimStateCallback) where the
+// controller asset would.
+public class TurnTests
+{
+    // ---- the scene, as a mission map holds it ----
+
+    internal class Map
+    {
+        public PlayerStateController player;
+        public PlayerInput input;
+        public GameTurnController turns;
+        public Gadget gadget;
+        public WorldClickDetection floor;
+        public Text yourTurn;
+        public Text coins;
+        public GameObject canvas;
+        public readonly List<GameObject> roots = new List<GameObject>();
+        public readonly Dictionary<Vector2, GameObject> tiles = new Dictionary<Vector2, GameObject>();
+    }
+
+    static GameObject Root(Map map, string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        map.roots.Add(go);
+        return go;
+    }
+
+    static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = new Vector3(x, y, 0);
+        return go;
+    }
+
+    static Text UiText(GameObject parent, string name)
+    {
+        return Child(parent, name).AddComponent<Text>();
+    }
+
+    static T Prefab<T>(string name) where T : Component
+    {
+        return Engine.MakePrefab(new GameObject(name)).AddComponent<T>();
+    }
+
+    // Four trigger detectors beside a character, one per side.
+    static void Detectors(GameObject owner)
+    {
+        foreach (Vector2 side in new[] { Vector2.left, Vector2.right, Vector2.up, Vector2.down })
+        {
+            var box = Child(owner, "EnemyDetector", side.x, side.y).AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(0.5f, 0.5f);
+            box.gameObject.AddComponent<EnemyDetector>();
+        }
+    }
+
+    static void Body(GameObject go, string layer)
+    {
+        go.layer = LayerMask.NameToLayer(layer);
+        go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+        go.AddComponent<Rigidbody2D>().isKinematic = true;
+        go.AddComponent<Seeker>();
+        go.AddComponent<PathFollower>().pickNextWaypointDistance = 0.05f;
+    }
+
+    // Floor tiles at the given cells, the managers, the HUD, the turn loop and the player at
+    // playerAt with a gadget of the given abilities. Nothing is active yet: Start() activates it.
+    internal static Map Build(IEnumerable<Vector2> floor, Vector2 playerAt, params Ability[] abilities)
+    {
+        Engine.Reset();
+        PauseMenu.Paused = false;
+        MissionCompleteUI.MissionCompleted = false;
+        WorldClickDetection.PointerUp = false;
+        SpikeTrap.SpikeTraps.Clear();
+        var map = new Map();
+
+        var managers = Root(map, "Managers");
+        managers.AddComponent<TranslationManager>();
+        managers.AddComponent<TutorialManager>();
+        var audio = managers.AddComponent<AudioControl>();
+        audio.AudioSourceOBJ = managers.AddComponent<AudioSource>();
+        audio.SecondarySource = managers.AddComponent<AudioSource>();
+        audio.OneShotAudioSource = managers.AddComponent<AudioSource>();
+        audio.MusicSoundNames = new[] { "Music/Menu", "Music/School", "Music/Factory", "Music/Chanax", "Music/Combat", "Music/Comics" };
+        foreach (string track in audio.MusicSoundNames)
+            Resources.Register(track, new AudioClip { name = track });
+        var clip = new[] { new AudioClip { name = "sfx" } };
+        audio.LootSounds = audio.HitSounds = audio.CoinSounds = audio.BriefCaseSound = audio.ArrowSounds = audio.Button = clip;
+
+        var objectives = Root(map, "ObjectiveController").AddComponent<ObjectiveController>();
+        objectives.AllObjectives = new Objective[0];
+        objectives.CurrentMissionLevel = 1;
+        map.gadget = Child(objectives.gameObject, "Gadget").AddComponent<Gadget>();
+        map.gadget.Abilities = abilities;
+        map.gadget.maxAllowedMoves = 2;
+        objectives.AllGadgets = new[] { map.gadget };
+
+        // The HUD canvas (tagged MainCanvas) with the enemies' UI holder, the loot counter and the
+        // turn notifier.
+        map.canvas = Root(map, "MainCanvas");
+        map.canvas.tag = "MainCanvas";
+        map.canvas.AddComponent<Canvas>();
+        ((RectTransform)map.canvas.transform).sizeDelta = new Vector2(1280, 720);
+        map.canvas.AddComponent<UIAlphaAtlasFixup>();
+        Child(map.canvas, "EnemyUI").tag = "EnemyUI";
+        var loot = map.canvas.AddComponent<LootCollected>();
+        map.coins = loot.CoinText = UiText(map.canvas, "Coins");
+        loot.CoinTarget = map.coins.transform;
+        loot.PulseParent = map.canvas.transform;
+        Child(map.canvas, "EnemyStatInformation").AddComponent<EnemyStatInformation>();
+        var notifier = Child(map.canvas, "YourTurn").AddComponent<YourTurn>();
+        notifier.gameObject.AddComponent<RectTransform>();
+        notifier.ObjectTransform = (RectTransform)notifier.transform;
+        map.yourTurn = notifier.YourTurnText = UiText(notifier.gameObject, "Text");
+
+        var cam = Root(map, "Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        cam.transform.position = new Vector3(2, 1, -10);
+
+        var dungeon = Root(map, "Dungeon");
+        map.floor = dungeon.AddComponent<WorldClickDetection>();
+        foreach (Vector2 cell in floor)
+        {
+            var tile = Child(dungeon, "Floor", cell.x, cell.y);
+            tile.tag = "Walkable";
+            tile.layer = LayerMask.NameToLayer("Floor");
+            tile.AddComponent<SpriteRenderer>();
+            tile.AddComponent<BoxCollider2D>();
+            map.tiles[cell] = tile;
+        }
+        Root(map, "A*").AddComponent<AstarPath>();
+        map.turns = Root(map, "GameTurnController").AddComponent<GameTurnController>();
+
+        map.player = BuildPlayer(map, playerAt);
+        map.input = map.player.GetComponent<PlayerInput>();
+        return map;
+    }
+
+    static PlayerStateController BuildPlayer(Map map, Vector2 at)
+    {
+        // The character model the player loads by name.
+        var model = Engine.MakePrefab(new GameObject("Gumball"));
+        model.AddComponent<Animator>();
+        model.AddComponent<AnimEventDetector>();
+        model.AddComponent<PlayerSound>();
+        Child(model, "Shadow").AddComponent<SpriteRenderer>();
+        Resources.Register("Gumball", model.transform);
+
+        var go = Root(map, "Player");
+        go.transform.position = at;
+        Body(go, "Player");
+        Child(go, "Placeholder").AddComponent<Animator>().gameObject.AddComponent<AnimEventDetector>();
+        Child(go, "HitEffect").AddComponent<ParticleSystem>();
+        go.AddComponent<CharacterAnimController>().Player = true;
+        var input = go.AddComponent<PlayerInput>();
+        input.WaitAnim = Child(go, "Wait").AddComponent<Animator>();
+        input.arrow = Child(go, "Arrow").AddComponent<Animator>();
+        Detectors(go);
+
+        var p = go.AddComponent<PlayerStateController>();
+        p.Stats = new[] { new CharacterStateController.CharacterStats { MaxHealth = 30, MaxTechPoints = 20, AttackDamage = 10, Defense = 2 } };
+        p.InvokeMission = false;
+        p.CharacterHP = Child(go, "HP").AddComponent<HealthPoints>();
+        p.DamageText = UiText(map.canvas, "PlayerDamage");
+        p.SecondDamageText = UiText(map.canvas, "PlayerDamage2");
+        p.TechPoints = UiText(map.canvas, "TP");
+        p.GadgetImage = Child(map.canvas, "GadgetIcon").AddComponent<Image>();
+        p.CombatUiFade = Child(map.canvas, "CombatUI").AddComponent<CombatUI>();
+        p.CombatUiFade.Group = p.CombatUiFade.gameObject.AddComponent<CanvasGroup>();
+        var gameOver = Child(map.canvas, "GameOver");
+        p.GameOverScreen = gameOver.AddComponent<CanvasGroup>();
+        gameOver.SetActive(false);
+        p.PlayerTurnNotifier = map.yourTurn.transform.parent.GetComponent<YourTurn>();
+        p.DummyFadeImage = Child(go, "Dummy").AddComponent<SpriteRenderer>();
+        p.HitParticle = Child(go, "Hit").AddComponent<ParticleSystem>();
+        p.HitCriticalParticle = Child(go, "Crit").AddComponent<ParticleSystem>();
+        p.ShockBall = Child(go, "Shock").AddComponent<ParticleSystem>();
+        p.BoostParticles = Child(go, "Boost").AddComponent<ParticleSystem>();
+        p.BoostAnimController = Child(go, "BoostAnim").AddComponent<Animator>();
+
+        // The move range: ring n holds the cells n steps away.
+        var ranges = Child(go, "MovementRanges");
+        ranges.transform.SetParent(null);
+        map.roots.Add(ranges);
+        ranges.SetActive(false);
+        p.MovementRanges = ranges;
+        for (int n = 1; n <= 4; n++)
+        {
+            var ring = Child(ranges, "MovementRange" + n);
+            for (int x = -n; x <= n; x++)
+            {
+                int y = n - Mathf.Abs(x);
+                RangeCell(ring, x, y);
+                if (y != 0)
+                    RangeCell(ring, x, -y);
+            }
+        }
+        return p;
+    }
+
+    static void RangeCell(GameObject ring, int x, int y)
+    {
+        var cell = Child(ring, "Cell", x, y);
+        cell.layer = LayerMask.NameToLayer("MoveTarget");
+        cell.AddComponent<SpriteRenderer>();
+        cell.AddComponent<BoxCollider2D>().isTrigger = true;
+        cell.AddComponent<MovementRangeCell>().removeIfOutOfPlayerRange = true;
+    }
+
+    // An enemy of the given health and attack, facing left if asked (towards a player on its left).
+    internal static EnemyStateController Enemy(Map map, Vector2 at, int health, int attack, bool faceLeft = true)
+    {
+        var go = Root(map, "Enemy");
+        go.transform.position = at;
+        Body(go, "Enemy");
+        var anim = Child(go, "Model").AddComponent<Animator>();
+        anim.gameObject.AddComponent<AnimEventDetector>();
+        if (faceLeft)
+            anim.transform.localScale = new Vector3(-1, 1, 1);
+        go.AddComponent<CharacterAnimController>();
+        Child(go, "HitEffect").AddComponent<ParticleSystem>();
+        Child(go, "HP").AddComponent<HealthPoints>();
+        Detectors(go);
+
+        var effects = go.AddComponent<EnemyStatusEffects>();
+        effects.AllPossibleEffect = new StatusEffect[]
+        {
+            Effect<Blind>(EnemyStatusEffects.StatusType.BLIND, 2), Effect<Fear>(EnemyStatusEffects.StatusType.FEAR, 2),
+            Effect<Shock>(EnemyStatusEffects.StatusType.SHOCK, 1), Effect<Weakness>(EnemyStatusEffects.StatusType.WEAKNESS, 2),
+        };
+
+        var los = Child(go, "LineOfSight");
+        los.AddComponent<EnemyLineOfSightTrigger>();
+
+        var lootDrop = go.AddComponent<EnemyLootDrop>();
+        lootDrop.LootValue = 2;
+        lootDrop.GemDropChance = 1f;
+        var coin = Prefab<Collectable>("Coin");
+        coin.UiImage = Child(coin.gameObject, "Icon").AddComponent<UiLoot>();
+        coin.UiImage.gameObject.AddComponent<Image>();
+        coin.UiImage.gameObject.SetActive(false);
+        lootDrop.CoinPrefab = coin;
+
+        var e = go.AddComponent<EnemyStateController>();
+        e.Stats = new[] { new CharacterStateController.CharacterStats { MaxHealth = health, AttackDamage = attack } };
+        e.IncreaseValues = new CharacterStateController.CharacterStats[1];
+        e.LevelOffset = new[] { 1 };
+        e.criticalHitChance = 0;
+        var ui = Engine.MakePrefab(new GameObject("EnemyUI", typeof(RectTransform)));
+        UiText(ui, "EnemyDamageText");
+        e.EnemyUIPrefab = (RectTransform)ui.transform;
+        e.ExclamationMark = Child(go, "Exclamation").AddComponent<Animator>();
+        e.ExclamationMark.gameObject.AddComponent<SpriteRenderer>();
+        e.Shadow = Child(go, "Shadow").AddComponent<SpriteRenderer>();
+        e.Target = Child(go, "Target");
+        e.Target.SetActive(false);
+        e.DeathParticles = Prefab<ParticleSystem>("Death");
+        e.DeathParticles.duration = 0.2f;
+        e.LOSAnimator = Engine.MakePrefab(new GameObject("LOS"));
+        e.LOSAnimator.AddComponent<SpriteRenderer>();
+        return e;
+    }
+
+    static T Effect<T>(EnemyStatusEffects.StatusType type, int turns) where T : StatusEffect
+    {
+        var effect = Prefab<T>(type.ToString());
+        effect.gameObject.AddComponent<SpriteRenderer>();
+        effect.StatusType = type;
+        effect.NumberOfTurnsForEffect = turns;
+        return effect;
+    }
+
+    internal static List<Vector2> Grid(int width, int height)
+    {
+        var cells = new List<Vector2>();
+        for (int x = 0; x < width; x++)
+            for (int y = 0; y < height; y++)
+                cells.Add(new Vector2(x, y));
+        return cells;
+    }
+
+    // Activates the scene as a level load does, scans the graph and runs the first frames.
+    internal static void Start(Map map)
+    {
+        foreach (GameObject root in map.roots)
+        {
+            root.SetActive(true);
+            if (root.GetComponent<AstarPath>())
+                AstarPath.active.Scan();
+        }
+        Frames(10);
+    }
+
+    internal static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+            Engine.Step();
+    }
+
+    // The EventSystem's part: a tap at a world point on the map.
+    internal static void Tap(Map map, Vector2 world)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(world);
+        Input.SetMousePosition(screen);
+        var e = new PointerEventData(null) { position = screen };
+        map.floor.OnPointerDown(e);
+        map.floor.OnPointerUp(e);
+    }
+
+    // The Animator's part: the state callbacks a character's controller asset carries.
+    internal static void EnterState(CharacterStateController c, string id)
+    {
+        var cb = ScriptableObject.CreateInstance<AnimStateCallback>();
+        cb.ID = id;
+        Animator a = c.GetComponentInChildren<Animator>();
+        cb.OnStateEnter(a, a.GetCurrentAnimatorStateInfo(0), 0);
+    }
+
+    internal static void ExitState(CharacterStateController c, string id)
+    {
+        var cb = ScriptableObject.CreateInstance<AnimStateCallback>();
+        cb.ID = id;
+        Animator a = c.GetComponentInChildren<Animator>();
+        cb.OnStateExit(a, a.GetCurrentAnimatorStateInfo(0), 0);
+    }
+
+    internal static AnimEventDetector Events(CharacterStateController c)
+    {
+        return c.GetComponent<CharacterAnimController>().eventDetector;
+    }
+
+    internal static void At(Vector2 expected, Component c)
+    {
+        Assert.True(Vector2.Distance(expected, c.transform.position) < 0.1f, c.name + " is at " + c.transform.position);
+    }
+
+    // ---- the jobs ----
+
+    [Fact]
+    public void PlayerMovesWithinRangeThenTheEnemyTakesItsTurnAndItIsThePlayersTurnAgain()
+    {
+        var map = Build(Grid(6, 3), new Vector2(0, 1));
+        var enemy = Enemy(map, new Vector2(5, 1), 20, 5);
+        Start(map);
+
+        Tap(map, new Vector2(2, 1));
+        Frames(30);
+
+        At(new Vector2(2, 1), map.player);
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.True(map.input.IsTurnActive);
+        Assert.Equal("Your Turn", map.yourTurn.text);
+        At(new Vector2(5, 1), enemy);
+    }
+}
