@@ -28,7 +28,7 @@ public class TurnTests
         public readonly Dictionary<Vector2, GameObject> tiles = new Dictionary<Vector2, GameObject>();
     }
 
-    static GameObject Root(Map map, string name)
+    internal static GameObject Root(Map map, string name)
     {
         var go = new GameObject(name);
         go.SetActive(false);
@@ -36,7 +36,7 @@ public class TurnTests
         return go;
     }
 
-    static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
+    internal static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
@@ -44,12 +44,12 @@ public class TurnTests
         return go;
     }
 
-    static Text UiText(GameObject parent, string name)
+    internal static Text UiText(GameObject parent, string name)
     {
         return Child(parent, name).AddComponent<Text>();
     }
 
-    static T Prefab<T>(string name) where T : Component
+    internal static T Prefab<T>(string name) where T : Component
     {
         return Engine.MakePrefab(new GameObject(name)).AddComponent<T>();
     }
@@ -76,8 +76,8 @@ public class TurnTests
     }
 
     // Floor tiles at the given cells, the managers, the HUD, the turn loop and the player at
-    // playerAt with a gadget of the given abilities. Nothing is active yet: Start() activates it.
-    internal static Map Build(IEnumerable<Vector2> floor, Vector2 playerAt, params Ability[] abilities)
+    // playerAt with a gadget. Nothing is active yet: Start() activates it.
+    internal static Map Build(IEnumerable<Vector2> floor, Vector2 playerAt)
     {
         Engine.Reset();
         PauseMenu.Paused = false;
@@ -85,6 +85,12 @@ public class TurnTests
         WorldClickDetection.PointerUp = false;
         SpikeTrap.SpikeTraps.Clear();
         var map = new Map();
+        errors.Clear();
+        Application.logMessageReceived += (text, stack, type) =>
+        {
+            if (type == LogType.Exception || type == LogType.Error)
+                errors.Add(text + "\n" + stack);
+        };
 
         var managers = Root(map, "Managers");
         managers.AddComponent<TranslationManager>();
@@ -103,7 +109,7 @@ public class TurnTests
         objectives.AllObjectives = new Objective[0];
         objectives.CurrentMissionLevel = 1;
         map.gadget = Child(objectives.gameObject, "Gadget").AddComponent<Gadget>();
-        map.gadget.Abilities = abilities;
+        map.gadget.Abilities = new Ability[0];
         map.gadget.maxAllowedMoves = 2;
         objectives.AllGadgets = new[] { map.gadget };
 
@@ -155,7 +161,10 @@ public class TurnTests
         var model = Engine.MakePrefab(new GameObject("Gumball"));
         model.AddComponent<Animator>();
         model.AddComponent<AnimEventDetector>();
-        model.AddComponent<PlayerSound>();
+        var sound = model.AddComponent<PlayerSound>();
+        var none = new AudioClip[0];
+        sound.TitleStartUp = sound.Idle = sound.StartMission = sound.MissionComplete = sound.MissionFailed = none;
+        sound.CombatAbility = sound.SpyGadget = sound.Celebration = sound.Attack = sound.GetHit = sound.ReturnToHQ = none;
         Child(model, "Shadow").AddComponent<SpriteRenderer>();
         Resources.Register("Gumball", model.transform);
 
@@ -304,10 +313,16 @@ public class TurnTests
         Frames(10);
     }
 
+    // Errors the game logged (exceptions in Unity messages and coroutines are logged, not thrown).
+    static readonly List<string> errors = new List<string>();
+
     internal static void Frames(int n)
     {
         for (int i = 0; i < n; i++)
+        {
             Engine.Step();
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+        }
     }
 
     // The EventSystem's part: a tap at a world point on the map.
@@ -364,5 +379,141 @@ public class TurnTests
         Assert.True(map.input.IsTurnActive);
         Assert.Equal("Your Turn", map.yourTurn.text);
         At(new Vector2(5, 1), enemy);
+    }
+
+    [Fact]
+    public void PlayerFightsAnEnemyToItsDeathWhichDropsLootAndCountsTheKill()
+    {
+        var map = Build(Grid(4, 3), new Vector2(0, 1));
+        var enemy = Enemy(map, new Vector2(1, 1), 12, 5);
+        Start(map);
+        PlayerPrefs.SetInt("EnemyKillCount", 4);
+
+        // An adjacent foe: the combat UI shows as the player enters the combat idle.
+        Tap(map, new Vector2(1, 1));
+        Frames(3);
+        Assert.True(map.player.isInCombat);
+        EnterState(map.player, "CombatIdle");
+        Frames(15);
+        Assert.Equal(1f, map.player.CombatUiFade.Group.alpha);
+
+        // The attack's hit: an unaware enemy takes a critical hit (twice 7..13).
+        Events(map.player).OnHit();
+        ExitState(map.player, "Attack");
+        Frames(60);
+
+        Assert.True(enemy == null);
+        Assert.Empty(map.turns.Enemies);
+        Assert.Equal(5, PlayerPrefs.GetInt("EnemyKillCount"));
+        Assert.Equal("2", map.coins.text);
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.True(map.input.IsTurnActive);
+        Assert.True(AstarPath.active.GetNearest(new Vector3(1, 1, 0)).node.Walkable);
+    }
+
+    [Fact]
+    public void PlayerDefendsThenFaintsUnderTheEnemysAttackAndTheGameOverScreenOpens()
+    {
+        var map = Build(Grid(4, 3), new Vector2(0, 1));
+        var enemy = Enemy(map, new Vector2(1, 1), 20, 50);
+        Start(map);
+
+        // A tap on the player's own tile beside a foe defends; the Defend animation's event ends
+        // the turn.
+        Tap(map, new Vector2(0, 1));
+        Frames(1);
+        Assert.Equal(3, map.player.boostTurns);
+        Events(map.player).OnDefend();
+        Frames(20);
+        Assert.Equal(GameTurnController.gameTurn.enemy, map.turns.turn);
+
+        // The enemy attacks from its combat idle; the hit takes the player's 30 health.
+        EnterState(enemy, "CombatIdle");
+        Events(enemy).OnHit();
+        Frames(5);
+        Assert.Equal(0, map.player.CharacterHP.GetCurrentHealth());
+        Assert.True(PauseMenu.Paused);
+        Assert.False(map.player.GameOverScreen.gameObject.activeSelf);
+
+        Frames(40);
+        Assert.True(map.player.GameOverScreen.gameObject.activeSelf);
+        Assert.Equal(0f, map.player.CombatUiFade.Group.alpha);
+    }
+
+    // The range: 3 steps with 2 moves, and a cell 2 tiles away that a hole puts 4 steps away
+    // (its range cell hides once the A* path comes back too long).
+    [Theory]
+    [InlineData(3, 1)]
+    [InlineData(2, 1)]
+    public void TapOutOfRangeDoesNotMoveThePlayer(int x, int y)
+    {
+        var floor = Grid(5, 3);
+        floor.Remove(new Vector2(1, 1));
+        var map = Build(floor, new Vector2(0, 1));
+        Enemy(map, new Vector2(4, 2), 20, 5);
+        Start(map);
+        Frames(15);
+
+        Tap(map, new Vector2(x, y));
+        Frames(30);
+
+        At(new Vector2(0, 1), map.player);
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.True(map.input.IsTurnActive);
+    }
+
+    // A tap on a foe two tiles away walks up to it: the foe's tile is blocked, so the path stops
+    // beside it, the player is in combat and has no moves left for this turn.
+    [Fact]
+    public void PlayerWalksToADistantFoeAndStopsBesideItInCombat()
+    {
+        var map = Build(Grid(5, 3), new Vector2(0, 1));
+        var enemy = Enemy(map, new Vector2(2, 1), 20, 5);
+        Start(map);
+
+        Tap(map, new Vector2(2, 1));
+        Frames(30);
+
+        At(new Vector2(1, 1), map.player);
+        Assert.Same(enemy, map.player.targetFoe);
+        Assert.True(map.player.isInCombat);
+        Assert.Equal(1, map.player.adjacentFoes);
+        Assert.Equal(0, map.player.Follower.maxAllowedMoves);
+        Assert.True(map.input.IsTurnActive);
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.False(AstarPath.active.GetNearest(new Vector3(2, 1, 0)).node.Walkable);
+    }
+
+    // Defending: boosted defence (5/4) takes more off the foes' hits, and the player's hits grow
+    // by 5/4, for the turns the boost lasts; leaving combat drops it.
+    [Fact]
+    public void DefendBoostsDefenceAndAttackUntilItRunsOut()
+    {
+        var map = Build(Grid(4, 3), new Vector2(0, 1));
+        var enemy = Enemy(map, new Vector2(1, 1), 100, 5);
+        Start(map);
+        var hp = map.player.CharacterHP;
+        map.player.Stats[0].Defense = 8;
+
+        map.player.TakeDamage(enemy, 20);
+        Assert.Equal(30 - 12, hp.GetCurrentHealth());
+        enemy.TakeDamage(map.player, 20);
+        Assert.Equal(100 - 20, enemy.CharacterHP.GetCurrentHealth());
+
+        Tap(map, new Vector2(0, 1));
+        Frames(1);
+        map.player.TakeDamage(enemy, 20);
+        Assert.Equal(18 - 10, hp.GetCurrentHealth());
+        enemy.TakeDamage(map.player, 20);
+        Assert.Equal(80 - 25, enemy.CharacterHP.GetCurrentHealth());
+
+        // The turn it was granted does not count; three turns later it is gone.
+        map.player.TurnEnded();
+        Assert.Equal(3, map.player.boostTurns);
+        map.player.TurnEnded();
+        map.player.TurnEnded();
+        map.player.TurnEnded();
+        Assert.Equal(0, map.player.boostTurns);
+        Assert.Equal("1To0", map.player.BoostAnimController.GetCurrentAnimatorClipInfo(0)[0].clip.name);
     }
 }
