@@ -40,11 +40,16 @@ public class AbilityTests
 
     static Map Fight(Map map, out EnemyStateController enemy, out AbilityUI[] cards, int gadgetLevel, Ability special, params Ability[] abilities)
     {
+        return Fight(map, out enemy, out cards, gadgetLevel, 1, special, abilities);
+    }
+
+    static Map Fight(Map map, out EnemyStateController enemy, out AbilityUI[] cards, int gadgetLevel, int attack, Ability special, params Ability[] abilities)
+    {
         map.gadget.Abilities = abilities;
         map.gadget.StatUpgradeValues.CurrentLevel = gadgetLevel;
         map.gadget.SpecialAbilityPrefab = special;
         cards = BuildCards(map);
-        enemy = Enemy(map, new Vector2(2, 1), 100, 1);
+        enemy = Enemy(map, new Vector2(2, 1), 100, attack);
         Start(map);
         return map;
     }
@@ -116,5 +121,136 @@ public class AbilityTests
         Round(map, enemy);
         Assert.False(cards[0].Used);
         Assert.False(cards[0].CountDownObject.activeSelf);
+    }
+
+    // The special card (gadget level 5) holds the flash: it blinds and damages the enemies around
+    // the player, not one four tiles above, and the card frees again after its cooldown.
+    [Fact]
+    public void RazzleDazzleFlashesAndBlindsAndDamagesTheEnemiesAround()
+    {
+        var map = Map();
+        var flash = AbilityPrefab<RazzleDazzle>(4, 2);
+        flash.Damage = 7;
+        flash.TileRange = 3;
+        flash.ScreenFlash = Child(flash.gameObject, "Flash").AddComponent<CanvasGroup>();
+        var above = Enemy(map, new Vector2(1, 5), 100, 1);
+        above.NumPatrolCells = 0;
+        Fight(map, out var enemy, out var cards, 5, flash);
+        var card = cards[3];
+
+        card.OnCardPressed();
+        Assert.Equal("Ability_RazzleDazzle", map.player.CurrentCharacter.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0)[0].clip.name);
+        Events(map.player).OnHit();
+        Frames(4);
+        CanvasGroup screen = ((RazzleDazzle)map.gadget.ActiveAbilities[0]).ScreenFlash;
+        Assert.Same(map.canvas.transform, screen.transform.parent);
+        Assert.True(screen.alpha > 0.5f);
+        ExitState(map.player, "Attack");
+        Frames(20);
+
+        Assert.Equal(0f, screen.alpha);
+        Assert.Equal(93, enemy.CharacterHP.GetCurrentHealth());
+        Assert.Contains(TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.BLIND), enemy.GetComponent<EnemyStatusEffects>().AllCurrentEffectNames());
+        Assert.Equal(100, above.CharacterHP.GetCurrentHealth());
+        Assert.Equal("", above.GetComponent<EnemyStatusEffects>().AllCurrentEffectNames());
+        Assert.Equal("16/20", map.player.TechPoints.text);
+        Assert.True(card.Used);
+
+        Round(map, enemy);
+        Assert.True(card.Used);
+        Round(map, enemy);
+        Assert.False(card.Used);
+        Frames(10);
+        Assert.Equal(1f, card.AbilityCard.GetComponent<Image>().color.a);
+    }
+
+    // The laser is aimed: its card arms it, then a tap on the foe fires it at that foe.
+    [Fact]
+    public void SpookLaserFrightensAndDamagesItsTarget()
+    {
+        var map = Map();
+        var laser = AbilityPrefab<SpookLaser>(6, 2);
+        laser.TargetSelectable = true;
+        laser.Damage = 9;
+        laser.Phantom = Child(laser.gameObject, "Phantom").AddComponent<SpriteRenderer>();
+        Fight(map, out var enemy, out var cards, 0, null, laser);
+
+        cards[0].OnCardPressed();
+        Frames(2);
+        Assert.True(map.input.IsTurnActive);
+        Tap(map, enemy.transform.position);
+        Frames(3);
+        Assert.Equal("Ability_Normal", map.player.CurrentCharacter.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0)[0].clip.name);
+        Hit(map);
+
+        Assert.Equal(91, enemy.CharacterHP.GetCurrentHealth());
+        Assert.Contains(TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.FEAR), enemy.GetComponent<EnemyStatusEffects>().AllCurrentEffectNames());
+        Assert.Equal("14/20", map.player.TechPoints.text);
+        Assert.True(cards[0].Used);
+        Assert.Null(map.player.GetCurrentAbility());
+    }
+
+    // The bomb's first press places it under the player and leaves the card ready; the second
+    // blasts the tiles around it ring by ring, hurting the enemy and breaking the metal crate.
+    [Fact]
+    public void StinkBombIsPlacedThenDetonatedBreakingCratesAndHurtingEnemies()
+    {
+        var map = Map();
+        var bomb = AbilityPrefab<StinkBombAbility>(3, 0);
+        bomb.TileRange = 5;
+        bomb.Damage = 11;
+        bomb.Bomb = Engine.MakePrefab(new GameObject("Bomb"));
+        bomb.ExplosionEffect = Engine.MakePrefab(new GameObject("Explosion"));
+        bomb.BombClickerImage = new Sprite();
+        var crate = Root(map, "Crate").AddComponent<Crate>();
+        crate.transform.position = new Vector3(1, 2, 0);
+        crate.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+        crate.MetalCrate = true;
+        crate.LootValue = 0;
+        Fight(map, out var enemy, out var cards, 0, null, bomb);
+
+        cards[0].OnCardPressed();
+        Hit(map);
+        Assert.NotNull(GameObject.Find("Bomb(Clone)"));
+        Assert.False(cards[0].Used);
+        Assert.Same(bomb.BombClickerImage, cards[0].AbilityCard.GetComponent<Image>().sprite);
+        Assert.Equal("17/20", map.player.TechPoints.text);
+
+        Round(map, enemy);
+        cards[0].OnCardPressed();
+        Hit(map);
+        Frames(30);
+
+        Assert.Null(GameObject.Find("Bomb(Clone)"));
+        Assert.Equal(89, enemy.CharacterHP.GetCurrentHealth());
+        Assert.False(crate.MetalCrate);
+        Assert.Equal(1, PlayerPrefs.GetInt("LootedAmount"));
+        Assert.Equal("14/20", map.player.TechPoints.text);
+        Assert.True(cards[0].Used);
+    }
+
+    // Fear stops the enemy's attacks for its two turns, then runs out; applied again, it works
+    // again.
+    [Fact]
+    public void FearStopsTheEnemysAttacksUntilItExpires()
+    {
+        var map = Map();
+        map.player.Stats[0].MaxHealth = 500;
+        Fight(map, out var enemy, out var cards, 0, 30, null);
+        var hp = map.player.CharacterHP;
+
+        enemy.AddStatusEffectSingle(EnemyStatusEffects.StatusType.FEAR);
+        Round(map, enemy);
+        Round(map, enemy);
+        Assert.Equal(500, hp.GetCurrentHealth());
+
+        Round(map, enemy);
+        Assert.True(hp.GetCurrentHealth() < 500);
+        Assert.Equal("", enemy.GetComponent<EnemyStatusEffects>().AllCurrentEffectNames());
+
+        int before = hp.GetCurrentHealth();
+        enemy.AddStatusEffectSingle(EnemyStatusEffects.StatusType.FEAR);
+        Round(map, enemy);
+        Assert.Equal(before, hp.GetCurrentHealth());
     }
 }

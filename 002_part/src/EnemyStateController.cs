@@ -858,7 +858,7 @@ public class EnemyStateController : CharacterStateController
 	public static void AddStatusEffectSurrounding(int tileRange,EnemyStatusEffects.StatusType effect, int damage = 0)
 	{
 		Vector2 playerPos = PlayerStateController.Player.transform.position;
-		RaycastHit2D[] hits = Physics2D.BoxCastAll(playerPos,new Vector2(tileRange,tileRange), 0 , Vector2.up);
+		RaycastHit2D[] hits = Physics2D.BoxCastAll(playerPos,new Vector2(tileRange,tileRange), 0 , Vector2.up, 0);
 		List<EnemyStateController> enemies = new List<EnemyStateController>();
 
 		// per box cast, get all the hits

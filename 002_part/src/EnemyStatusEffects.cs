@@ -128,6 +128,7 @@ public class EnemyStatusEffects : MonoBehaviour
             return;
         }
         StatusEffect statusEffect2 = AllPossibleEffect.First((StatusEffect item) => item.StatusType == statusType);
+        statusEffect2.ResetTurnCounter();
         statusEffect2.ShowEffectAdded();
         currentEffects.Add(statusEffect2);
     }

@@ -87,6 +87,8 @@ public class SpecialAbilityUI : AbilityUI
     public override void ResetAbility()
     {
         CountDownObject.SetActive(false);
+        AbilityCard.GetComponent<Image>().DOFade(1, 0.3f);
+        Used = false;
 
         AbilityCard.DOPunchScale(new Vector3(1.05f, 1.05f, 1.05f), 1.0f, 1, 1);
     }
