@@ -145,6 +145,7 @@ public class TurnTests
             tile.layer = LayerMask.NameToLayer("Floor");
             tile.AddComponent<SpriteRenderer>();
             tile.AddComponent<BoxCollider2D>();
+            tile.AddComponent<TileLOSTracker>();
             map.tiles[cell] = tile;
         }
         Root(map, "A*").AddComponent<AstarPath>();
@@ -251,7 +252,12 @@ public class TurnTests
             Effect<Shock>(EnemyStatusEffects.StatusType.SHOCK, 1), Effect<Weakness>(EnemyStatusEffects.StatusType.WEAKNESS, 2),
         };
 
+        // Its sight: the three tiles in front of it.
         var los = Child(go, "LineOfSight");
+        var sight = los.AddComponent<BoxCollider2D>();
+        sight.isTrigger = true;
+        sight.offset = new Vector2(faceLeft ? -1.75f : 1.75f, 0);
+        sight.size = new Vector2(3.4f, 0.4f);
         los.AddComponent<EnemyLineOfSightTrigger>();
 
         var lootDrop = go.AddComponent<EnemyLootDrop>();
@@ -368,7 +374,7 @@ public class TurnTests
     public void PlayerMovesWithinRangeThenTheEnemyTakesItsTurnAndItIsThePlayersTurnAgain()
     {
         var map = Build(Grid(6, 3), new Vector2(0, 1));
-        var enemy = Enemy(map, new Vector2(5, 1), 20, 5);
+        var enemy = Enemy(map, new Vector2(5, 1), 20, 5, false);
         Start(map);
 
         Tap(map, new Vector2(2, 1));
@@ -515,5 +521,32 @@ public class TurnTests
         map.player.TurnEnded();
         Assert.Equal(0, map.player.boostTurns);
         Assert.Equal("1To0", map.player.BoostAnimController.GetCurrentAnimatorClipInfo(0)[0].clip.name);
+    }
+
+    // The player steps into the enemy's sight: on its turn the enemy chases to the last seen tile,
+    // stops beside the player and attacks.
+    [Fact]
+    public void EnemySpotsThePlayerChasesAndAttacks()
+    {
+        var map = Build(Grid(6, 3), new Vector2(0, 1));
+        var enemy = Enemy(map, new Vector2(5, 1), 50, 30);
+        Start(map);
+
+        Tap(map, new Vector2(2, 1));
+        Frames(20);
+        At(new Vector2(2, 1), map.player);
+        Assert.True(enemy.IsAwareOfPlayer());
+        Frames(20);
+
+        At(new Vector2(3, 1), enemy);
+        Assert.Equal(GameTurnController.gameTurn.enemy, map.turns.turn);
+        EnterState(enemy, "CombatIdle");
+        Events(enemy).OnHit();
+        ExitState(enemy, "Attack");
+        Frames(20);
+
+        Assert.True(map.player.CharacterHP.GetCurrentHealth() < 30);
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.True(map.player.isInCombat);
     }
 }
