@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DG.Tweening;
 using Pathfinding;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -25,7 +24,6 @@ public class TurnTests
         public Text coins;
         public GameObject canvas;
         public readonly List<GameObject> roots = new List<GameObject>();
-        public readonly Dictionary<Vector2, GameObject> tiles = new Dictionary<Vector2, GameObject>();
     }
 
     internal static GameObject Root(Map map, string name)
@@ -146,7 +144,6 @@ public class TurnTests
             tile.AddComponent<SpriteRenderer>();
             tile.AddComponent<BoxCollider2D>();
             tile.AddComponent<TileLOSTracker>();
-            map.tiles[cell] = tile;
         }
         Root(map, "A*").AddComponent<AstarPath>();
         map.turns = Root(map, "GameTurnController").AddComponent<GameTurnController>();
@@ -207,7 +204,7 @@ public class TurnTests
         map.roots.Add(ranges);
         ranges.SetActive(false);
         p.MovementRanges = ranges;
-        for (int n = 1; n <= 4; n++)
+        for (int n = 1; n <= 3; n++)
         {
             var ring = Child(ranges, "MovementRange" + n);
             for (int x = -n; x <= n; x++)
@@ -342,20 +339,18 @@ public class TurnTests
     }
 
     // The Animator's part: the state callbacks a character's controller asset carries.
-    internal static void EnterState(CharacterStateController c, string id)
-    {
-        var cb = ScriptableObject.CreateInstance<AnimStateCallback>();
-        cb.ID = id;
-        Animator a = c.GetComponentInChildren<Animator>();
-        cb.OnStateEnter(a, a.GetCurrentAnimatorStateInfo(0), 0);
-    }
+    internal static void EnterState(CharacterStateController c, string id) { StateCallback(c, id, true); }
+    internal static void ExitState(CharacterStateController c, string id) { StateCallback(c, id, false); }
 
-    internal static void ExitState(CharacterStateController c, string id)
+    static void StateCallback(CharacterStateController c, string id, bool enter)
     {
         var cb = ScriptableObject.CreateInstance<AnimStateCallback>();
         cb.ID = id;
         Animator a = c.GetComponentInChildren<Animator>();
-        cb.OnStateExit(a, a.GetCurrentAnimatorStateInfo(0), 0);
+        if (enter)
+            cb.OnStateEnter(a, a.GetCurrentAnimatorStateInfo(0), 0);
+        else
+            cb.OnStateExit(a, a.GetCurrentAnimatorStateInfo(0), 0);
     }
 
     internal static AnimEventDetector Events(CharacterStateController c)
