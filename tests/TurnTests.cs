@@ -55,7 +55,7 @@ public class TurnTests
     // Four trigger detectors beside a character, one per side.
     static void Detectors(GameObject owner)
     {
-        foreach (Vector2 side in new[] { Vector2.left, Vector2.right, Vector2.up, Vector2.down })
+        foreach (Vector2 side in new[] { Vector2.left, new Vector2(1, 0), Vector2.up, new Vector2(0, -1) })
         {
             var box = Child(owner, "EnemyDetector", side.x, side.y).AddComponent<BoxCollider2D>();
             box.isTrigger = true;
@@ -344,7 +344,7 @@ public class TurnTests
 
     static void StateCallback(CharacterStateController c, string id, bool enter)
     {
-        var cb = ScriptableObject.CreateInstance<AnimStateCallback>();
+        var cb = new AnimStateCallback();
         cb.ID = id;
         Animator a = c.GetComponentInChildren<Animator>();
         if (enter)
@@ -398,7 +398,8 @@ public class TurnTests
         Frames(15);
         Assert.Equal(1f, map.player.CombatUiFade.Group.alpha);
 
-        // The attack's hit: an unaware enemy takes a critical hit (twice 7..13).
+        // The attack's hit: a foe in combat is aware, so a sure critical chance gives twice 7..13.
+        map.player.criticalHitChance = 1f;
         Events(map.player).OnHit();
         ExitState(map.player, "Attack");
         Frames(60);
