@@ -20,7 +20,6 @@ namespace UnityEngine
         static readonly List<string> levelIndex = new List<string>();
 
         public static string loadedLevelName { get; private set; } = "";
-        public static bool isLoadingLevel { get { return pending.Count > 0; } }
         public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
@@ -85,8 +84,8 @@ namespace UnityEngine
         }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum LogType { Error, Warning, Log, Exception }
     public enum SystemLanguage { English, French, German, Italian, Russian, Turkish, Portuguese, Spanish, Japanese, Korean }
 
     public static class Debug

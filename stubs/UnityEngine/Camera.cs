@@ -6,8 +6,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public float depth;
         public Color backgroundColor = new Color(0, 0, 0, 1);
 
         // The first enabled camera tagged MainCamera, else the first enabled camera.

@@ -17,11 +17,6 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3;
-        }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -33,7 +28,7 @@ namespace UnityEngine
 
     public enum Space { World, Self }
 
-    public enum KeyCode { None = 0, Escape = 27, Plus = 43, Minus = 45, Equals = 61, P = 112 }
+    public enum KeyCode { Escape = 27, Plus = 43, Minus = 45, Equals = 61, P = 112 }
 
     public class ScriptableObject : Object { }
 }

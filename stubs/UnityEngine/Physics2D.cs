@@ -25,8 +25,6 @@ namespace UnityEngine
     // 3D box collider: only marks an area (rooms); no 3D queries.
     public class Collider : Component
     {
-        public bool enabled = true;
-        public bool isTrigger;
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -40,7 +38,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public bool isKinematic;
-        public Vector2 velocity;
     }
 
     public struct RaycastHit2D
@@ -165,12 +162,7 @@ namespace UnityEngine
             "Player", "Enemy", "Wall", "Floor", "InteractableObject", "MoveTarget", "PlayerDetection", "DoorTrigger"
         };
 
-        public int value;
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
-
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

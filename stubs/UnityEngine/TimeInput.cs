@@ -44,7 +44,6 @@ namespace UnityEngine
         public static int touchCount { get { return currentTouches.Length; } }
         public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
 
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return mouseHeld[button]; }
@@ -52,13 +51,9 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
         public static Touch GetTouch(int index) { return currentTouches[index]; }
 
-        // ---- stand-in only: the host presses keys, the mouse and touches; Down/Up and touches last one Step ----
-        public static void SetKeyDown(KeyCode key) { held.Add(key); down.Add(key); }
+        // ---- stand-in only: the host releases keys and moves the mouse; Down/Up last one Step ----
         public static void SetKeyUp(KeyCode key) { held.Remove(key); up.Add(key); }
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
-        public static void SetMouseButtonDown(int button) { mouseHeld[button] = true; mouseDown[button] = true; }
-        public static void SetMouseButtonUp(int button) { mouseHeld[button] = false; mouseUp[button] = true; }
-        public static void SetTouches(params Touch[] value) { currentTouches = value ?? new Touch[0]; }
 
         internal static void EndFrame()
         {
@@ -86,7 +81,7 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Ended }
 
     public static class PlayerPrefs
     {

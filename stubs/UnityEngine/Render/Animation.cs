@@ -5,11 +5,6 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
-        public float length { get; set; } = 1f;
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
     }
 
     public struct AnimatorStateInfo
@@ -54,7 +49,6 @@ namespace UnityEngine
         float currentTime;
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         // 32-bit FNV-1a: stable across runs.
         public static int StringToHash(string name)
@@ -68,7 +62,6 @@ namespace UnityEngine
         }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             currentState = stateName;
@@ -77,7 +70,6 @@ namespace UnityEngine
 
         // No blending: the state is entered at once.
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName, -1, 0f); }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer, 0f); }
 
         public void Rebind()
         {
@@ -123,21 +115,9 @@ namespace UnityEngine
             return parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T);
         }
 
-        public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { parameters[id] = value; }
-        public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
         public bool GetBool(int id) { return Get<bool>(id); }
-        public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { parameters[id] = value; }
-        public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
         public float GetFloat(int id) { return Get<float>(id); }
-        public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { parameters[id] = value; }
-        public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
-        public int GetInteger(int id) { return Get<int>(id); }
-        public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
-        public void SetTrigger(int id) { parameters[id] = true; }
-        public void ResetTrigger(string name) { parameters[StringToHash(name)] = false; }
-        public void ResetTrigger(int id) { parameters[id] = false; }
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
         public float duration { get; set; } = 5f;
         public bool enableEmission { get; set; } = true;
         public bool isPlaying { get; private set; }
-        public bool isStopped { get { return !isPlaying && !isPaused; } }
         public bool isPaused { get; private set; }
         public float time { get; set; }
 
@@ -20,14 +19,6 @@ namespace UnityEngine
         {
             foreach (ParticleSystem ps in Systems(withChildren)) { ps.isPlaying = false; ps.isPaused = false; ps.time = 0f; }
         }
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren)) if (ps.isPlaying) { ps.isPlaying = false; ps.isPaused = true; }
-        }
-        public void Clear() { Clear(true); }
-        public void Clear(bool withChildren) { }
-        public void Simulate(float t) { time += t; }
 
         ParticleSystem[] Systems(bool withChildren)
         {

@@ -15,16 +15,11 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -28,34 +28,18 @@ namespace UnityEngine.UI
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
         public virtual Texture mainTexture { get { return null; } }
 
-        // The fade is applied at once.
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            Color c = color;
-            c.a = alpha;
-            color = c;
-        }
-
         public virtual void SetNativeSize() { }
     }
 
     public class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
         public Sprite sprite { get; set; }
         Sprite m_OverrideSprite;
         public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; } set { m_OverrideSprite = value; } }
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
         public override Texture mainTexture { get { return overrideSprite != null ? overrideSprite.texture : null; } }
 
         public override void SetNativeSize()
@@ -68,7 +52,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public override Texture mainTexture { get { return texture; } }
     }
 
@@ -79,14 +62,7 @@ namespace UnityEngine.UI
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
         public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
         public int resizeTextMaxSize { get; set; } = 40;
-        public TextAnchor alignment { get; set; }
-        public float lineSpacing { get; set; } = 1f;
-        public bool supportRichText { get; set; } = true;
-        public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
     }
 }

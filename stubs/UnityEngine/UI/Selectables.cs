@@ -9,8 +9,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
     }
 
     public class Button : Selectable
@@ -44,12 +42,6 @@ namespace UnityEngine.UI
                 m_Value = v;
                 onValueChanged.Invoke(v);
             }
-        }
-
-        public float normalizedValue
-        {
-            get { return maxValue == minValue ? 0f : (m_Value - minValue) / (maxValue - minValue); }
-            set { this.value = minValue + (maxValue - minValue) * value; }
         }
     }
 }
