@@ -55,7 +55,7 @@ public class TurnTests
     // Four trigger detectors beside a character, one per side.
     static void Detectors(GameObject owner)
     {
-        foreach (Vector2 side in new[] { Vector2.left, new Vector2(1, 0), Vector2.up, new Vector2(0, -1) })
+        foreach (Vector2 side in new[] { new Vector2(-1, 0), new Vector2(1, 0), Vector2.up, new Vector2(0, -1) })
         {
             var box = Child(owner, "EnemyDetector", side.x, side.y).AddComponent<BoxCollider2D>();
             box.isTrigger = true;
@@ -271,7 +271,8 @@ public class TurnTests
         e.IncreaseValues = new CharacterStateController.CharacterStats[1];
         e.LevelOffset = new[] { 1 };
         e.criticalHitChance = 0;
-        var ui = Engine.MakePrefab(new GameObject("EnemyUI", typeof(RectTransform)));
+        var ui = Engine.MakePrefab(new GameObject("EnemyUI"));
+        ui.AddComponent<RectTransform>();
         UiText(ui, "EnemyDamageText");
         e.EnemyUIPrefab = (RectTransform)ui.transform;
         e.ExclamationMark = Child(go, "Exclamation").AddComponent<Animator>();
@@ -333,7 +334,7 @@ public class TurnTests
     {
         Vector3 screen = Camera.main.WorldToScreenPoint(world);
         Input.SetMousePosition(screen);
-        var e = new PointerEventData(null) { position = screen };
+        var e = new PointerEventData { position = screen };
         map.floor.OnPointerDown(e);
         map.floor.OnPointerUp(e);
     }
