@@ -215,6 +215,7 @@ public class MapGenerator : MonoBehaviour
                     //reset count to reality
                     Debug.Log("Too many retries to spawn enough objectives, so lowering objective count");
                     ObjectiveController.Singleton.CurrentObjective.NumberToCollect = spawnerCount;
+                    check = true;
                 }
                 else
                 {

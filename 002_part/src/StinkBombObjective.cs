@@ -40,6 +40,16 @@ public class StinkBombObjective : CollectObjective
         MissionStarted = true;
     }
 
+    public override void ResetObjective()
+    {
+        base.ResetObjective();
+        // A retry starts the timer again at MissionStart; the stink effect comes back from the
+        // player before that player is unloaded.
+        MissionStarted = false;
+        StinkEffect.Stop();
+        StinkEffect.transform.SetParent(transform);
+    }
+
     /// <summary>
     /// Counts down only while started and not paused. At zero it attaches the stink effect to the
     /// player and fails the mission.
