@@ -230,6 +230,11 @@ public class TurnTests
     // An enemy of the given health and attack, facing left if asked (towards a player on its left).
     internal static EnemyStateController Enemy(Map map, Vector2 at, int health, int attack, bool faceLeft = true)
     {
+        return Enemy<EnemyStateController>(map, at, health, attack, faceLeft);
+    }
+
+    internal static T Enemy<T>(Map map, Vector2 at, int health, int attack, bool faceLeft = true) where T : EnemyStateController
+    {
         var go = Root(map, "Enemy");
         go.transform.position = at;
         Body(go, "Enemy");
@@ -266,7 +271,7 @@ public class TurnTests
         coin.UiImage.gameObject.SetActive(false);
         lootDrop.CoinPrefab = coin;
 
-        var e = go.AddComponent<EnemyStateController>();
+        var e = go.AddComponent<T>();
         e.Stats = new[] { new CharacterStateController.CharacterStats { MaxHealth = health, AttackDamage = attack } };
         e.IncreaseValues = new CharacterStateController.CharacterStats[1];
         e.LevelOffset = new[] { 1 };
@@ -412,6 +417,7 @@ public class TurnTests
         Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
         Assert.True(map.input.IsTurnActive);
         Assert.True(AstarPath.active.GetNearest(new Vector3(1, 1, 0)).node.Walkable);
+        Assert.Equal(0f, map.player.CombatUiFade.Group.alpha);
     }
 
     [Fact]
@@ -545,5 +551,159 @@ public class TurnTests
         Assert.True(map.player.CharacterHP.GetCurrentHealth() < 30);
         Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
         Assert.True(map.player.isInCombat);
+    }
+
+    // CupCakeLady: a turn warns the tiles around her when they cover the player, her next turn
+    // strikes them (attack x3) if the player is still inside; either way it is the player's turn again.
+    [Theory]
+    [InlineData(false, 30 - (5 * 3 - 2))]
+    [InlineData(true, 30)]
+    public void CupCakeLadyWarnsThenStrikesTheTilesAroundHer(bool stepOut, int health)
+    {
+        var map = Build(Grid(6, 5), new Vector2(2, 3));
+        var detection = Child(map.player.gameObject, "PlayerDetection");
+        detection.layer = LayerMask.NameToLayer("PlayerDetection");
+        detection.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+        var lady = Enemy<CupCakeLady>(map, new Vector2(3, 2), 50, 5);
+        lady.TileRange = 6;
+        lady.WarningTile = Engine.MakePrefab(new GameObject("Warning"));
+        lady.WarningTile.AddComponent<SpriteRenderer>();
+        lady.AttackEffect = Prefab<ParticleSystem>("Blast");
+        Start(map);
+
+        Tap(map, new Vector2(2, 3));
+        Frames(10);
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.Contains(lady.GetComponentsInChildren<SpriteRenderer>(), r => r.name.StartsWith("Warning") && Vector2.Distance(r.transform.position, new Vector2(2, 3)) < 0.1f);
+
+        Tap(map, stepOut ? new Vector2(0, 3) : new Vector2(2, 3));
+        Frames(30);
+        Assert.Equal(GameTurnController.gameTurn.enemy, map.turns.turn);
+        Events(lady).OnHit();
+        Frames(10);
+
+        Assert.Equal(health, map.player.CharacterHP.GetCurrentHealth());
+        Assert.DoesNotContain(lady.GetComponentsInChildren<SpriteRenderer>(), r => r.name.StartsWith("Warning"));
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.True(map.input.IsTurnActive);
+    }
+
+    // DogSpawner: not in the turn order; it puts a dog on the tile below at once and every 30 s
+    // while that tile is free, and the dogs take turns like any enemy. Killed, it frees its tile.
+    [Fact]
+    public void DogSpawnerSpawnsDogsBelowItWhileTheTileIsFree()
+    {
+        var map = Build(Grid(5, 4), new Vector2(0, 3));
+        var dog = Enemy(map, Vector2.zero, 10, 5);
+        map.roots.Remove(dog.gameObject);
+        Engine.MakePrefab(dog.gameObject).SetActive(true);
+        var house = Enemy<DogSpawner>(map, new Vector2(3, 2), 40, 0);
+        Object.DestroyImmediate(house.transform.Find("LineOfSight").gameObject);
+        house.AnimatorController = house.transform.Find("Model").GetComponent<Animator>();
+        house.SpawnAnimation = Child(house.gameObject, "Spawn").AddComponent<DogSpawnerAnimation>();
+        house.SpawnAnimation.Dogs = new[] { dog };
+        house.SpawnAnimation.Effect = Child(house.gameObject, "Effect").AddComponent<ParticleSystem>();
+        Start(map);
+        Frames(5);
+
+        Assert.Single(house.CurrentSpawnedEnemies);
+        At(new Vector2(3, 1), house.CurrentSpawnedEnemies[0]);
+        Assert.Equal(new[] { house.CurrentSpawnedEnemies[0] }, map.turns.Enemies);
+
+        // The first dog dies: 30 s later a second one takes the freed tile; while it stands
+        // there no third one comes.
+        var first = house.CurrentSpawnedEnemies[0];
+        first.TakeDamage(map.player, 10);
+        Frames(30 * 31);
+        Assert.True(first == null);
+        Assert.Single(house.CurrentSpawnedEnemies);
+        At(new Vector2(3, 1), house.CurrentSpawnedEnemies[0]);
+        Frames(30 * 31);
+        Assert.Single(house.CurrentSpawnedEnemies);
+
+        // A wait: the dog takes its turn, the house none, and it is the player's turn again.
+        Tap(map, new Vector2(0, 3));
+        Frames(10);
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.Equal("Your Turn", map.yourTurn.text);
+
+        house.TakeDamage(map.player, 40);
+        Frames(60);
+        Assert.True(house == null);
+        Assert.True(AstarPath.active.GetNearest(new Vector3(3, 2, 0)).node.Walkable);
+    }
+
+    // SpikeTrap: each player move or wait flips the traps; one flipping open under the player
+    // hurts (50 - defence 2), one flipping closed does not.
+    [Fact]
+    public void SpikeTrapFlipsEachTurnAndHurtsThePlayerWhenItOpensUnderThem()
+    {
+        var map = Build(Grid(4, 3), new Vector2(0, 1));
+        map.player.Stats[0].MaxHealth = 100;
+        var trap = Root(map, "Spikes").AddComponent<SpikeTrap>();
+        trap.transform.position = new Vector2(1, 1);
+        trap.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        trap.OpenSprite = new Sprite();
+        trap.ClosedSprite = new Sprite();
+        var sprite = trap.gameObject.AddComponent<SpriteRenderer>();
+        sprite.sprite = trap.ClosedSprite;
+        Start(map);
+        var hp = map.player.CharacterHP;
+
+        Tap(map, new Vector2(1, 1));
+        Frames(30);
+        At(new Vector2(1, 1), map.player);
+        Assert.Same(trap.OpenSprite, sprite.sprite);
+        Assert.Equal(52, hp.GetCurrentHealth());
+
+        Tap(map, new Vector2(1, 1));
+        Frames(10);
+        Assert.Same(trap.ClosedSprite, sprite.sprite);
+        Assert.Equal(52, hp.GetCurrentHealth());
+
+        Tap(map, new Vector2(1, 1));
+        Frames(10);
+        Assert.Same(trap.OpenSprite, sprite.sprite);
+        Assert.Equal(4, hp.GetCurrentHealth());
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+    }
+
+    // A long press on an enemy opens its stats and shows its move range; the release is no tap.
+    // The next tap on the map closes the panel and hides the range.
+    [Fact]
+    public void LongPressOnAnEnemyShowsItsStatsAndRangeUntilTheNextTap()
+    {
+        var map = Build(Grid(6, 3), new Vector2(0, 1));
+        var info = map.canvas.transform.Find("EnemyStatInformation").GetComponent<EnemyStatInformation>();
+        info.Panel = Child(info.gameObject, "Panel");
+        info.HealthText = UiText(info.Panel, "Health");
+        info.AttackText = UiText(info.Panel, "Attack");
+        var enemy = Enemy(map, new Vector2(4, 1), 20, 5);
+        var press = enemy.gameObject.AddComponent<EnemyClickDetection>();
+        var range = Child(enemy.gameObject, "MovementRangeSprites");
+        foreach (Vector2 side in new[] { new Vector2(-1, 0), new Vector2(1, 0), Vector2.up, new Vector2(0, -1) })
+            Child(range, "Cell", side.x, side.y).AddComponent<SpriteRenderer>().gameObject.AddComponent<MovementRangeCell>();
+        range.SetActive(false);
+        Start(map);
+
+        var at = new PointerEventData { position = Camera.main.WorldToScreenPoint(enemy.transform.position) };
+        Input.SetMousePosition(at.position);
+        press.OnPointerDown(at);
+        Frames(20);
+        press.OnPointerUp(at);
+        Frames(10);
+
+        Assert.True(info.Panel.activeSelf);
+        Assert.Equal("20/20", info.HealthText.text);
+        Assert.Equal("5", info.AttackText.text);
+        Assert.True(range.activeSelf);
+        Assert.All(range.GetComponentsInChildren<SpriteRenderer>(), r => Assert.True(r.enabled));
+        At(new Vector2(4, 1), Camera.main);
+        Assert.True(map.input.IsTurnActive);
+
+        Tap(map, new Vector2(3, 1));
+        Frames(2);
+        Assert.False(info.Panel.activeSelf);
+        Assert.False(range.activeSelf);
     }
 }
