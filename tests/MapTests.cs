@@ -174,4 +174,144 @@ public class MapTests
         Assert.All(next.GetComponentsInChildren<SpriteRenderer>(), sr => Assert.Equal(1f, sr.color.a));
         Assert.False(((TaggedDungeonPiece)dungeon.MainPathTiles[2]).revealed);
     }
+
+    static T Put<T>(GameObject parent, string name, float x, float y) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        go.transform.localPosition = new Vector3(x, y, 0);
+        return go.AddComponent<T>();
+    }
+
+    static T Prefab<T>(string name) where T : Component
+    {
+        var go = Engine.MakePrefab(new GameObject(name));
+        go.AddComponent<SpriteRenderer>();
+        return go.AddComponent<T>();
+    }
+
+    // The rooms' fillers start with the map: crates over the room floors, an enemy of a type due at
+    // this mission level, a dog house from level 8 (chapter 0), a blueprint, and a spy's card once due.
+    [Theory]
+    [InlineData(3)]
+    [InlineData(10)]
+    public void RoomFillersFillTheGeneratedRooms(int level)
+    {
+        Engine.Reset();
+        var objective = new GameObject("Collect").AddComponent<CollectObjective>();
+        objective.NumberToCollect = 2;
+        var map = MissionScene(objective);
+        Hud();
+        ObjectiveController.Singleton.CurrentMissionLevel = level;
+        var flow = (DungeonFlow)Resources.Load("SchoolFlow");
+        foreach (GameObject t in flow.Tiles)
+            t.AddComponent<BoxCollider>().size = new Vector3(3, 3, 1);
+        GameObject room = flow.Tiles[1];
+
+        var loot = new GameObject("LootSpawner");
+        loot.SetActive(false);
+        var spawner = loot.AddComponent<LootableObjectSpawner>();
+        spawner.LootableObjects = new LootableObject[] { Prefab<Crate>("Crate") };
+        spawner.DungeonGenerator = map.DungeonGenerator;
+        var enemies = Put<EnemySpawnPoint>(room, "EnemySpawn", -1, -1);
+        var guard = Prefab<EnemyStateController>("Guard");
+        var tank = Prefab<EnemyStateController>("Tank");
+        guard.enabled = tank.enabled = false;
+        enemies.Enemies = new[]
+        {
+            new EnemySpawnPoint.EnemySpawnDetails { Enemies = new[] { guard }, FirstSpawn = new[] { 0 }, LastSpawn = new[] { 3 } },
+            new EnemySpawnPoint.EnemySpawnDetails { Enemies = new[] { tank }, FirstSpawn = new[] { 4 }, LastSpawn = new[] { -1 } },
+        };
+        Put<DogHouseSpawnPoint>(room, "DogHouseSpawn", 0, 0).DogHouse = Engine.MakePrefab(new GameObject("DogHouse"));
+        Put<BluePrintSpawner>(room, "BluePrintSpawn", 1, -1).ObjectToSpawn = Prefab<Transform>("BluePrint").gameObject;
+        Put<SpyCardSpawner>(room, "SpyCardSpawn", -1, 1).ObjectToSpawn = Prefab<SpyCardPickUp>("Card").gameObject;
+        var tina = new GameObject("Tina").AddComponent<Spy>();
+        tina.TypeOfSpy = Spy.SpyType.TINA;
+        tina.SpawnInMission = true;
+
+        map.gameObject.SetActive(true);
+        loot.SetActive(true);
+        Engine.Step(0.1f);
+
+        Dungeon dungeon = map.DungeonGenerator.Generator.CurrentDungeon;
+        Tile start = dungeon.MainPathTiles[0];
+        var crates = Object.FindObjectsOfType<Crate>();
+        Assert.NotEmpty(crates);
+        Assert.Contains(crates, c => c.transform.parent != start.transform);
+        foreach (Crate c in crates)
+        {
+            Vector3 p = c.transform.position;
+            Assert.Contains(c.transform.parent.GetComponentsInChildren<SpriteRenderer>(), f => f.tag == "Walkable" && f.transform.position == p);
+            Assert.DoesNotContain(crates, n => (n.transform.position - p).sqrMagnitude == 1f);
+            Assert.Equal(c.transform.parent == start.transform ? 1f : 0f, c.GetComponent<SpriteRenderer>().color.a);
+        }
+
+        Tile filled = dungeon.MainPathTiles[1];
+        Transform enemySpawn = filled.transform.Find("EnemySpawn");
+        Transform enemy = enemySpawn.GetChild(0);
+        Assert.Equal(level < 4 ? "Guard(Clone)" : "Tank(Clone)", enemy.name);
+        Assert.Equal(enemySpawn.position + new Vector3(0, 0, 0.5f), enemy.position);
+        Assert.Equal(level >= 8 ? 1 : 0, filled.transform.Find("DogHouseSpawn").childCount);
+        // The special loot stands in the room in the marker's place, hidden; the markers are gone.
+        Transform blueprint = filled.transform.Find("BluePrint(Clone)");
+        Assert.Equal(filled.transform.position + new Vector3(1, -1, 0), blueprint.position);
+        Assert.Equal(0f, blueprint.GetComponent<SpriteRenderer>().color.a);
+        Assert.Null(filled.transform.Find("BluePrintSpawn"));
+        Assert.Null(filled.transform.Find("SpyCardSpawn"));
+        var card = Object.FindObjectOfType<SpyCardPickUp>();
+        Assert.Equal(level >= 10, card != null);
+        Assert.Equal(level >= 10, tina.Spawned);
+        if (card)
+            Assert.Same(tina, card.AssociatedSpy);
+    }
+
+    // Each tile in an enemy's sight carries one faint sight marker.
+    [Fact]
+    public void TilesAnEnemyWatchesAreMarked()
+    {
+        var map = TurnTests.Build(TurnTests.Grid(6, 2), new Vector2(0, 0));
+        TurnTests.Enemy(map, new Vector2(5, 1), 50, 30);
+        TurnTests.Start(map);
+
+        foreach (TileLOSTracker tile in Object.FindObjectsOfType<TileLOSTracker>())
+        {
+            Vector3 p = tile.transform.position;
+            SpriteRenderer marker = tile.ReturnSprite();
+            Assert.Equal(p.y == 1 && p.x >= 2, marker != null);
+            if (marker)
+            {
+                Assert.Equal(0.2f, marker.color.a);
+                Assert.Equal(p, marker.transform.position);
+            }
+        }
+    }
+
+    // The dungeon test scene has no objective controller: the school flow is generated, every room
+    // shown, the player placed, and after ten seconds the loader scene runs again.
+    [Fact]
+    public void DungeonTestSceneGeneratesTheSchoolFlowAndReloads()
+    {
+        Engine.Reset();
+        Application.LoadLevel("DungeonTestScene");
+        Engine.Step(0.1f);
+        var map = MissionScene(new GameObject("Collect").AddComponent<CollectObjective>());
+        Object.DestroyImmediate(ObjectiveController.Singleton.gameObject);
+        var test = new GameObject("DungeonTest");
+        test.SetActive(false);
+        RuntimeDungeon runtime = test.AddComponent<RuntimeDungeon>();
+        test.AddComponent<DungeonTest>();
+
+        map.gameObject.SetActive(true);
+        test.SetActive(true);
+        Engine.Step(0.1f);
+
+        Dungeon dungeon = map.DungeonGenerator.Generator.CurrentDungeon;
+        Assert.All(dungeon.AllTiles, t => Assert.True(((TaggedDungeonPiece)t).revealed));
+        Assert.Equal(dungeon.MainPathTiles[0].transform.position + new Vector3(1, 0, 0), map.Player.position);
+        Assert.NotNull(AstarPath.active.GetNearest(map.Player.position).node);
+        Assert.NotEmpty(runtime.Generator.CurrentDungeon.MainPathTiles);
+        for (int i = 0; i < 100; i++)
+            Engine.Step(0.1f);
+        Assert.Equal("DungeonTestLoader", Application.loadedLevelName);
+    }
 }

@@ -202,6 +202,8 @@ public class MapGenerator : MonoBehaviour
         {
             DungeonGenerator.Generator.Generate();
             var spawnerCount = DungeonGenerator.Generator.CurrentDungeon.GetComponentsInChildren<ObjectiveSpawner>(true).Length;
+            if (ObjectiveController.Singleton == null)
+                break;
 
             var objectiveCount = ObjectiveController.Singleton.CurrentObjective.NumberToCollect;
             // Find-and-deliver needs at least two spawners whatever NumberToCollect is.
