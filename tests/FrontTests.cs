@@ -167,6 +167,23 @@ public class FrontTests
         Assert.Equal(system == SystemLanguage.Italian ? "it" : "en", image.targetImage.texture.name);
     }
 
+    [Fact]
+    public void ALabelUnderAScaledCanvasKeepsItsFontSizeOnEveryRefresh()
+    {
+        Engine.Reset();
+        StartLanguageScene(out Text label, out _, out _);
+        label.GetComponentInParent<CanvasScaler>().transform.localScale = new Vector3(0.3f, 0.3f, 1);
+        var translator = label.GetComponent<LabelTranslator>();
+        translator.FixedFontSize = -1;
+        label.fontSize = 38;
+
+        // 38 at scale 0.3 passes 11, which scales back to 37 if the size is rebuilt from it.
+        for (int i = 0; i < 3; i++)
+            translator.Start();
+
+        Assert.Equal(38, label.fontSize);
+    }
+
     // ---- comics ----
 
     [Fact]
