@@ -412,6 +412,164 @@ public class HqTests
         Assert.Empty(errors);
     }
 
+    // The HQ camera (size 7) on the player, with the persistent ObjectiveController it reads.
+    CameraControl BuildCamera()
+    {
+        Root("ObjectiveController").AddComponent<ObjectiveController>().AllObjectives = new Objective[0];
+        var cam = roots.Find(r => r.name == "Main Camera").AddComponent<CameraControl>();
+        cam.GetComponent<Camera>().orthographicSize = CameraControl.DEFAULT_ZOOM_IN;
+        cam.target = player.transform;
+        cam.TargetPlayerInput = player.GetComponent<PlayerInput>();
+        cam.BackgroundColors = new[] { Color.red };
+        return cam;
+    }
+
+    // One frame with a finger on the screen at x pixels.
+    static void Touch(float x)
+    {
+        Input.SetMousePosition(new Vector3(x, 360, 0));
+        Input.SetTouches(new Touch());
+        Engine.Step();
+    }
+
+    [Fact]
+    public void TheCameraFollowsThePlayerPansOnADragAndZooms()
+    {
+        BuildHq();
+        var cam = BuildCamera();
+        ActivateAll();
+        Tap(new Vector3(2, 0, 0));
+        Run(3f);
+        Assert.Equal(Color.red, Camera.main.backgroundColor);
+        Assert.Equal(player.transform.position.x, cam.transform.position.x, 2);
+
+        // A drag to the left moves the view right; 2 s after the release it glides back.
+        Input.SetMouseButtonDown(0);
+        for (int k = 0; k <= 5; k++)
+            Touch(640 - 40 * k);
+        Input.SetMouseButtonUp(0);
+        Touch(440);
+        Assert.InRange(cam.transform.position.x, 5.5f, 6.5f);
+        Run(1.5f);
+        Assert.InRange(cam.transform.position.x, 5.5f, 6.5f);
+        Run(1.5f);
+        Assert.Equal(player.transform.position.x, cam.transform.position.x, 2);
+
+        // Minus zooms out and holds the player; a double tap zooms back in.
+        Input.SetKeyDown(KeyCode.Minus);
+        Run(1f);
+        Assert.Equal(CameraControl.DEFAULT_ZOOM_OUT, Camera.main.orthographicSize);
+        Assert.False(cam.TargetPlayerInput.AllowMovement);
+        Input.SetMouseButtonUp(0);
+        Touch(440);
+        Touch(440);
+        Run(1f);
+        Assert.Equal(CameraControl.DEFAULT_ZOOM_IN, Camera.main.orthographicSize);
+        Assert.True(cam.TargetPlayerInput.AllowMovement);
+        Assert.Empty(errors);
+    }
+
+    void Escape()
+    {
+        Input.SetKeyUp(KeyCode.Escape);
+        Run(1f);
+    }
+
+    [Fact]
+    public void TheHudShowsTheBaseStatsAndEscapePausesOnlyWithNoWindowOpen()
+    {
+        BuildHq();
+        var hq = BuildController();
+        var hud = ShopTests.Make<HqHUD>(hq.gameObject);
+        var pause = hq.PauseMenu = ShopTests.Make<PauseMenu>(hq.gameObject);
+        pause.MessageBox.gameObject.SetActive(false);
+        var chat = hq.MainGameNPC.ChatWindow;
+        ActivateAll();
+        Engine.Step();
+        // Nothing saved yet: the player's own stats, no gold, no briefcases.
+        Assert.Equal(new[] { "100/100", "20/20", "0", "0" }, new[] { hud.HealthText.text, hud.TPText.text, hud.CoinsText.text, hud.BriefcaseText.text });
+
+        Escape();
+        Assert.True(PauseMenu.Paused && pause.gameObject.activeSelf);
+        Escape();
+        Assert.False(PauseMenu.Paused || pause.gameObject.activeSelf);
+
+        chat.gameObject.SetActive(true);
+        chat.AnimateIn();
+        Escape();
+        Assert.False(PauseMenu.Paused);
+        chat.DismissWindow();
+        Escape();
+        Assert.True(PauseMenu.Paused);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AfterTheAgencyComicTheAgencyOpensUnderItsUnlockPopUp()
+    {
+        BuildHq();
+        var hq = BuildController();
+        RegisterHqPopUp().UnlockSpyAgency = new[] { new TutorialManager.TutorialDetails { TranslatedPopUpText = TranslationManager.TranslationType.GOLD } };
+        ComicController.PrefabName = "Comic7_SpyAgency";
+        ActivateAll();
+        Engine.Step();
+        var popUp = Object.FindObjectOfType<HQExtrasTutorial>();
+        Assert.True(hq.SpyAgency.activeSelf);
+        Assert.Equal(2f, player.transform.position.x, 2);
+        Assert.Equal("Gold", popUp.PopUp.TextBox.text);
+        Assert.Equal("Nicole", popUp.PopUp.Portrait.sprite.name);
+        Assert.True(HqController.ChatWindowUnlockOpen && PauseMenu.Paused);
+        Assert.Equal("Comic1_Intro", ComicController.PrefabName);
+
+        // Escape presses Next; the press after the last page fades it out and gives Escape back to the agency.
+        Escape();
+        Assert.True(popUp == null);
+        Assert.False(HqController.ChatWindowUnlockOpen || PauseMenu.Paused);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AfterABossComicItsRewardsAreBankedAndLarryComments()
+    {
+        BuildHq();
+        var hq = BuildController();
+        var boss = hq.BossUI = ShopTests.Make<BossBattleUi>(roots.Find(r => r.name == "MainCanvas"), "BossUI", false);
+        boss.ChatWindow = hq.MainGameNPC.ChatWindow;
+        boss.Larry = hq.Larry.GetComponent<BobartLarryNPC>();
+        var hud = boss.Hq = ShopTests.Make<HqHUD>(boss.gameObject);
+        boss.NotBoughtChatText = new[] { TranslationManager.TranslationType.GOLD };
+        boss.Chapters = new BossChapter[3];
+        for (int k = 0; k < 3; k++)
+        {
+            var c = boss.Chapters[k] = ShopTests.Make<BossChapter>(boss.gameObject, "Chapter" + k);
+            c.gameObject.AddComponent<Button>();
+            c.ComicName = "Comic" + (k + 2) + "_Boss";
+            c.BossInfo.GoldReward = 100;
+            c.BossInfo.BluePrintReward = 1;
+            if (k > 0) boss.Chapters[k - 1].ChapterToUnlock = c;
+        }
+        PlayerPrefs.SetString("BossChapterData", @"{""School"":1,""RainbowFactory"":-1,""ChanaxInc"":-1,""SchoolCinematic"":true,""RainbowFactoryCinematic"":true,""ChanaxIncCinematic"":true}");
+        ComicController.PrefabName = "Comic2_Boss";
+        ActivateAll();
+        Engine.Step();
+
+        Assert.Equal(100, PlayerPrefs.GetInt("TotalGold"));
+        Assert.Equal(1, PlayerPrefs.GetInt("GoldBriefcases"));
+        Assert.Equal("100", hud.CoinsText.text);
+        Assert.Contains(@"""School"":2,""RainbowFactory"":0", PlayerPrefs.GetString("BossChapterData"));
+        Assert.Equal("Comic1_Intro", ComicController.PrefabName);
+        Assert.False(boss.gameObject.activeSelf);
+        var chat = boss.ChatWindow;
+        Assert.True(chat.gameObject.activeSelf);
+        Assert.Equal("Gold", chat.ChatText.text);
+        Assert.True(HqController.WindowOpen);
+
+        chat.NextButton.Next();
+        Run(1f);
+        Assert.False(chat.gameObject.activeSelf || boss.gameObject.activeSelf || HqController.WindowOpen);
+        Assert.Empty(errors);
+    }
+
     // ---- issue 12: switching the playable character ----
 
     // Swap tiles for Gumball (x 0) and Darwin (x 3) with the yes/no pop-up, as the HQ holds them.

@@ -51,9 +51,13 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
         public static Touch GetTouch(int index) { return currentTouches[index]; }
 
-        // ---- stand-in only: the host releases keys and moves the mouse; Down/Up last one Step ----
+        // ---- stand-in only: the host presses keys, buttons and fingers and moves the mouse; Down/Up and touches last one Step ----
         public static void SetKeyUp(KeyCode key) { held.Remove(key); up.Add(key); }
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
+        public static void SetKeyDown(KeyCode key) { held.Add(key); down.Add(key); }
+        public static void SetMouseButtonDown(int button) { mouseHeld[button] = mouseDown[button] = true; }
+        public static void SetMouseButtonUp(int button) { mouseHeld[button] = false; mouseUp[button] = true; }
+        public static void SetTouches(params Touch[] touches) { currentTouches = touches; }
 
         internal static void EndFrame()
         {
