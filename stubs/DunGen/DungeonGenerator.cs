@@ -34,11 +34,12 @@ namespace DunGen
                 CurrentDungeon.Clear();
                 UnityEngine.Object.DestroyImmediate(CurrentDungeon.gameObject);
             }
-            System.Random rng = new System.Random(Seed);
+            // Generation draws from Unity's random state, seeded here, so the state moves on with each map.
+            UnityEngine.Random.InitState(Seed);
             List<GameObject> prefabs = DungeonFlow.Tiles;
             int length = prefabs.Count;
             if (DungeonFlow.Length != null)
-                length = rng.Next(DungeonFlow.Length.Min, Math.Max(DungeonFlow.Length.Min, DungeonFlow.Length.Max) + 1);
+                length = UnityEngine.Random.Range(DungeonFlow.Length.Min, Math.Max(DungeonFlow.Length.Min, DungeonFlow.Length.Max) + 1);
 
             GameObject root = new GameObject("Dungeon");
             Dungeon dungeon = root.AddComponent<Dungeon>();
@@ -47,14 +48,14 @@ namespace DunGen
 
             for (int i = 0; i < length && prefabs.Count > 0; i++)
             {
-                Tile tile = i == 0 ? Place(prefabs[0], prefabs[0].transform.position, root, boxes) : PlaceNext(dungeon.MainPathTiles[i - 1], prefabs, rng, root, boxes);
+                Tile tile = i == 0 ? Place(prefabs[0], prefabs[0].transform.position, root, boxes) : PlaceNext(dungeon.MainPathTiles[i - 1], prefabs, root, boxes);
                 if (tile == null)
                     break;
                 dungeon.AllTiles.Add(tile);
                 dungeon.MainPathTiles.Add(tile);
             }
 
-            PlaceProps(root, rng);
+            PlaceProps(root);
             return dungeon.MainPathTiles.Count == length;
         }
 
@@ -64,12 +65,12 @@ namespace DunGen
             CurrentDungeon = null;
         }
 
-        Tile PlaceNext(Tile previous, List<GameObject> prefabs, System.Random rng, GameObject root, List<Vector4> boxes)
+        Tile PlaceNext(Tile previous, List<GameObject> prefabs, GameObject root, List<Vector4> boxes)
         {
             List<GameObject> candidates = prefabs.Count > 1 ? prefabs.GetRange(1, prefabs.Count - 1) : new List<GameObject>(prefabs);
-            Shuffle(candidates, rng);
+            Shuffle(candidates);
             List<Doorway> exits = new List<Doorway>(previous.GetComponentsInChildren<Doorway>(true)).FindAll(d => d.ConnectedDoorway == null);
-            Shuffle(exits, rng);
+            Shuffle(exits);
             foreach (GameObject prefab in candidates)
             {
                 Doorway[] entries = prefab.GetComponentsInChildren<Doorway>(true);
@@ -134,7 +135,7 @@ namespace DunGen
             return false;
         }
 
-        void PlaceProps(GameObject root, System.Random rng)
+        void PlaceProps(GameObject root)
         {
             Dictionary<int, List<GlobalProp>> groups = new Dictionary<int, List<GlobalProp>>();
             foreach (GlobalProp prop in root.GetComponentsInChildren<GlobalProp>(true))
@@ -148,19 +149,19 @@ namespace DunGen
                 if (group.Key < 0 || group.Key >= DungeonFlow.GlobalPropRanges.Count || DungeonFlow.GlobalPropRanges[group.Key] == null)
                     continue;
                 IntRange range = DungeonFlow.GlobalPropRanges[group.Key];
-                int count = rng.Next(range.Min, Math.Max(range.Min, range.Max) + 1);
+                int count = UnityEngine.Random.Range(range.Min, Math.Max(range.Min, range.Max) + 1);
                 List<GlobalProp> props = group.Value;
-                Shuffle(props, rng);
+                Shuffle(props);
                 for (int i = 0; i < props.Count; i++)
                     props[i].gameObject.SetActive(i < count);
             }
         }
 
-        static void Shuffle<T>(List<T> list, System.Random rng)
+        static void Shuffle<T>(List<T> list)
         {
             for (int i = list.Count - 1; i > 0; i--)
             {
-                int j = rng.Next(i + 1);
+                int j = UnityEngine.Random.Range(0, i + 1);
                 T t = list[i];
                 list[i] = list[j];
                 list[j] = t;
