@@ -339,16 +339,7 @@ public class FrontTests
 
     static AudioControl NewAudio()
     {
-        var audio = Inactive("AudioControl").AddComponent<AudioControl>();
-        audio.AudioSourceOBJ = audio.gameObject.AddComponent<AudioSource>();
-        audio.SecondarySource = audio.gameObject.AddComponent<AudioSource>();
-        audio.OneShotAudioSource = audio.gameObject.AddComponent<AudioSource>();
-        audio.MusicSoundNames = new[] { "Music/Menu", "Music/School", "Music/Factory", "Music/Chanax", "Music/Combat", "Music/Comics" };
-        foreach (string track in audio.MusicSoundNames)
-            Resources.Register(track, new AudioClip { name = track });
-        audio.ArrowSounds = new[] { new AudioClip { name = "Arrow" } };
-        audio.Button = new[] { new AudioClip { name = "Button" } };
-        return audio;
+        return SceneParts.Audio(Inactive("AudioControl"));
     }
 
     static Settings StartSettings()
@@ -469,15 +460,7 @@ public class FrontTests
         var audio = NewAudio();
 
         var canvas = Inactive("LoadingCanvas");
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        var loading = Child(canvas, "Loading").AddComponent<Loading>();
-        loading.MainCanvas = canvas.GetComponent<Canvas>();
-        loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = Child(loading.gameObject, "MainScreen").AddComponent<Image>().rectTransform;
-        loading.CenterDisc = Child(loading.gameObject, "CenterDisc").AddComponent<Image>().rectTransform;
-        loading.LoadingText = Child(loading.gameObject, "LoadingText").AddComponent<Text>();
-        loading.LoadingText.gameObject.AddComponent<LabelTranslator>();
+        SceneParts.LoadingOverlay(canvas);
 
         foreach (var go in new[] { managers, audio.gameObject, canvas }.Concat(more))
             go.SetActive(true);

@@ -72,27 +72,8 @@ public class HqTests
         var managers = Root("Managers");
         managers.AddComponent<TranslationManager>();
         managers.AddComponent<TutorialManager>();
-        audio = Root("AudioControl").AddComponent<AudioControl>();
-        audio.AudioSourceOBJ = audio.gameObject.AddComponent<AudioSource>();
-        audio.SecondarySource = audio.gameObject.AddComponent<AudioSource>();
-        audio.OneShotAudioSource = audio.gameObject.AddComponent<AudioSource>();
-        audio.CoinSounds = new[] { Clip("Coin") };
-        audio.Button = new[] { Clip("Button") };
-        audio.ArrowSounds = new[] { Clip("Arrow") };
-        audio.GemSound = Clip("Gem");
-        audio.SpecialLoot = Clip("SpecialLoot");
-        audio.NPCChat = Clip("NPC");
-
-        var loadingCanvas = Root("LoadingCanvas");
-        loadingCanvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        var loadingObject = Child(loadingCanvas, "Loading");
-        var loading = loadingObject.AddComponent<Loading>();
-        loading.MainCanvas = loadingCanvas.AddComponent<Canvas>();
-        loading.Group = loadingObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = Child(loadingObject, "MainScreen").AddComponent<Image>().rectTransform;
-        loading.CenterDisc = Child(loadingObject, "CenterDisc").AddComponent<Image>().rectTransform;
-        loading.LoadingText = NewText(loadingObject, "LoadingText");
-        loading.LoadingText.gameObject.AddComponent<LabelTranslator>();
+        audio = SceneParts.Audio(Root("AudioControl"));
+        SceneParts.LoadingOverlay(Root("LoadingCanvas"));
 
         var mainCanvas = Root("MainCanvas");
         mainCanvas.tag = "MainCanvas";

@@ -389,11 +389,7 @@ public class MissionFlowTests
         Fill(audio, audio.transform);
 
         var loadingCanvas = Root("LoadingCanvas");
-        var loading = Add<Loading>(loadingCanvas.transform);
-        loading.MainCanvas = loadingCanvas.AddComponent<Canvas>();
-        loadingCanvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
-        Fill(loading, loading.transform).LoadingText.gameObject.AddComponent<LabelTranslator>();
+        SceneParts.LoadingOverlay(loadingCanvas);
 
         foreach (var go in new[] { managers, audio.gameObject, loadingCanvas, Player().gameObject })
             go.SetActive(true);

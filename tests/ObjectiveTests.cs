@@ -41,12 +41,7 @@ public class ObjectiveTests
 
         var audio = new GameObject("AudioControl");
         audio.SetActive(false);
-        var ac = audio.AddComponent<AudioControl>();
-        ac.AudioSourceOBJ = audio.AddComponent<AudioSource>();
-        ac.SecondarySource = audio.AddComponent<AudioSource>();
-        ac.OneShotAudioSource = audio.AddComponent<AudioSource>();
-        ac.MusicSoundNames = new[] { "Music/Menu", "Music/School", "Music/Factory", "Music/Chanax", "Music/Combat", "Music/Comics" };
-        ac.LootSounds = ac.HitSounds = ac.BriefCaseSound = new[] { new AudioClip { name = "sfx" } };
+        SceneParts.Audio(audio);
         audio.SetActive(true);
 
         var player = new GameObject("Player");
@@ -608,14 +603,7 @@ public class ObjectiveTests
         var m = Begin(objective, prefab, 2);
         var canvas = new GameObject("LoadingCanvas");
         canvas.SetActive(false);
-        var loading = Add<Loading>(canvas.transform, "Loading");
-        loading.MainCanvas = canvas.AddComponent<Canvas>();
-        canvas.AddComponent<CanvasScaler>();
-        loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = Add<RectTransform>(loading.transform, "MainScreen");
-        loading.CenterDisc = Add<RectTransform>(loading.transform, "CenterDisc");
-        loading.LoadingText = Add<Text>(loading.transform, "LoadingText");
-        loading.LoadingText.gameObject.AddComponent<LabelTranslator>();
+        SceneParts.LoadingOverlay(canvas);
         canvas.SetActive(true);
         var gameOver = new GameObject("GameOver");
         gameOver.SetActive(false);

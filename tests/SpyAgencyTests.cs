@@ -248,14 +248,7 @@ public class SpyAgencyTests
     {
         var a = Build();
         var loadingCanvas = Go("LoadingCanvas", null, false);
-        loadingCanvas.AddComponent<Canvas>();
-        loadingCanvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        var loading = Go("Loading", loadingCanvas).AddComponent<Loading>();
-        loading.MainCanvas = loadingCanvas.GetComponent<Canvas>();
-        loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = Add<Image>(loading.gameObject).rectTransform;
-        loading.CenterDisc = Add<Image>(loading.gameObject).rectTransform;
-        Add<Text>(loading.gameObject).gameObject.AddComponent<LabelTranslator>();
+        SceneParts.LoadingOverlay(loadingCanvas);
         loadingCanvas.SetActive(true);
         PlayerPrefs.SetInt("TotalGold", 150);
         ComicController.PrefabName = "Comic1_Intro";

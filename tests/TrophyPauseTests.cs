@@ -17,9 +17,7 @@ public class TrophyPauseTests
         TrophyMenuInteraction.TrophyRewardShowing = false;
         Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(msg + trace); };
 
-        var audio = new GameObject("AudioControl").AddComponent<AudioControl>();
-        audio.OneShotAudioSource = audio.AudioSourceOBJ = audio.gameObject.AddComponent<AudioSource>();
-        audio.Button = new[] { new AudioClip { name = "Button" } };
+        SceneParts.Audio(new GameObject("AudioControl"));
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         new GameObject("Translations").AddComponent<TranslationManager>();
         new GameObject("TutorialManager").AddComponent<TutorialManager>();
@@ -29,14 +27,7 @@ public class TrophyPauseTests
 
         var loadingCanvas = new GameObject("LoadingCanvas");
         loadingCanvas.SetActive(false);
-        loadingCanvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        var loading = Add<Loading>(loadingCanvas, "Loading");
-        loading.MainCanvas = loadingCanvas.GetComponent<Canvas>();
-        loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = Add<RectTransform>(loading.gameObject, "MainScreen");
-        loading.CenterDisc = Add<RectTransform>(loading.gameObject, "CenterDisc");
-        loading.LoadingText = Add<Text>(loading.gameObject, "LoadingText");
-        loading.LoadingText.gameObject.AddComponent<LabelTranslator>();
+        SceneParts.LoadingOverlay(loadingCanvas);
         loadingCanvas.SetActive(true);
         Engine.Step();
     }

@@ -93,15 +93,7 @@ public class TurnTests
         var managers = Root(map, "Managers");
         managers.AddComponent<TranslationManager>();
         managers.AddComponent<TutorialManager>();
-        var audio = managers.AddComponent<AudioControl>();
-        audio.AudioSourceOBJ = managers.AddComponent<AudioSource>();
-        audio.SecondarySource = managers.AddComponent<AudioSource>();
-        audio.OneShotAudioSource = managers.AddComponent<AudioSource>();
-        audio.MusicSoundNames = new[] { "Music/Menu", "Music/School", "Music/Factory", "Music/Chanax", "Music/Combat", "Music/Comics" };
-        foreach (string track in audio.MusicSoundNames)
-            Resources.Register(track, new AudioClip { name = track });
-        var clip = new[] { new AudioClip { name = "sfx" } };
-        audio.LootSounds = audio.HitSounds = audio.CoinSounds = audio.BriefCaseSound = audio.ArrowSounds = audio.Button = clip;
+        SceneParts.Audio(managers);
 
         var objectives = Root(map, "ObjectiveController").AddComponent<ObjectiveController>();
         objectives.AllObjectives = new Objective[0];

@@ -63,12 +63,7 @@ public class TutorialTests
     {
         var audio = new GameObject("AudioControl");
         audio.SetActive(false);
-        var ac = audio.AddComponent<AudioControl>();
-        ac.AudioSourceOBJ = audio.AddComponent<AudioSource>();
-        ac.SecondarySource = audio.AddComponent<AudioSource>();
-        ac.OneShotAudioSource = audio.AddComponent<AudioSource>();
-        ac.MusicSoundNames = new[] { "Music/Menu", "Music/School", "Music/Factory", "Music/Chanax", "Music/Combat", "Music/Comics" };
-        ac.Button = new[] { new AudioClip { name = "Click" } };
+        SceneParts.Audio(audio);
         audio.SetActive(true);
     }
 
@@ -76,14 +71,7 @@ public class TutorialTests
     {
         var canvas = new GameObject("LoadingCanvas");
         canvas.SetActive(false);
-        var loading = Add<Loading>(canvas.transform, "Loading");
-        loading.MainCanvas = canvas.AddComponent<Canvas>();
-        canvas.AddComponent<CanvasScaler>();
-        loading.Group = loading.gameObject.AddComponent<CanvasGroup>();
-        loading.MainScreen = Add<RectTransform>(loading.transform, "MainScreen");
-        loading.CenterDisc = Add<RectTransform>(loading.transform, "CenterDisc");
-        loading.LoadingText = Add<Text>(loading.transform, "LoadingText");
-        loading.LoadingText.gameObject.AddComponent<LabelTranslator>();
+        var loading = SceneParts.LoadingOverlay(canvas);
         canvas.SetActive(true);
         return loading;
     }
