@@ -168,6 +168,48 @@ public class FrontTests
     }
 
     [Fact]
+    public void ApplyInTheMainMenuRelabelsTheButtonsHiddenBehindTheSettings()
+    {
+        Engine.Reset();
+        PlayerPrefs.SetInt("TermsAccepted", 1);
+        // The menu holds no objectives: a mission's controller clears this in OnDestroy before MainMenu loads.
+        ObjectiveController.Singleton = null;
+        var menu = StartMenu(out _, out Button play);
+        menu.gameObject.AddComponent<UIAlphaAtlasFixup>();
+        var label = play.gameObject.AddComponent<Text>();
+        label.gameObject.AddComponent<LabelTranslator>().CurrentStringIndex = TranslationManager.TranslationType.READY;
+        var selector = NewSelector(menu.SettingsPanel);
+        Engine.Step();
+        Assert.Equal("Ready", label.text);
+
+        menu.ButtonsPanel.SetActive(false);
+        menu.SettingsPanel.SetActive(true);
+        Engine.Step();
+        for (int i = 0; i < 6; i++)
+            selector.NextLanguage();
+        Assert.Equal("Español", selector.LanguageText.text);
+        selector.ApplyButton.GetComponent<Button>().onClick.Invoke();
+        Escape();
+
+        Assert.True(menu.ButtonsPanel.activeSelf);
+        Assert.Equal("Listo", label.text);
+    }
+
+    [Fact]
+    public void TheShippedTableHasItsOwnTextForEachOfferedLanguage()
+    {
+        Engine.Reset();
+        StartManagers();
+        var offered = new[] { SystemLanguage.French, SystemLanguage.Italian, SystemLanguage.Russian, SystemLanguage.Turkish,
+            SystemLanguage.Portuguese, SystemLanguage.Spanish, SystemLanguage.Japanese, SystemLanguage.Korean };
+        foreach (var language in offered)
+        {
+            TranslationManager.Singleton.ChangeLanguage(language);
+            Assert.NotEqual("Select a mission", TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.SELECT_A_MISSION));
+        }
+    }
+
+    [Fact]
     public void ALabelUnderAScaledCanvasKeepsItsFontSizeOnEveryRefresh()
     {
         Engine.Reset();
@@ -382,16 +424,22 @@ public class FrontTests
         image.italian = "Briefing/it";
         image.targetImage = image.gameObject.AddComponent<RawImage>();
 
-        var selector = Child(canvas, "LanguageSelector").AddComponent<LanguageSelector>();
+        var selector = NewSelector(canvas);
+
+        StartManagers(objectives.gameObject, canvas);
+        TranslationManager.Singleton.LanguageFonts = new[] { new TranslationManager.LanguageFont { Language = SystemLanguage.French, HeaderFont = french } };
+        Engine.Step();
+        return selector;
+    }
+
+    static LanguageSelector NewSelector(GameObject parent)
+    {
+        var selector = Child(parent, "LanguageSelector").AddComponent<LanguageSelector>();
         selector.LanguageText = Child(selector.gameObject, "Language").AddComponent<Text>();
         selector.ApplyButton = Child(selector.gameObject, "Apply").AddComponent<Image>();
         selector.ApplyButton.gameObject.AddComponent<Button>().onClick.AddListener(selector.SetLanguage);
         selector.GreenButton = new Sprite { name = "Green" };
         selector.GreyButton = new Sprite { name = "Grey" };
-
-        StartManagers(objectives.gameObject, canvas);
-        TranslationManager.Singleton.LanguageFonts = new[] { new TranslationManager.LanguageFont { Language = SystemLanguage.French, HeaderFont = french } };
-        Engine.Step();
         return selector;
     }
 

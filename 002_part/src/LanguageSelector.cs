@@ -97,7 +97,7 @@ public class LanguageSelector : MonoBehaviour
         {
             TranslationManager.Singleton.ChangeLanguage(systemLanguages[currentIndex]);
             // Runs after ChangeLanguage so objectives are re-read in the new language.
-            ObjectiveController.Singleton.UpdateObjectiveTranslations();
+            if (ObjectiveController.Singleton != null) ObjectiveController.Singleton.UpdateObjectiveTranslations();
         }
     }
 

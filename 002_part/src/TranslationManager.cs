@@ -278,8 +278,8 @@ public class TranslationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Saves the choice and re-labels the active scene: every LabelTranslator runs again, and
-    /// every AutoFontSetter's text gets the new language's font at its current size.
+    /// Saves the choice and re-labels the loaded scene, hidden panels included: every LabelTranslator
+    /// runs again, and every AutoFontSetter's text gets the new language's font at its current size.
     /// </summary>
     public void ChangeLanguage(SystemLanguage language)
     {
@@ -287,12 +287,12 @@ public class TranslationManager : MonoBehaviour
         PlayerPrefs.SetInt("PlayerLanguage", (int)currentLanguage);
         PlayerPrefs.Save();
 
-        foreach (LabelTranslator label in FindObjectsOfType<LabelTranslator>())
+        foreach (LabelTranslator label in Resources.FindObjectsOfTypeAll<LabelTranslator>())
         {
             label.Start();
         }
 
-        foreach (AutoFontSetter setter in FindObjectsOfType<AutoFontSetter>())
+        foreach (AutoFontSetter setter in Resources.FindObjectsOfTypeAll<AutoFontSetter>())
         {
             Text text = setter.GetComponent<Text>();
             if (text != null)
