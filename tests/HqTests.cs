@@ -195,9 +195,18 @@ public class HqTests
         var hq = go.AddComponent<HqController>();
         hq.MainGameNPC = BuildNpc<MenuTriggerDetection>("Nicole", 2, chat);
         hq.SpyAgencyNPC = BuildNpc<MenuTriggerDetection>("SpyAgent", 3, chat);
-        hq.BossUI = Child(go, "BossUI").AddComponent<BossBattleUi>();
-        hq.BossUI.Chapters = new BossChapter[0];
-        hq.BossUI.gameObject.SetActive(false);
+        go.AddComponent<UIAlphaAtlasFixup>();
+        var boss = hq.BossUI = ShopTests.Make<BossBattleUi>(go, "BossUI", false);
+        boss.Chapters = new BossChapter[3];
+        for (int k = 0; k < 3; k++)
+        {
+            var c = boss.Chapters[k] = ShopTests.Make<BossChapter>(boss.gameObject, "Chapter" + k);
+            c.gameObject.AddComponent<Button>();
+            c.ComicName = "Comic" + (k + 2) + "_Boss";
+            c.BossInfo.GoldReward = 100;
+            c.BossInfo.BluePrintReward = 1;
+            if (k > 0) boss.Chapters[k - 1].ChapterToUnlock = c;
+        }
         hq.SpyAgency = Child(go, "SpyAgency");
         hq.SpyAgency.SetActive(false);
         var larry = BuildNpc<BobartLarryNPC>("Larry", 3, chat);
@@ -514,21 +523,11 @@ public class HqTests
     {
         BuildHq();
         var hq = BuildController();
-        var boss = hq.BossUI = ShopTests.Make<BossBattleUi>(roots.Find(r => r.name == "MainCanvas"), "BossUI", false);
+        var boss = hq.BossUI;
         boss.ChatWindow = hq.MainGameNPC.ChatWindow;
         boss.Larry = hq.Larry.GetComponent<BobartLarryNPC>();
         var hud = boss.Hq = ShopTests.Make<HqHUD>(boss.gameObject);
         boss.NotBoughtChatText = new[] { TranslationManager.TranslationType.GOLD };
-        boss.Chapters = new BossChapter[3];
-        for (int k = 0; k < 3; k++)
-        {
-            var c = boss.Chapters[k] = ShopTests.Make<BossChapter>(boss.gameObject, "Chapter" + k);
-            c.gameObject.AddComponent<Button>();
-            c.ComicName = "Comic" + (k + 2) + "_Boss";
-            c.BossInfo.GoldReward = 100;
-            c.BossInfo.BluePrintReward = 1;
-            if (k > 0) boss.Chapters[k - 1].ChapterToUnlock = c;
-        }
         PlayerPrefs.SetString("BossChapterData", @"{""School"":1,""RainbowFactory"":-1,""ChanaxInc"":-1,""SchoolCinematic"":true,""RainbowFactoryCinematic"":true,""ChanaxIncCinematic"":true}");
         ComicController.PrefabName = "Comic2_Boss";
         ActivateAll();

@@ -144,6 +144,25 @@ public class MissionFlowTests
     }
 
     [Fact]
+    public void AChapterItsSavedBossUnlockedIsOpenOnAPlainHqVisit()
+    {
+        Boot();
+        TutorialManager.Singleton.SetHQTutorialState(true, false);
+        PlayerPrefs.SetString("BossChapterData", @"{""School"":2,""RainbowFactory"":0,""ChanaxInc"":-1,""SchoolCinematic"":false,""RainbowFactoryCinematic"":true,""ChanaxIncCinematic"":true}");
+        var w = Window(Controller());
+        // The HQ holds one set of chapters: Larry's boss window (hidden, no comic played) and the mission window share it.
+        var hq = Root("HqController").AddComponent<HqController>();
+        hq.BossUI = BossWindow(w.Bosses);
+        hq.gameObject.SetActive(true);
+        Run(0.5f);
+
+        w.Root.SetActive(true);
+        Run(1f);
+        Assert.True(w.Chapter.ButtonComp[0].interactable);
+        Assert.Equal("", w.Chapter.LockedText[0].text);
+    }
+
+    [Fact]
     public void IntelIsNotSoldWithoutEnoughGold()
     {
         Boot();

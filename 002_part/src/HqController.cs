@@ -67,6 +67,9 @@ public class HqController : MonoBehaviour
             PlayerStateController.Player.transform.position = MainGameNPC.TalkTile.transform.position;
         }
 
+        // The mission window's chapter screen shows these same BossChapters: load their saved states on every visit.
+        BossUI.LoadChapterData();
+
         if (ComicController.PrefabName == "Comic7_SpyAgency")//triggered intro, set back to give menu some time to expand
         {
             // Resetting the prefab name stops this unlock branch from running again on the next
