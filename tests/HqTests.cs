@@ -519,6 +519,29 @@ public class HqTests
     }
 
     [Fact]
+    public void LeavingTheAgencyFromItsEquipCardsGivesTheTapsBack()
+    {
+        BuildHq();
+        var agency = SpyAgencyTests.Build(roots.Find(r => r.name == "MainCanvas"));
+        agency.Select.HqButton.AddComponent<Button>().onClick.AddListener(agency.Window.CloseWindow);
+        PlayerPrefs.SetInt("SpyAgency", 1);
+        ActivateAll();
+        agency.Window.gameObject.SetActive(true);
+        Run(1f);
+        agency.Equip.SelectSlot(false);
+        Engine.Step();
+        Assert.True(TutorialManager.Singleton.TutorialPause);
+
+        agency.Select.HqButton.GetComponent<Button>().onClick.Invoke();
+        Run(1f);
+        Assert.False(agency.Window.gameObject.activeSelf || TutorialManager.Singleton.TutorialPause);
+        Tap(new Vector3(2, 0, 0));
+        Run(2f);
+        Assert.Equal(2f, player.transform.position.x, 1);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void AfterABossComicItsRewardsAreBankedAndLarryComments()
     {
         BuildHq();

@@ -9,7 +9,7 @@ using static ShopTests;
 // The spy agency: the window, the roster and slots, equipping, timed missions and their results.
 public class SpyAgencyTests
 {
-    class Agency
+    internal class Agency
     {
         public SpyAgency Window;
         public HqUpgrades Hq;
@@ -22,11 +22,12 @@ public class SpyAgencyTests
     }
 
     // The agency with two slots (slot 1 locked, 100 gold), one mission (an hour, 150 gold, 150 XP,
-    // always succeeds), the agent "FEAR" equipped in slot 0 and the recruit "SHOCK" free.
-    static Agency Build()
+    // always succeeds), the agent "FEAR" equipped in slot 0 and the recruit "SHOCK" free; on the
+    // given canvas, or on a scene of its own.
+    internal static Agency Build(GameObject canvas = null)
     {
         var a = new Agency();
-        var canvas = Scene();
+        canvas = canvas ?? Scene();
         var hud = Hud(canvas);
         a.Hq = HqWindow(canvas, hud);
         var w = a.Window = Make<SpyAgency>(canvas, null, false);

@@ -71,6 +71,9 @@ public class SpyAgency : ScreenSetup
 
     public void CloseWindow()
     {
+        // Leaving from the equip screen clears its cards and their tutorial pause, as its Back does.
+        if (SpySelectScreen.EquipScreen.SpyEquipScreenObj.activeSelf)
+            SpySelectScreen.EquipScreen.Back();
         StartCoroutine("CloseWindowAnim");
     }
 
