@@ -283,4 +283,21 @@ public class LootTests
         Assert.Equal(Spy.EquippedState.NOT_EQUIPPED, alan.CurrentEquippedState);
         Assert.Equal(1, loot.SpyCardCount);
     }
+
+    [Fact]
+    public void WithoutAlanOrCarrieInTheSceneNoCardDropsAndADeskIsStillLooted()
+    {
+        Scene();
+        MissionAndPlayer(0, 2);
+        Spy none;
+        Assert.False(new Alan().SpawnCard(out none));
+        var desk = Lootable<StudentDesk>("Desk", new Vector3(3, 2, 0));
+        desk.CheckForCard = true;
+        desk.Collect();
+        Run(2f);
+
+        NoErrors();
+        Assert.Equal(1, loot.currentCoinCount);
+        Assert.Equal(0, loot.SpyCardCount);
+    }
 }

@@ -25,7 +25,7 @@ public class Alan : SpySpawnDeterminer
     public bool SpawnCard(out Spy spy)
     {
         spy = spyToUse;
-        return SpawnCard(spyToUse);
+        return spyToUse != null && SpawnCard(spyToUse);
     }
 
     public override bool SpawnCard(Spy spy)

@@ -34,6 +34,6 @@ public class Carrie : SpySpawnDeterminer
     public bool SpawnCard(out Spy spy)
     {
         spy = spyToUse;
-        return SpawnCard(spyToUse);
+        return spyToUse != null && SpawnCard(spyToUse);
     }
 }

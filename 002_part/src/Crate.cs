@@ -35,7 +35,7 @@ public class Crate : LootableObject
 
         StartCoroutine(base.LootAnimation());
 
-        // Alan throws on a missing spy, so his card is only checked when he is in the scene.
+        // Alan's card is only checked when he is in the scene.
         if (SpyCardPrefab && AlanInScene())
         {
             Alan alan = new Alan();
