@@ -228,6 +228,9 @@ public class SpyAgencyTests
         a.Equip.SetSlotIndex(1);
         a.Equip.SelectSlot(false);
         Engine.Step();
+        // Escape closes pop-up cards only: the equip screen keeps its cards.
+        Input.SetKeyUp(KeyCode.Escape);
+        Run(0.1f);
         var card = a.Equip.ScrollViewContent.GetComponentInChildren<SpyCard>();
         Assert.Equal("1", card.Level.text);
         Assert.True(TutorialManager.Singleton.TutorialPause);

@@ -84,8 +84,8 @@ public class SpyCard : MonoBehaviour
 
     private void Update()
     {
-        // Escape dismisses every card that is listening, not only the top one.
-        if (Input.GetKeyUp(KeyCode.Escape))
+        // Escape dismisses every pop-up card, not only the top one; equip-screen cards leave by Back.
+        if (Popup && Input.GetKeyUp(KeyCode.Escape))
         {
             DismissPopUp();
         }
