@@ -421,8 +421,11 @@ public class ShopTests
         PlayerPrefs.SetInt("TotalGold", 1000);
         PlayerPrefs.SetInt("GoldBriefcases", 0);
         var p = Shop(canvas);
+        p.Gadgets.GadgetsDetails[0].UpgradeValues[5].MaxHealth = 7;
         p.Shop.gameObject.SetActive(true);
         Run(1f);
+        // The gain shown for the next level is the one the upgrade applies.
+        Assert.Equal("7", p.Gadgets.NextLevelValues[0].text);
 
         // No briefcase: nothing is spent.
         p.Gadgets.UpgradeGadget();
@@ -434,7 +437,7 @@ public class ShopTests
         p.Gadgets.UpdateGadgetIndex(0);
         p.Gadgets.UpgradeGadget();
         Assert.Equal(5, p.Gadget.StatUpgradeValues.CurrentLevel);
-        Assert.Equal(30, p.Gadget.StatUpgradeValues.MaxHealth);
+        Assert.Equal(32, p.Gadget.StatUpgradeValues.MaxHealth);
         Assert.Equal(900, PlayerPrefs.GetInt("TotalGold"));
         Assert.Equal("Max", p.Gadgets.GadgetsDetails[0].Level.text);
         Assert.True(p.Gadgets.MaxLevelWindow.activeSelf);

@@ -42,8 +42,8 @@ public class SpyGadgetUpgrade : MonoBehaviour
         public TranslationManager.TranslationType AbilityTranslatedDescription;
 
         /// <summary>
-        /// Indexed by current level, not next level: entry [CurrentLevel] is shown as the
-        /// next-level gain, and entry [CurrentLevel + 1] is applied on upgrade.
+        /// Entry [level] holds the gains of reaching that level: [0] on purchase, and entry
+        /// [CurrentLevel + 1] is shown as the next-level gain and applied on upgrade.
         /// </summary>
         public CharacterStateController.CharacterStats[] UpgradeValues;
 
@@ -314,10 +314,10 @@ public class SpyGadgetUpgrade : MonoBehaviour
             // signs are cleared.
             if (currentUpgradeLevel < GadgetsDetails[GadgetIndex].UpgradeValues.Length - 1)
             {
-                NextLevelValues[0].text = GadgetsDetails[GadgetIndex].UpgradeValues[currentUpgradeLevel].MaxHealth.ToString();
-                NextLevelValues[1].text = GadgetsDetails[GadgetIndex].UpgradeValues[currentUpgradeLevel].MaxTechPoints.ToString();
-                NextLevelValues[2].text = GadgetsDetails[GadgetIndex].UpgradeValues[currentUpgradeLevel].Defense.ToString();
-                NextLevelValues[3].text = GadgetsDetails[GadgetIndex].UpgradeValues[currentUpgradeLevel].AttackDamage.ToString();
+                NextLevelValues[0].text = GadgetsDetails[GadgetIndex].UpgradeValues[currentUpgradeLevel + 1].MaxHealth.ToString();
+                NextLevelValues[1].text = GadgetsDetails[GadgetIndex].UpgradeValues[currentUpgradeLevel + 1].MaxTechPoints.ToString();
+                NextLevelValues[2].text = GadgetsDetails[GadgetIndex].UpgradeValues[currentUpgradeLevel + 1].Defense.ToString();
+                NextLevelValues[3].text = GadgetsDetails[GadgetIndex].UpgradeValues[currentUpgradeLevel + 1].AttackDamage.ToString();
 
                 for (int j = 0; j < PlusSigns.Length; j++)
                 {
