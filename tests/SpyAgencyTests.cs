@@ -154,8 +154,10 @@ public class SpyAgencyTests
         PlayerPrefs.SetInt("SpyAgency", 1);
         PlayerPrefs.SetString("FEARStats", "{\"Level\":9,\"Xp\":2850}");
         a.Agent.LoadStats();
+        a.Agent.OddsMultiplier = new float[10];
         Open(a);
 
+        // No odds from the mission nor from the spy's levels.
         a.Mission.OddsOfSuccess = 0;
         Send(a);
         a.Agent.TimeStartMission = DateTime.UtcNow.AddHours(-1);
@@ -173,12 +175,28 @@ public class SpyAgencyTests
         Send(a);
         a.Agent.TimeStartMission = DateTime.UtcNow.AddHours(-1);
         Engine.Step();
-        Assert.True(a.Result.XpAmountText.gameObject.activeSelf);
+        Assert.True(a.Result.XpAmountText.gameObject.activeSelf && a.Result.LevelUp.gameObject.activeSelf);
         Assert.Equal("+ 1", a.Result.LevelUp.text);
         a.Result.DismissScreen();
         Assert.Equal(Spy.MAXLEVEL, a.Agent.SpyStats.CurrentLevel);
         Assert.Equal("Level 10", a.Select.SpyDetailsScreen.CurrentLevel.text);
         Assert.Equal("Max", a.Select.SpyDetailsScreen.CurrentXp.text);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheRollCountsTheSpysBonusShownInThePercentage()
+    {
+        var a = Build();
+        PlayerPrefs.SetInt("SpyAgency", 1);
+        Open(a);
+        a.Mission.OddsOfSuccess = 0;
+        a.Agent.BaseOddsIncrease = 0.99f;
+        Send(a);
+        a.Agent.TimeStartMission = DateTime.UtcNow.AddHours(-1);
+        Engine.Step();
+        Assert.Equal("99%", a.Result.Percentage.text);
+        Assert.Equal("Mission complete", a.Result.SuccessText.text);
         Assert.Empty(Errors);
     }
 

@@ -84,9 +84,8 @@ public class SpyMissionCompleteScreen : MonoBehaviour
         }
         Percentage.text = Mathf.RoundToInt(num2 * 100f) + "%";
         Debug.Log("Enable Screen - Getting Gold");
-        // The roll uses only the mission's own odds; the spy bonus matters only when it lifts the
-        // total to exactly 100%, which guarantees success.
-        if (UnityEngine.Random.value <= spy.CurrentMission.OddsOfSuccess || num2 == 1f)
+        // The roll uses the odds shown, spy bonuses included; a total of 100% always succeeds.
+        if (UnityEngine.Random.value <= num2 || num2 == 1f)
         {
             goldValue = spy.CurrentMission.GoldReward;
             xpValue = spy.CurrentMission.XPReward;
