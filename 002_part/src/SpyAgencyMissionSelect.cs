@@ -80,8 +80,8 @@ public class SpyAgencyMissionSelect : MonoBehaviour
             }
             list.Add(rand);
             // The lambda captures this iteration's rand, so each button opens its own mission;
-            // listeners are added, not replaced, so calling this again stacks extra handlers on
-            // every button.
+            // the last setup's handler is removed first.
+            MissionButtons[i].onClick.RemoveAllListeners();
             MissionButtons[i].onClick.AddListener(delegate
             {
                 SetupScreen(rand);
