@@ -70,7 +70,7 @@ public class SpyEquipScreen : MonoBehaviour
             {
                 num++;
                 // Content starts tall enough for one card, so it grows by HeightOffset only from
-                // the second free spy on; it never shrinks, so repeated opens keep growing it.
+                // the second free spy on; DeleteAllCards takes the growth back.
                 if (num > 1)
                 {
                     ScrollViewContent.sizeDelta = new Vector3(ScrollViewContent.sizeDelta.x, ScrollViewContent.sizeDelta.y + HeightOffset);
@@ -151,6 +151,10 @@ public class SpyEquipScreen : MonoBehaviour
 
     private void DeleteAllCards()
     {
+        if (spawnedCard.Count > 1)
+        {
+            ScrollViewContent.sizeDelta = new Vector2(ScrollViewContent.sizeDelta.x, ScrollViewContent.sizeDelta.y - HeightOffset * (spawnedCard.Count - 1));
+        }
         for (int i = 0; i < spawnedCard.Count; i++)
         {
             Object.Destroy(spawnedCard[i].gameObject);
