@@ -108,7 +108,7 @@ public class SpySlot : MonoBehaviour {
             if(string.IsNullOrEmpty(TimeTillCompleteText.text))
             {
                 SetCurrentSpy(currentSpy);
-                SpySelectPage.SelectSpy(currentSpy.SlotIndex);
+                SpySelectPage.SelectSpy(System.Array.IndexOf(SpySelectPage.CharacterSelectButtons, this));
                 updateTime = false;
             }
         }
