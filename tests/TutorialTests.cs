@@ -320,6 +320,38 @@ public class TutorialTests
         Assert.False(PauseMenu.Paused);
     }
 
+    // The power belt, tech watch and boss boost tips on the tips object whose first-play tip has closed.
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    [InlineData(0)]
+    public void ATipAfterTheFirstPlayTipClosedIsShownAndDismissed(int gadget)
+    {
+        Engine.Reset();
+        PauseMenu.Paused = false;
+        var map = MapTests.MissionScene(gadget == 0 ? new GameObject("Boss").AddComponent<BossObjective>() : null);
+        ObjectiveController.Singleton.GadgetIndex = gadget;
+        Sound();
+        var tips = Tips();
+        Engine.Step(0.1f);
+        map.CheckForTutorialPopUp();
+        Frames(1f);
+        tips.PopUp.NextButton.onClick.Invoke();
+        tips.PopUp.NextButton.onClick.Invoke();
+        Frames(1f);
+        Assert.False(tips.gameObject.activeSelf || PauseMenu.Paused);
+
+        map.CheckForTutorialPopUp();
+        Frames(1f);
+        Assert.True(tips.Dock.activeInHierarchy && tips.PopUp.PopUpText.activeInHierarchy);
+        Assert.Equal(1f, tips.PopUp.Group.alpha, 2);
+        Assert.True(PauseMenu.Paused && TutorialManager.Singleton.TutorialPause);
+        Input.SetKeyUp(KeyCode.Escape);
+        Frames(1f);
+        Assert.True(InGameTutorial.Singleton == null);
+        Assert.False(PauseMenu.Paused || TutorialManager.Singleton.TutorialPause);
+    }
+
     // An HQ NPC at x whose trigger is the tile it stands on, with the shared chat window.
     static T Npc<T>(string name, float x, GameObject menu, NPCChatWindow chat) where T : MenuTriggerDetection
     {

@@ -239,6 +239,11 @@ public class InGameTutorial : MonoBehaviour {
         if (currentPopUp == 0)
         {
             gameObject.SetActive(true);
+            Dock.SetActive(true);
+            PopUp.PopUpText.SetActive(true);
+            PauseMenu.Paused = true;
+            Paused = true;
+            PopUp.Group.DOFade(1, 0.5f);
             PopUp.NextButton.onClick.AddListener(() => { ShowUnlockPowerBelt(); });
         }
 
@@ -272,6 +277,11 @@ public class InGameTutorial : MonoBehaviour {
         if (currentPopUp == 0)
         {
             gameObject.SetActive(true);
+            Dock.SetActive(true);
+            PopUp.PopUpText.SetActive(true);
+            PauseMenu.Paused = true;
+            Paused = true;
+            PopUp.Group.DOFade(1, 0.5f);
             PopUp.NextButton.onClick.AddListener(() => { ShowUnlockTechWatch(); });
         }
 
@@ -320,6 +330,11 @@ public class InGameTutorial : MonoBehaviour {
         if (currentPopUp == 0)
         {
             gameObject.SetActive(true);
+            Dock.SetActive(true);
+            PopUp.PopUpText.SetActive(true);
+            PauseMenu.Paused = true;
+            Paused = true;
+            PopUp.Group.DOFade(1, 0.5f);
             PlayerPrefs.SetInt("BossBoostTut", 1);
             PopUp.NextButton.onClick.AddListener(() => { ShowBossBoostInGame(); });
         }
