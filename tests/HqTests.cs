@@ -356,6 +356,8 @@ public class HqTests
         Assert.Same(npc, chat.CurrentMenu);
         Assert.True(HqController.WindowOpen);
         Assert.False(npc.Closed);
+        // Walking in over several frames opens it once: one chat sound.
+        Assert.Single(audio.OneShotAudioSource.oneShots.FindAll(c => c == audio.NPCChat));
 
         chat.NextButton.Next();
         Run(0.5f);

@@ -49,6 +49,8 @@ public class MenuTriggerDetection : MonoBehaviour
     {
         if (collider.gameObject.layer == LayerMask.NameToLayer("Player") && Closed && ClickedOn)
         {
+            // Stay fires every physics step while the player walks on: one coroutine is enough.
+            Closed = false;
             // A UnityEngine.Object cast to bool also treats a destroyed window as absent.
             if ((bool)ChatWindow)
                 StartCoroutine("OpenChatWindow");
