@@ -325,6 +325,18 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheEnableFirstTabShowsItsPanelAsTheShopOpens()
+    {
+        var p = Shop(Scene());
+        p.Shop.PowerTab.EnableFirst = true;
+        p.Shop.gameObject.SetActive(true);
+        Assert.Same(p.Shop.PowerTab.Enabled, p.Shop.PowerTab.Icon.sprite);
+        Assert.True(p.Powers.gameObject.activeSelf);
+        Assert.False(p.Gadgets.gameObject.activeSelf);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void PowerStatIsBoughtWithGemsAndGoldUpToMax()
     {
         var p = Shop(Scene());

@@ -23,6 +23,7 @@ public class UpgradeTab : MonoBehaviour
 
         if (EnableFirst)
         {
+            Panel.SetActive(true);
             fixup.SetSprite(Icon, Enabled);
         }
     }
