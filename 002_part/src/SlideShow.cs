@@ -72,7 +72,7 @@ public class SlideShow : MonoBehaviour
 		timer = frameLength + ANIMATE_TIME;
 		// The new slide's content is swapped in only after this fade finishes, so each change
 		// shows up one fade time later.
-		CanvasObjects.DOFade(1f, ANIMATE_TIME).OnComplete(() =>
+		CanvasObjects.DOFade(0f, ANIMATE_TIME).OnComplete(() =>
             {
                 CanvasObjects.DOFade(1f, ANIMATE_TIME);
             
