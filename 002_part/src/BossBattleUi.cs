@@ -325,6 +325,10 @@ public class BossBattleUi : MonoBehaviour
                 {
                     PayMission.SpyCard.text = "1";
                 }
+                else
+                {
+                    PayMission.SpyCard.text = "0";
+                }
                 PayMission.BluePrint.text = currentChapter.BossInfo.BluePrintReward.ToString();
 
                 // The first Difficulty icons are blue and the rest grey. For example, Difficulty 2
