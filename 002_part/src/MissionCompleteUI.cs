@@ -622,7 +622,7 @@ public class MissionCompleteUI : MonoBehaviour
 			if (!(ObjectiveController.Singleton.CurrentObjective is BossObjective))
 			{
 				// Escape steps through the screens by visibility: tally to bonus, then bonus or
-				// select to exit. Boss missions go from tally straight to the comic.
+				// select to exit. Boss wins show no tally: they go from their chat straight to the comic.
 				if (MissionTallyCanvasGroup.alpha == 1)
 				{
 					ShowMissionBonusScreen();
@@ -634,7 +634,7 @@ public class MissionCompleteUI : MonoBehaviour
 			}
 			else if (ObjectiveController.Singleton.CurrentObjective is BossObjective)
 			{
-				if (MissionTallyCanvasGroup.alpha == 1)
+				if (MissionCompleted)
 				{
 					LoadBossComic();
 					PauseMenu.Paused = true;
