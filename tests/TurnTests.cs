@@ -380,10 +380,15 @@ public class TurnTests
         At(new Vector2(5, 1), enemy);
     }
 
-    [Fact]
-    public void PlayerFightsAnEnemyToItsDeathWhichDropsLootAndCountsTheKill()
+    // Also with no gadget equipped (a HUD without the gadget icon): the plain attack is the same.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void PlayerFightsAnEnemyToItsDeathWhichDropsLootAndCountsTheKill(bool gadget)
     {
         var map = Build(Grid(4, 3), new Vector2(0, 1));
+        if (!gadget)
+            map.player.GadgetImage = null;
         var enemy = Enemy(map, new Vector2(1, 1), 12, 5);
         Start(map);
         PlayerPrefs.SetInt("EnemyKillCount", 4);

@@ -472,7 +472,7 @@ public class PlayerStateController : CharacterStateController
 
                 playerInput.IsTurnActive = false;
 
-                if (equippedGadget.ActivatedAbility != null)
+                if (equippedGadget != null && equippedGadget.ActivatedAbility != null)
                 {
                     // RazzleDazzle plays the ability animation with false passed in, unlike every
                     // other ability.
@@ -485,7 +485,7 @@ public class PlayerStateController : CharacterStateController
                     GetComponent<CharacterAnimController>().Attack(offset.normalized, false);
                 }
 
-                if (equippedGadget.ActivatedAbility == null)
+                if (equippedGadget == null || equippedGadget.ActivatedAbility == null)
                 {
                     Detectable = true;
 
