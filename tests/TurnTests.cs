@@ -490,6 +490,34 @@ public class TurnTests
         Assert.False(AstarPath.active.GetNearest(new Vector3(2, 1, 0)).node.Walkable);
     }
 
+    // The foe in front (below) dies while one stays beside the player, behind its back: the
+    // player leaves combat until it taps that one.
+    [Fact]
+    public void PlayerLeavesCombatWhenTheFoeInFrontDiesAndTheOneBehindStays()
+    {
+        var map = Build(Grid(4, 3), new Vector2(1, 1));
+        var front = Enemy(map, new Vector2(1, 0), 5, 1);
+        Enemy(map, new Vector2(0, 1), 100, 1).NumPatrolCells = 0;
+        Start(map);
+
+        Tap(map, new Vector2(1, 0));
+        Frames(3);
+        Assert.True(map.player.isInCombat);
+        Events(map.player).OnHit();
+        ExitState(map.player, "Attack");
+        Frames(60);
+
+        Assert.True(front == null);
+        Assert.Equal(GameTurnController.gameTurn.player, map.turns.turn);
+        Assert.False(map.player.isInCombat);
+
+        // A tap on the foe behind turns the player to it, in combat again.
+        Tap(map, new Vector2(0, 1));
+        Frames(3);
+        Assert.True(map.player.isInCombat);
+        Assert.True(map.player.IsFacingLeft());
+    }
+
     // Defending: boosted defence (5/4) takes more off the foes' hits, and the player's hits grow
     // by 5/4, for the turns the boost lasts; leaving combat drops it.
     [Fact]

@@ -423,7 +423,9 @@ public class CharacterStateController : MonoBehaviour
 			else
 			{
 				// A foe at a back location only counts when this character faces that side. Only
-				// the first foe in that list is checked for the direction it faces.
+				// the first foe in that list is checked for the direction it faces. Combat already
+				// under way goes on only with a targeted foe still at a back location.
+				isInCombat = isInCombat && targetFoe != null && (adjacentFoesByLocation[(int)EnemyDetector.FoeLocation.BACK_LEFT].Contains(targetFoe) || adjacentFoesByLocation[(int)EnemyDetector.FoeLocation.BACK_RIGHT].Contains(targetFoe));
 				if(adjacentFoesByLocation[(int)EnemyDetector.FoeLocation.BACK_LEFT].Count > 0 &&IsFacingLeft())
 				{
 					if(attackEnemiesFacingAway || !adjacentFoesByLocation[(int)EnemyDetector.FoeLocation.BACK_LEFT][0].IsFacingLeft())
