@@ -116,6 +116,11 @@ public class AbilityTests
         Assert.False(map.player.Shielded);
         Assert.Equal(10, map.player.Stats[0].Defense);
         Assert.True(cards[0].Used);
+        // The gone shield's pulse stops too.
+        Transform pulse = ((PowerShield)map.gadget.ActiveAbilities[0]).Shield.transform;
+        Vector3 size = pulse.localScale;
+        Frames(5);
+        Assert.Equal(size, pulse.localScale);
 
         Round(map, enemy);
         Assert.False(cards[0].Used);

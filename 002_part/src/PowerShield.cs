@@ -80,6 +80,7 @@ public class PowerShield : Ability
 
             // Stops the endless yoyo loops first, or they would keep overriding the fade-out.
             Shield.DOKill();
+            Shield.transform.DOKill();
 			Shield.DOFade(0, 0.2f).OnComplete(delegate() {
                 // Restores full alpha while hidden so the next activation starts opaque.
                 Shield.DOFade(1, 0);
