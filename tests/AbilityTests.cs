@@ -195,13 +195,18 @@ public class AbilityTests
     }
 
     // The bomb's first press places it under the player and leaves the card ready; the second
-    // blasts the tiles around it ring by ring, hurting the enemy and breaking the metal crate.
-    [Fact]
-    public void StinkBombIsPlacedThenDetonatedBreakingCratesAndHurtingEnemies()
+    // blasts the tiles around it ring by ring, hurting the enemy and breaking the metal crate,
+    // out to the last ring of its range (an enemy two tiles off is inside a range of 7 only).
+    [Theory]
+    [InlineData(5, 100)]
+    [InlineData(7, 89)]
+    public void StinkBombIsPlacedThenDetonatedBreakingCratesAndHurtingEnemies(int range, int farHealth)
     {
         var map = Map();
+        var far = Enemy(map, new Vector2(3, 1), 100, 1, false);
+        far.NumPatrolCells = 0;
         var bomb = AbilityPrefab<StinkBombAbility>(3, 0);
-        bomb.TileRange = 5;
+        bomb.TileRange = range;
         bomb.Damage = 11;
         bomb.Bomb = Engine.MakePrefab(new GameObject("Bomb"));
         bomb.ExplosionEffect = Engine.MakePrefab(new GameObject("Explosion"));
@@ -227,6 +232,7 @@ public class AbilityTests
 
         Assert.Null(GameObject.Find("Bomb(Clone)"));
         Assert.Equal(89, enemy.CharacterHP.GetCurrentHealth());
+        Assert.Equal(farHealth, far.CharacterHP.GetCurrentHealth());
         Assert.False(crate.MetalCrate);
         Assert.Equal(1, PlayerPrefs.GetInt("LootedAmount"));
         Assert.Equal("14/20", map.player.TechPoints.text);

@@ -64,7 +64,7 @@ public class StinkBombAbility : Ability
 			Vector2 endPoint = bomb.transform.position;
 
 			//detonate
-			var hits = Physics2D.BoxCastAll(endPoint, new Vector2(TileRange / 2, TileRange / 2), 0, Vector2.up);
+			var hits = Physics2D.BoxCastAll(endPoint, new Vector2(TileRange, TileRange), 0, Vector2.up);
 
 
 			List<Vector3> childPos = new List<Vector3>();
