@@ -80,7 +80,8 @@ public class EnemyClickDetection : WorldClickDetection
 
     void OnDestroy()
     {
-        // Clears the static even if another enemy is current.
-        EnemyClickDetection.CurrentEnemy = null;
+        // Clears the static only while this enemy is current.
+        if (EnemyClickDetection.CurrentEnemy == this)
+            EnemyClickDetection.CurrentEnemy = null;
     }
 }
