@@ -499,7 +499,7 @@ public class EnemyStateController : CharacterStateController
 			alertState = AlertState.ATTACK;
 			MovementEnded(false);
 
-		} else if (!stealthMission && alertState == AlertState.SEARCH || alertState == AlertState.ALERT) {
+		} else if (!stealthMission && (alertState == AlertState.SEARCH || alertState == AlertState.ALERT)) {
 			PlayerStateController.Player.PlayerSpotted = true;
 			alertState = AlertState.SEARCH;
 
