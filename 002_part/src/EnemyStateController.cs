@@ -938,7 +938,7 @@ public class EnemyStateController : CharacterStateController
 		// The damage text lives under the canvas, not the enemy, so its UI root is destroyed
 		// separately.
 		Destroy(DamageText.transform.parent.gameObject);
-		Destroy(deathParticles);
+		Destroy(deathParticles.gameObject);
 		Destroy(gameObject);
 
 	}
