@@ -116,6 +116,11 @@ public class AbilityTests
         Assert.False(map.player.Shielded);
         Assert.Equal(10, map.player.Stats[0].Defense);
         Assert.True(cards[0].Used);
+        // The gone shield's pulse stops too.
+        Transform pulse = ((PowerShield)map.gadget.ActiveAbilities[0]).Shield.transform;
+        Vector3 size = pulse.localScale;
+        Frames(5);
+        Assert.Equal(size, pulse.localScale);
 
         Round(map, enemy);
         Assert.False(cards[0].Used);
@@ -190,13 +195,18 @@ public class AbilityTests
     }
 
     // The bomb's first press places it under the player and leaves the card ready; the second
-    // blasts the tiles around it ring by ring, hurting the enemy and breaking the metal crate.
-    [Fact]
-    public void StinkBombIsPlacedThenDetonatedBreakingCratesAndHurtingEnemies()
+    // blasts the tiles around it ring by ring, hurting the enemy and breaking the metal crate,
+    // out to the last ring of its range (an enemy two tiles off is inside a range of 7 only).
+    [Theory]
+    [InlineData(5, 100)]
+    [InlineData(7, 89)]
+    public void StinkBombIsPlacedThenDetonatedBreakingCratesAndHurtingEnemies(int range, int farHealth)
     {
         var map = Map();
+        var far = Enemy(map, new Vector2(3, 1), 100, 1, false);
+        far.NumPatrolCells = 0;
         var bomb = AbilityPrefab<StinkBombAbility>(3, 0);
-        bomb.TileRange = 5;
+        bomb.TileRange = range;
         bomb.Damage = 11;
         bomb.Bomb = Engine.MakePrefab(new GameObject("Bomb"));
         bomb.ExplosionEffect = Engine.MakePrefab(new GameObject("Explosion"));
@@ -222,6 +232,7 @@ public class AbilityTests
 
         Assert.Null(GameObject.Find("Bomb(Clone)"));
         Assert.Equal(89, enemy.CharacterHP.GetCurrentHealth());
+        Assert.Equal(farHealth, far.CharacterHP.GetCurrentHealth());
         Assert.False(crate.MetalCrate);
         Assert.Equal(1, PlayerPrefs.GetInt("LootedAmount"));
         Assert.Equal("14/20", map.player.TechPoints.text);

@@ -423,7 +423,9 @@ public class CharacterStateController : MonoBehaviour
 			else
 			{
 				// A foe at a back location only counts when this character faces that side. Only
-				// the first foe in that list is checked for the direction it faces.
+				// the first foe in that list is checked for the direction it faces. Combat already
+				// under way goes on only with a targeted foe still at a back location.
+				isInCombat = isInCombat && targetFoe != null && (adjacentFoesByLocation[(int)EnemyDetector.FoeLocation.BACK_LEFT].Contains(targetFoe) || adjacentFoesByLocation[(int)EnemyDetector.FoeLocation.BACK_RIGHT].Contains(targetFoe));
 				if(adjacentFoesByLocation[(int)EnemyDetector.FoeLocation.BACK_LEFT].Count > 0 &&IsFacingLeft())
 				{
 					if(attackEnemiesFacingAway || !adjacentFoesByLocation[(int)EnemyDetector.FoeLocation.BACK_LEFT][0].IsFacingLeft())
@@ -485,11 +487,11 @@ public class CharacterStateController : MonoBehaviour
         if (Sprite != null)
         {
 			// A lower y gives a higher order, so characters further down the screen draw in front.
-			// For example, y 2.4 gives -(102.4), which rounds to -102.
-			Sprite.sortingOrder = Mathf.RoundToInt(-(gameObject.transform.position.y + 100));
+			// For example, y 2.4 gives -240.
+			Sprite.sortingOrder = Mathf.RoundToInt(-(gameObject.transform.position.y) * 100);
         }
 
-		// The shadow uses a different scale: y 2.4 gives -240.
+		// The shadow uses the same scale.
 		Shadow.sortingOrder = Mathf.RoundToInt(-(gameObject.transform.position.y) * 100);
 	}
 }

@@ -499,7 +499,7 @@ public class EnemyStateController : CharacterStateController
 			alertState = AlertState.ATTACK;
 			MovementEnded(false);
 
-		} else if (!stealthMission && alertState == AlertState.SEARCH || alertState == AlertState.ALERT) {
+		} else if (!stealthMission && (alertState == AlertState.SEARCH || alertState == AlertState.ALERT)) {
 			PlayerStateController.Player.PlayerSpotted = true;
 			alertState = AlertState.SEARCH;
 
@@ -938,7 +938,7 @@ public class EnemyStateController : CharacterStateController
 		// The damage text lives under the canvas, not the enemy, so its UI root is destroyed
 		// separately.
 		Destroy(DamageText.transform.parent.gameObject);
-		Destroy(deathParticles);
+		Destroy(deathParticles.gameObject);
 		Destroy(gameObject);
 
 	}
