@@ -110,6 +110,21 @@ public class FrontTests
     }
 
     [Fact]
+    public void ATrackAskedForDuringACrossFadeIsTheOneLeftPlaying()
+    {
+        Engine.Reset();
+        var audio = StartManagers();
+        audio.SwitchMusicTrack(AudioControl.MusicType.STEALTH_SCHOOL);
+        Engine.Step(1f);
+        audio.SwitchMusicTrack(AudioControl.MusicType.COMBAT_SCHOOL, 0.5f);
+        for (int i = 0; i < 90; i++)
+            Engine.Step();
+        Assert.Equal("Music/Combat", audio.SecondarySource.clip.name);
+        Assert.Equal(1f, audio.SecondarySource.volume);
+        Assert.Equal(0f, audio.AudioSourceOBJ.volume);
+    }
+
+    [Fact]
     public void ChosenLanguageIsSavedAndShownByLabelsObjectivesAndImages()
     {
         Engine.Reset();

@@ -104,6 +104,7 @@ public class AudioControl : MonoBehaviour {
     /// fades wait until then.
     /// </summary>
     private float switchTime = 0;
+    private Coroutine fade;
 
     private AudioClip menu;
     private AudioClip school;
@@ -356,7 +357,7 @@ public class AudioControl : MonoBehaviour {
         // in silence.
         currentMusicType = type;
         // The new clip always goes on the silent source. FadeTracks then swaps which source is
-        // audible.
+        // audible; a fade still running is stopped first, so the swap happens once.
         if (!secondaryActive)
         {
             if (SecondarySource.clip != toPlay || fordce || NewMission)
@@ -376,7 +377,9 @@ public class AudioControl : MonoBehaviour {
         // NewMission is consumed by a single switch.
         NewMission = false;
 
-        StartCoroutine(FadeTracks(fadeTime, vol));
+        if (fade != null)
+            StopCoroutine(fade);
+        fade = StartCoroutine(FadeTracks(fadeTime, vol));
     }
 
     /// <summary>

@@ -92,6 +92,7 @@ namespace UnityEngine
             return co;
         }
         public void StopCoroutine(string methodName) { Stop(c => c.methodName == methodName); }
+        public void StopCoroutine(Coroutine routine) { Stop(c => c == routine); }
         public void StopAllCoroutines() { Stop(c => true); }
         void Stop(Func<Coroutine, bool> which)
         {
