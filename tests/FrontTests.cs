@@ -292,6 +292,20 @@ public class FrontTests
         StepUntil(() => Application.loadedLevelName == "GumballHQ");
     }
 
+    [Fact]
+    public void ALoadAttachedByTheComicHoldsTheCoverThenTakesItAwayOnce()
+    {
+        Engine.Reset();
+        var comic = StartComic("Comic1_Intro", 1, "MainInGame", out _);
+        comic.NextButton.onClick.Invoke();
+        StepUntil(() => Application.loadedLevelName == "MainInGame");
+        float loaded = Time.time;
+        StepUntil(() => !Loading.Singleton.gameObject.activeSelf);
+        // Held 0.4 s from the scene's release, then 1.5 s to leave.
+        Assert.True(Time.time - loaded > 1.8f);
+        Assert.Equal(2160f, Loading.Singleton.MainScreen.sizeDelta.y);
+    }
+
     // ---- web pages and promotions ----
 
     [Fact]

@@ -104,8 +104,8 @@ public class Loading : MonoBehaviour
     }
 
     /// <summary>
-    /// Covers a load started elsewhere. LevelToLoad becomes null, so Update never checks tutorials
-    /// for it, and AnimateScreen takes the DontLoad branch.
+    /// Covers a load started elsewhere. LevelToLoad becomes null and AnimateScreen takes the
+    /// DontLoad branch, which waits for the load and animates out; Update leaves it alone.
     /// </summary>
     public void AttachToExistingAsyncLoad(string LevelName, AsyncOperation asyncLoad)
     {
@@ -249,10 +249,10 @@ public class Loading : MonoBehaviour
 
     void Update()
     {
-        // async is cleared at once, so this runs once per finished load. For MainInGame, any
-        // unseen tutorial (flag 0) that matches the gadget or a boss objective loads additively,
-        // and AnimateOut waits for it.
-        if (async != null && async.isDone)
+        // async is cleared at once, so this runs once per load that Load started. For MainInGame,
+        // any unseen tutorial (flag 0) that matches the gadget or a boss objective loads
+        // additively, and AnimateOut waits for it.
+        if (!DontLoad && async != null && async.isDone)
         {
             async = null;
 
