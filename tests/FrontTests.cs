@@ -306,6 +306,39 @@ public class FrontTests
         Assert.Equal(2160f, Loading.Singleton.MainScreen.sizeDelta.y);
     }
 
+    // ---- character animation ----
+
+    [Fact]
+    public void AnAnimationSwitchedToKeepsItsParticleLayerOrderAndOthersSortByHeight()
+    {
+        Engine.Reset();
+        var character = Inactive("Character");
+        character.transform.position = new Vector3(0, 2.5f, 0);
+        var animator = character.AddComponent<Animator>();
+        var chooser = character.AddComponent<BakedAnimChooser>();
+        chooser.animationNames = new[] { "Idle", "Sparkle" };
+        chooser.animationObjects = chooser.animationNames.Select(n => Child(character, n)).ToArray();
+        foreach (var anim in chooser.animationObjects)
+        {
+            anim.AddComponent<Animator>();
+            anim.AddComponent<MeshRenderer>().sortingOrder = 500;
+            var clip = anim.AddComponent<GAF.Core.GAFMovieClip>().settings;
+            clip.spriteLayerValue = 500;
+            clip.spriteLayerID = SortingLayer.NameToID(anim.name == "Sparkle" ? "ParticleLayer" : "Default");
+        }
+        character.SetActive(true);
+
+        foreach (var anim in chooser.animationObjects)
+        {
+            animator.Play(anim.name);
+            chooser.updateToFrameAnimatorWithRefresh(0);
+            Engine.Step();
+            Assert.True(anim.activeSelf);
+        }
+        Assert.Equal(-225, chooser.animationObjects[0].GetComponent<MeshRenderer>().sortingOrder);
+        Assert.Equal(500, chooser.animationObjects[1].GetComponent<MeshRenderer>().sortingOrder);
+    }
+
     // ---- web pages and promotions ----
 
     [Fact]

@@ -266,7 +266,7 @@ public class BakedAnimChooser : MonoBehaviour {
 
                     activeAnim = animationLookup[clipName];
                     GAFBaseClip clip = activeAnim.GetComponent<GAFBaseClip>();
-                    if (clip.settings.spriteLayerID != floorLayer)
+                    if (clip.settings.spriteLayerID != floorLayer && clip.settings.spriteLayerID != particleLayer)
                     {
                         int newLayer = 0;
                         if (Character)
