@@ -318,6 +318,29 @@ public class ObjectiveTests
         }
     }
 
+    // The first try is lost and the retry begins the mission again: its success pays the gold,
+    // and only a later run of the same mission pays none.
+    [Fact]
+    public void AStealthMissionLostOnceStillPaysItsGoldWhenTheRetrySucceeds()
+    {
+        Engine.Reset();
+        var objective = Stealth();
+        var m = Begin(objective, objective, 1, flow => Combat());
+        ObjectiveController.Singleton.ResetObjectives();
+        ObjectiveController.Singleton.BeginMission();
+        for (int i = 0; i < 15; i++)
+            Engine.Step(0.1f);
+        foreach (var node in Object.FindObjectsOfType<StealthMissionNode>())
+        {
+            node.Collect();
+            Engine.Step(0.1f);
+        }
+        AssertCompleted(m);
+        Assert.StartsWith("+10 ", m.Complete.GoldReward.text);
+        objective.MissionStart();
+        Assert.Equal(0, objective.GoldReward);
+    }
+
     [Fact]
     public void ABriefcaseCountsWhenItsIconLandsOnTheCounter()
     {

@@ -20,15 +20,11 @@ public class StealthMissionObjective : CollectObjective
 
         NumberToCollect = nodes.Length;
 
-        // Gold is paid only on the first run. The saved key marks this mission as already
-        // rewarded, and the reward drops to zero.
+        // Gold is paid only on the first success. The key saved on completion marks this mission
+        // as already rewarded, and the reward drops to zero.
         if(PlayerPrefs.HasKey("Stealth_" + CurrentMission))
         {
             GoldReward = 0;
-        }
-        else
-        {
-            PlayerPrefs.SetInt("Stealth_" + CurrentMission, GoldReward);
         }
     }
 
@@ -43,6 +39,8 @@ public class StealthMissionObjective : CollectObjective
             }
 
             numberCollected = 0;
+            if (!PlayerPrefs.HasKey("Stealth_" + CurrentMission))
+                PlayerPrefs.SetInt("Stealth_" + CurrentMission, GoldReward);
 
             return true;
         }
