@@ -372,6 +372,36 @@ public class ObjectiveTests
         AssertCompleted(m);
     }
 
+    // A count that lands past the target (an icon worth more than the items left) completes it;
+    // a prompt shown again is not cut short by the last one's fade.
+    [Fact]
+    public void CountsLandingInTurnPromptEachTimeAndAnOvershootCompletes()
+    {
+        Engine.Reset();
+        var objective = new GameObject("Objective").AddComponent<CollectObjective>();
+        objective.SpawnObjectives = false;
+        var m = Begin(objective, objective, 4);
+        var go = new GameObject("ObjectivePopUp");
+        go.SetActive(false);
+        go.transform.SetParent(m.Counter.transform);
+        var popUp = TutorialTests.Fill(go.AddComponent<ObjectivePopUp>());
+        popUp.MissionTextObject = TutorialTests.Fill(Add<MissionText>(go.transform, "MissionText"));
+        var prompt = popUp.LeftPopUp.gameObject.AddComponent<CanvasGroup>();
+        popUp.SetupPopUp();
+        m.Loot.PopUp = popUp;
+
+        m.Loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
+        Engine.Step(2f);
+        m.Loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
+        Engine.Step(2f);
+        Engine.Step(0.2f);
+        Assert.Equal("2/4", popUp.LeftText.text);
+        Assert.Equal(1f, prompt.alpha);
+
+        m.Loot.IncrementLootValue(3, LootCollected.LootType.BRIEFCASE);
+        AssertCompleted(m);
+    }
+
     [Fact]
     public void AKeyCardOpensALockedDoor()
     {

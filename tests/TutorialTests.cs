@@ -13,7 +13,7 @@ public class TutorialTests
     }
 
     // Gives each unset UI field of a component a child of its own, as the scene's hierarchy would.
-    static T Fill<T>(T c) where T : Component
+    internal static T Fill<T>(T c) where T : Component
     {
         foreach (var f in typeof(T).GetFields())
         {

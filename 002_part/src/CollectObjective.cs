@@ -9,7 +9,7 @@ public class CollectObjective : Objective
 
     public override bool CheckObjectiveComplete()
     {
-        if (numberCollected == NumberToCollect)
+        if (numberCollected >= NumberToCollect)
         {
             numberCollected = 0;
             return true;
@@ -55,8 +55,6 @@ public class CollectObjective : Objective
 
     public override int IncrementCompletion(int value)
     {
-        // Nothing caps the count; once it passes NumberToCollect, the exact check in
-        // CheckObjectiveComplete no longer fires.
         numberCollected += value;
         return numberCollected;
 

@@ -112,7 +112,7 @@ public class ObjectivePopUp : MonoBehaviour
          // Bobs 100 units up and back every half second, repeating until the next call kills it.
          LeftPopUp.DOAnchorPos (punch, 0.5f).SetLoops (-1, LoopType.Yoyo);
 
-         Sequence seq = DOTween.Sequence ();
+         Sequence seq = DOTween.Sequence ().SetTarget (LeftPopUp);
          seq.AppendInterval (1.0f);
          seq.Append (canvas.DOFade (1, 0.2f));
          seq.Append (LeftPopUp.DOScale (Vector3.one, 0.4f));
@@ -163,7 +163,7 @@ public class ObjectivePopUp : MonoBehaviour
          punch.y += 100;
          LeftPopUp.DOAnchorPos (punch, 0.5f).SetLoops (-1, LoopType.Yoyo);
 
-         Sequence seq = DOTween.Sequence ();
+         Sequence seq = DOTween.Sequence ().SetTarget (LeftPopUp);
          // The lead-in is 0.25 s here, so this prompt completes after about 2.75 s rather than 3.5
          // s.
          seq.AppendInterval (0.25f);

@@ -226,6 +226,12 @@ namespace DG.Tweening
             return t.SetLoops(p.loops, p.loopType);
         }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onComplete = action;
