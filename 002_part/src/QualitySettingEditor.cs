@@ -13,6 +13,7 @@ public class QualitySettingEditor : MonoBehaviour {
         {
             if (qualityLevel.ToLower().Contains("fastest"))
             {
+                QualitySettings.SetQualityLevel(System.Array.IndexOf(qualityLevels, qualityLevel));
                 break;
             }
         }

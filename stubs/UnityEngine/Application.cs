@@ -136,5 +136,6 @@ namespace UnityEngine
     {
         public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
         public static int vSyncCount { get; set; } = 1;
+        public static void SetQualityLevel(int index) { } // nothing is rendered
     }
 }
