@@ -110,6 +110,21 @@ public class FrontTests
     }
 
     [Fact]
+    public void ATrackAskedForDuringACrossFadeIsTheOneLeftPlaying()
+    {
+        Engine.Reset();
+        var audio = StartManagers();
+        audio.SwitchMusicTrack(AudioControl.MusicType.STEALTH_SCHOOL);
+        Engine.Step(1f);
+        audio.SwitchMusicTrack(AudioControl.MusicType.COMBAT_SCHOOL, 0.5f);
+        for (int i = 0; i < 90; i++)
+            Engine.Step();
+        Assert.Equal("Music/Combat", audio.SecondarySource.clip.name);
+        Assert.Equal(1f, audio.SecondarySource.volume);
+        Assert.Equal(0f, audio.AudioSourceOBJ.volume);
+    }
+
+    [Fact]
     public void ChosenLanguageIsSavedAndShownByLabelsObjectivesAndImages()
     {
         Engine.Reset();
@@ -275,6 +290,53 @@ public class FrontTests
 
         comic.NextButton.onClick.Invoke();
         StepUntil(() => Application.loadedLevelName == "GumballHQ");
+    }
+
+    [Fact]
+    public void ALoadAttachedByTheComicHoldsTheCoverThenTakesItAwayOnce()
+    {
+        Engine.Reset();
+        var comic = StartComic("Comic1_Intro", 1, "MainInGame", out _);
+        comic.NextButton.onClick.Invoke();
+        StepUntil(() => Application.loadedLevelName == "MainInGame");
+        float loaded = Time.time;
+        StepUntil(() => !Loading.Singleton.gameObject.activeSelf);
+        // Held 0.4 s from the scene's release, then 1.5 s to leave.
+        Assert.True(Time.time - loaded > 1.8f);
+        Assert.Equal(2160f, Loading.Singleton.MainScreen.sizeDelta.y);
+    }
+
+    // ---- character animation ----
+
+    [Fact]
+    public void AnAnimationSwitchedToKeepsItsParticleLayerOrderAndOthersSortByHeight()
+    {
+        Engine.Reset();
+        var character = Inactive("Character");
+        character.transform.position = new Vector3(0, 2.5f, 0);
+        var animator = character.AddComponent<Animator>();
+        var chooser = character.AddComponent<BakedAnimChooser>();
+        chooser.animationNames = new[] { "Idle", "Sparkle" };
+        chooser.animationObjects = chooser.animationNames.Select(n => Child(character, n)).ToArray();
+        foreach (var anim in chooser.animationObjects)
+        {
+            anim.AddComponent<Animator>();
+            anim.AddComponent<MeshRenderer>().sortingOrder = 500;
+            var clip = anim.AddComponent<GAF.Core.GAFMovieClip>().settings;
+            clip.spriteLayerValue = 500;
+            clip.spriteLayerID = SortingLayer.NameToID(anim.name == "Sparkle" ? "ParticleLayer" : "Default");
+        }
+        character.SetActive(true);
+
+        foreach (var anim in chooser.animationObjects)
+        {
+            animator.Play(anim.name);
+            chooser.updateToFrameAnimatorWithRefresh(0);
+            Engine.Step();
+            Assert.True(anim.activeSelf);
+        }
+        Assert.Equal(-225, chooser.animationObjects[0].GetComponent<MeshRenderer>().sortingOrder);
+        Assert.Equal(500, chooser.animationObjects[1].GetComponent<MeshRenderer>().sortingOrder);
     }
 
     // ---- web pages and promotions ----

@@ -318,6 +318,29 @@ public class ObjectiveTests
         }
     }
 
+    // The first try is lost and the retry begins the mission again: its success pays the gold,
+    // and only a later run of the same mission pays none.
+    [Fact]
+    public void AStealthMissionLostOnceStillPaysItsGoldWhenTheRetrySucceeds()
+    {
+        Engine.Reset();
+        var objective = Stealth();
+        var m = Begin(objective, objective, 1, flow => Combat());
+        ObjectiveController.Singleton.ResetObjectives();
+        ObjectiveController.Singleton.BeginMission();
+        for (int i = 0; i < 15; i++)
+            Engine.Step(0.1f);
+        foreach (var node in Object.FindObjectsOfType<StealthMissionNode>())
+        {
+            node.Collect();
+            Engine.Step(0.1f);
+        }
+        AssertCompleted(m);
+        Assert.StartsWith("+10 ", m.Complete.GoldReward.text);
+        objective.MissionStart();
+        Assert.Equal(0, objective.GoldReward);
+    }
+
     [Fact]
     public void ABriefcaseCountsWhenItsIconLandsOnTheCounter()
     {
@@ -346,6 +369,36 @@ public class ObjectiveTests
             Assert.False(icon);
         }
         Assert.Equal("2 / 2", m.Counter.text);
+        AssertCompleted(m);
+    }
+
+    // A count that lands past the target (an icon worth more than the items left) completes it;
+    // a prompt shown again is not cut short by the last one's fade.
+    [Fact]
+    public void CountsLandingInTurnPromptEachTimeAndAnOvershootCompletes()
+    {
+        Engine.Reset();
+        var objective = new GameObject("Objective").AddComponent<CollectObjective>();
+        objective.SpawnObjectives = false;
+        var m = Begin(objective, objective, 4);
+        var go = new GameObject("ObjectivePopUp");
+        go.SetActive(false);
+        go.transform.SetParent(m.Counter.transform);
+        var popUp = TutorialTests.Fill(go.AddComponent<ObjectivePopUp>());
+        popUp.MissionTextObject = TutorialTests.Fill(Add<MissionText>(go.transform, "MissionText"));
+        var prompt = popUp.LeftPopUp.gameObject.AddComponent<CanvasGroup>();
+        popUp.SetupPopUp();
+        m.Loot.PopUp = popUp;
+
+        m.Loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
+        Engine.Step(2f);
+        m.Loot.IncrementLootValue(1, LootCollected.LootType.BRIEFCASE);
+        Engine.Step(2f);
+        Engine.Step(0.2f);
+        Assert.Equal("2/4", popUp.LeftText.text);
+        Assert.Equal(1f, prompt.alpha);
+
+        m.Loot.IncrementLootValue(3, LootCollected.LootType.BRIEFCASE);
         AssertCompleted(m);
     }
 
