@@ -487,11 +487,11 @@ public class CharacterStateController : MonoBehaviour
         if (Sprite != null)
         {
 			// A lower y gives a higher order, so characters further down the screen draw in front.
-			// For example, y 2.4 gives -240.
-			Sprite.sortingOrder = Mathf.RoundToInt(-(gameObject.transform.position.y) * 100);
+			// For example, y 2.4 gives -(102.4), which rounds to -102.
+			Sprite.sortingOrder = Mathf.RoundToInt(-(gameObject.transform.position.y + 100));
         }
 
-		// The shadow uses the same scale.
+		// The shadow uses a different scale: y 2.4 gives -240.
 		Shadow.sortingOrder = Mathf.RoundToInt(-(gameObject.transform.position.y) * 100);
 	}
 }
