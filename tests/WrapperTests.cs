@@ -4,7 +4,7 @@ using Xunit;
 public class WrapperTests
 {
     [Fact]
-    public void DumpGameObjectHidesTheAdButtonsAnywhereInTheTree()
+    public void HideAdButtonsHidesThemAnywhereInTheTree()
     {
         Engine.Reset();
         var root = new GameObject("Menu");
@@ -17,7 +17,7 @@ public class WrapperTests
         var play = new GameObject("PlayButton");
         play.transform.SetParent(panel.transform);
 
-        Extra.Wrapper.DumpGameObject(root);
+        Extra.Wrapper.HideAdButtons(root);
 
         Assert.False(moreGames.activeSelf);
         Assert.False(terms.activeSelf);

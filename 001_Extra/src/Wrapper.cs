@@ -4,22 +4,21 @@ namespace Extra
 {
 	public class Wrapper
 	{
-		public static void DumpGameObject( MonoBehaviour inMonoBehaviour )
+		public static void HideAdButtons( MonoBehaviour inMonoBehaviour )
 		{
 			// The walk starts at the object the script is attached to, so only that object and its
 			// descendants are checked.
-			GameObject inGameObject = inMonoBehaviour.gameObject;
-			DumpGameObject( inGameObject, "" );
-		} // DumpGameObject
+			HideAdButtons( inMonoBehaviour.gameObject, "" );
+		} // HideAdButtons
 		
-		public static void DumpGameObject( GameObject gameObject )
+		public static void HideAdButtons( GameObject gameObject )
 		{
-			DumpGameObject( gameObject, "" );
-		} // DumpGameObject
+			HideAdButtons( gameObject, "" );
+		} // HideAdButtons
 		
-		public static bool DumpGameObject( GameObject gameObject , string indent )
+		public static bool HideAdButtons( GameObject gameObject , string indent )
 		{
-			bool reserved=false;
+			bool hideParent=false;
 
 			// this is ad buttons content
 			if( gameObject.name.Equals("PrivacyPolicyLayoutButton")) {
@@ -41,13 +40,13 @@ namespace Extra
 			// Children are still walked after this object is deactivated, so matching buttons
 			// deeper in the tree are hidden too.
 			foreach (Transform child in gameObject.transform) {
-				if( DumpGameObject( child.gameObject , indent + "  " ) ) {
+				if( HideAdButtons( child.gameObject , indent + "  " ) ) {
 					gameObject.SetActive( false );
 				}
 			} // foreach
 
-			return reserved;
-		} // DumpGameObject
+			return hideParent;
+		} // HideAdButtons
 
 	} // Wrapper
 
