@@ -24,9 +24,9 @@ public class ObjectiveSpawner : MonoBehaviour {
                 {
                     prefab = ObjectiveController.Singleton.CurrentObjective;
                 }
-                Objective newObjectives = (Objective)Instantiate((Objective)prefab, transform.position, Quaternion.identity);
-                newObjectives.transform.SetParent(gameObject.transform);
-                newObjectives.gameObject.SetActive(true);
+                Objective newObjective = Instantiate(prefab, transform.position, Quaternion.identity);
+                newObjective.transform.SetParent(gameObject.transform);
+                newObjective.gameObject.SetActive(true);
 
                 // Tutorial objectives stay visible regardless of room state.
                 if (!(ObjectiveController.Singleton.CurrentObjective is TutorialObjective))
@@ -44,7 +44,7 @@ public class ObjectiveSpawner : MonoBehaviour {
                     }
 
                     //make the objective invisible if its parent dungeon piece isnt revealed
-                    SpriteRenderer[] renderers = newObjectives.GetComponentsInChildren<SpriteRenderer>(true);
+                    SpriteRenderer[] renderers = newObjective.GetComponentsInChildren<SpriteRenderer>(true);
                     foreach (SpriteRenderer renderer in renderers)
                     {
                         // Alpha 0 hides the item without disabling it, so it can be faded in when
@@ -58,12 +58,12 @@ public class ObjectiveSpawner : MonoBehaviour {
                 if (!ObjectiveController.Singleton.CurrentObjective.Walkable)
                 {
                     // Blocks the pathfinding node under the item so units cannot path through it.
-                    AstarPath.active.GetNearest(newObjectives.transform.position).node.Walkable = false;
+                    AstarPath.active.GetNearest(newObjective.transform.position).node.Walkable = false;
                 }
 
                 // Removes only the Objective component; the spawned GameObject and its renderers
                 // remain in the level.
-                Destroy(newObjectives);
+                Destroy(newObjective);
             }
             else
             {
