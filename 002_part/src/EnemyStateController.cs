@@ -283,11 +283,11 @@ public class EnemyStateController : CharacterStateController
 			// A candidate scores by how far its walked length strays from its ideal length, and
 			// the lowest score wins. The first success is always taken because patrolPath is still
 			// null.
-			var v = Mathf.Abs(p.actualLength - p.idealLength);
+			var lengthError = Mathf.Abs(p.actualLength - p.idealLength);
 
-			if (patrolPath == null || v < bestLength)
+			if (patrolPath == null || lengthError < bestLength)
 			{
-				bestLength = v;
+				bestLength = lengthError;
 				patrolPath = p;
 			}
 		}
@@ -316,9 +316,9 @@ public class EnemyStateController : CharacterStateController
 		}
 
 
-		PathFollower mv = GetComponent<PathFollower>();
-		if (mv != null) {
-			mv.PauseForTutorial = true;
+		PathFollower follower = GetComponent<PathFollower>();
+		if (follower != null) {
+			follower.PauseForTutorial = true;
 		}
 
 		if (ObjectiveController.Singleton && !(ObjectiveController.Singleton.CurrentObjective is StealthMissionObjective)) {
@@ -330,9 +330,9 @@ public class EnemyStateController : CharacterStateController
 	{
 		targetFoe = PlayerStateController.Player;
 
-		Canvas[] tempCanvases = (Canvas[])FindObjectsOfType(typeof(Canvas));
+		Canvas[] canvases = (Canvas[])FindObjectsOfType(typeof(Canvas));
 		Canvas nonEnemyCanvas = null;
-		foreach(Canvas canvas in tempCanvases)
+		foreach(Canvas canvas in canvases)
 		{
 			// A canvas tagged MainCanvas must exist, or the parenting below fails.
 			if(canvas.tag == "MainCanvas")
@@ -340,17 +340,17 @@ public class EnemyStateController : CharacterStateController
 				nonEnemyCanvas = canvas;
 			}
 		}
-		RectTransform EnemyUI = (RectTransform)Object.Instantiate(EnemyUIPrefab);
+		RectTransform EnemyUI = Object.Instantiate(EnemyUIPrefab);
 		// The child count is read before the new UI is parented, so the loop never visits it. If
 		// several children are tagged EnemyUI, the last one wins.
 		int nonEnemyChildCount = nonEnemyCanvas.transform.childCount;
 		EnemyUI.SetParent(nonEnemyCanvas.transform);
 		for(int i = 0; i < nonEnemyChildCount; i++)
 		{
-			Transform currentEnemy = nonEnemyCanvas.transform.GetChild(i);
-			if(currentEnemy.tag == "EnemyUI")
+			Transform child = nonEnemyCanvas.transform.GetChild(i);
+			if(child.tag == "EnemyUI")
 			{
-				EnemyUI.SetParent(currentEnemy);
+				EnemyUI.SetParent(child);
 			}
 		}
 		EnemyUI.localPosition = Vector3.zero;
@@ -389,10 +389,10 @@ public class EnemyStateController : CharacterStateController
 
 		base.Start();
 
-		TaggedDungeonPiece p = GetComponentInParent<TaggedDungeonPiece>();
+		TaggedDungeonPiece piece = GetComponentInParent<TaggedDungeonPiece>();
 		// Enemies in unrevealed pieces are made transparent, deactivated and not registered.
 		// DogSpawner instances are never registered here either.
-		if (p && !p.revealed) {
+		if (piece && !piece.revealed) {
 			// hide
 			var renderers = GetComponentsInChildren<SpriteRenderer>();
 			foreach(var s in renderers) {
@@ -405,9 +405,9 @@ public class EnemyStateController : CharacterStateController
 		}
 
 		if(ObjectiveController.Singleton.CurrentObjective is BossObjective){
-			GameObject tempObject = (GameObject) Object.Instantiate(((BossObjective)ObjectiveController.Singleton.CurrentObjective).EliteIcon);
-			tempObject.transform.SetParent(transform);
-			tempObject.transform.localPosition = new Vector3(-0.63f,0f,0f);
+			GameObject eliteIcon = Object.Instantiate(((BossObjective)ObjectiveController.Singleton.CurrentObjective).EliteIcon);
+			eliteIcon.transform.SetParent(transform);
+			eliteIcon.transform.localPosition = new Vector3(-0.63f,0f,0f);
 		}
 	}
 
@@ -697,9 +697,9 @@ public class EnemyStateController : CharacterStateController
 					attack = statusEffects.Attack;
 
 					var level = ObjectiveController.Singleton.ChapterIndex;
-					float damageY = Stats[level].AttackDamage;
+					float attackDamage = Stats[level].AttackDamage;
 
-					damageY *= statusEffects.Weakness;
+					attackDamage *= statusEffects.Weakness;
 
 					if (statusEffects.Miss) {
 						PlayerStateController.Player.DamageText.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.MISS, PlayerStateController.Player.DamageText, true);
@@ -898,7 +898,7 @@ public class EnemyStateController : CharacterStateController
 
 	IEnumerator DeathAnimation()
 	{
-		ParticleSystem deathParticles = (ParticleSystem)Instantiate(DeathParticles);
+		ParticleSystem deathParticles = Instantiate(DeathParticles);
 		deathParticles.transform.SetParent(gameObject.transform);
 		deathParticles.transform.localPosition = Vector2.zero;
 		deathParticles.transform.SetParent(null);
