@@ -68,7 +68,7 @@ public class LootableObjectSpawner : MonoBehaviour {
 					if (placeObject) {
 						// Picks one of LootableObjects uniformly; an empty array makes
 						// Random.Range return 0 and the index throws.
-						LootableObject newObj = Instantiate (LootableObjects[Random.Range(0, LootableObjects.Length)], pos, Quaternion.identity) as LootableObject;
+						LootableObject newObj = Instantiate (LootableObjects[Random.Range(0, LootableObjects.Length)], pos, Quaternion.identity);
 						SpriteRenderer newObjSprite = newObj.GetComponent<SpriteRenderer> ();
 						SetParent(newObj.transform);
 						// Z is forced to 0 after parenting so every spawn shares one sprite plane.
