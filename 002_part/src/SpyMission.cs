@@ -24,15 +24,15 @@ public class SpyMission : MonoBehaviour
     /// </summary>
     public void SaveMissionDetails()
     {
-        JSONObject jSONObject = new JSONObject();
-        jSONObject.Add("Difficulty", Difficulty);
-        jSONObject.Add("SecondsToComplete", SecondsToComplete);
-        jSONObject.Add("GoldReward", GoldReward);
-        jSONObject.Add("XPReward", XPReward);
-        jSONObject.Add("OddsOfSuccess", OddsOfSuccess);
-        jSONObject.Add("MissionTitle", MissionTitle);
-        jSONObject.Add("MissionDescription", MissionDescription);
-        PlayerPrefs.SetString("SpyMission" + MissionIndex, jSONObject.ToString());
+        JSONObject json = new JSONObject();
+        json.Add("Difficulty", Difficulty);
+        json.Add("SecondsToComplete", SecondsToComplete);
+        json.Add("GoldReward", GoldReward);
+        json.Add("XPReward", XPReward);
+        json.Add("OddsOfSuccess", OddsOfSuccess);
+        json.Add("MissionTitle", MissionTitle);
+        json.Add("MissionDescription", MissionDescription);
+        PlayerPrefs.SetString("SpyMission" + MissionIndex, json.ToString());
     }
 
     /// <summary>
@@ -41,7 +41,7 @@ public class SpyMission : MonoBehaviour
     /// </summary>
     public void LoadMission()
     {
-        JSONObject jSONObject = JSONObject.Parse(PlayerPrefs.GetString("SpyMission" + MissionIndex));
-        MissionTitle = jSONObject.GetString("MissionTitle");
+        JSONObject json = JSONObject.Parse(PlayerPrefs.GetString("SpyMission" + MissionIndex));
+        MissionTitle = json.GetString("MissionTitle");
     }
 }
