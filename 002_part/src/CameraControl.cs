@@ -249,13 +249,13 @@ public class CameraControl : MonoBehaviour {
 
 				// Scaling the distance to a 1080-wide reference gives the same pinch the same
 				// value on any screen. Only its direction against the last frame decides zoomIn.
-				float midpointDist = Vector2.Distance(touchZero.position, touchOne.position) * 1080/Screen.width;
-				if(midpointDist < previousTouchDist){
+				float touchDist = Vector2.Distance(touchZero.position, touchOne.position) * 1080/Screen.width;
+				if(touchDist < previousTouchDist){
 					zoomIn = false;
 				}else{
 					zoomIn = true;
 				}
-				previousTouchDist = midpointDist;
+				previousTouchDist = touchDist;
 
 				deltaMagnitudeDiff = prevTouchDeltaMag - touchDeltaMag;
 				deltaMagnitudeDiff = deltaMagnitudeDiff * touchSensitivity;
