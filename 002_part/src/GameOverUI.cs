@@ -83,7 +83,7 @@ public class GameOverUI : MonoBehaviour
         // total plus this mission's count.
         int[] gemTotal = LootCollected.Singleton.GetGemTotalRun(true);
         int[] increaseGemTotal = LootCollected.Singleton.GetGemValuesCurrentMission();
-        UIAlphaAtlasFixup Fix = GetComponentInParent<UIAlphaAtlasFixup>();
+        UIAlphaAtlasFixup alphaFixup = GetComponentInParent<UIAlphaAtlasFixup>();
 
         for (int i = 0; i < GemText.Length; i++)
         {
@@ -93,7 +93,7 @@ public class GameOverUI : MonoBehaviour
             {
                 GemIncreaseText[i].text = string.Empty;
                 GemText[i].text = string.Empty;
-                Fix.SetSprite(GemText[i].GetComponentInParent<Image>(), ZeroCollectedImages[0]);
+                alphaFixup.SetSprite(GemText[i].GetComponentInParent<Image>(), ZeroCollectedImages[0]);
 
             }
             else
@@ -120,7 +120,7 @@ public class GameOverUI : MonoBehaviour
         {
             SpyCardTotal.text = string.Empty;
             SpyCardIncrease.text = string.Empty;
-            Fix.SetSprite(SpyCardTotal.GetComponentInParent<Image>(), ZeroCollectedImages[1]);
+            alphaFixup.SetSprite(SpyCardTotal.GetComponentInParent<Image>(), ZeroCollectedImages[1]);
         }
         else
         {
@@ -147,7 +147,7 @@ public class GameOverUI : MonoBehaviour
         {
             BluePrintTotal.text = string.Empty;
             BluePrintIncrease.text = string.Empty;
-            Fix.SetSprite(BluePrintTotal.GetComponentInParent<Image>(), ZeroCollectedImages[3]);
+            alphaFixup.SetSprite(BluePrintTotal.GetComponentInParent<Image>(), ZeroCollectedImages[3]);
         }
         else
         {
