@@ -36,8 +36,7 @@ public class UiLoot : MonoBehaviour
         transform.SetParent(pulseTarget);
         GetComponentInParent<UIAlphaAtlasFixup>().UpdateImage(GetComponent<Image>());
         GetComponent<Image>().enabled = true;
-        Camera cam = Camera.main;
-        transform.position = cam.WorldToScreenPoint(pos);
+        transform.position = Camera.main.WorldToScreenPoint(pos);
 
         Vector2 bl = (Vector2)Camera.main.WorldToScreenPoint(new Vector2(bounds.min.x, bounds.max.y));
         Vector2 tr = (Vector2)Camera.main.WorldToScreenPoint(new Vector2(bounds.max.x, bounds.min.y));
