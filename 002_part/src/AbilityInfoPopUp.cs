@@ -15,7 +15,7 @@ public class AbilityInfoPopUp : MonoBehaviour
         public Image Icon;
     }
 
-    public AbilityInfoPopUp.InfoPanel Info;
+    public InfoPanel Info;
 
     public Transform Shine;
 
@@ -32,8 +32,7 @@ public class AbilityInfoPopUp : MonoBehaviour
         this.MainGroup.DOFade(1f, 0.5f);
         this.Info.Title.text = TranslationManager.Singleton.GetTranslatedString(this.currentAbility.AbilityTitle, this.Info.Title, true, -1);
         this.Info.Description.text = TranslationManager.Singleton.GetTranslatedString(this.currentAbility.AbilityHelp, this.Info.Description, false, -1);
-        UIAlphaAtlasFixup componentInParent = this.Info.Icon.GetComponentInParent<UIAlphaAtlasFixup>();
-        componentInParent.SetSprite(this.Info.Icon, this.currentAbility.AbilityUnlockSprite);
+        this.Info.Icon.GetComponentInParent<UIAlphaAtlasFixup>().SetSprite(this.Info.Icon, this.currentAbility.AbilityUnlockSprite);
     }
 
     public void SetCurrentGadget(Gadget g)
