@@ -19,7 +19,7 @@ public class BlueprintSpawnedFromEnemy
 			count = PlayerPrefs.GetInt ("EnemyKillCount");
 		}
 		if (enemyCounts.Contains (count)) {
-			BluePrints newBlueprint = Object.Instantiate(bluePrint, pos, Quaternion.identity) as BluePrints;
+			BluePrints newBlueprint = Object.Instantiate(bluePrint, pos, Quaternion.identity);
 			newBlueprint.ForceSpawn = true;
 			// ForceSpawn is set before Collect so the pickup is collected at once.
 			newBlueprint.Collect ();
