@@ -72,14 +72,14 @@ public class EnemyStatusEffects : MonoBehaviour
         Miss = false;
         Weakness = 1f;
         ShockDamage = false;
-        List<StatusEffect> list = new List<StatusEffect>();
+        List<StatusEffect> expiredEffects = new List<StatusEffect>();
         foreach (StatusEffect currentEffect in currentEffects)
         {
             // Expired effects contribute nothing this turn. Their removal waits until after the
             // loop, since the list can't change during foreach.
             if (currentEffect.NumberOfTurnsForEffect == 0)
             {
-                list.Add(currentEffect);
+                expiredEffects.Add(currentEffect);
                 currentEffect.RemoveEffect();
                 continue;
             }
@@ -111,7 +111,7 @@ public class EnemyStatusEffects : MonoBehaviour
                     break;
             }
         }
-        foreach (StatusEffect expiredEffect in list)
+        foreach (StatusEffect expiredEffect in expiredEffects)
         {
             currentEffects.Remove(expiredEffect);
         }
@@ -121,34 +121,34 @@ public class EnemyStatusEffects : MonoBehaviour
     {
         // Re-adding an active type resets its counter instead of stacking, keeping one entry per
         // type. First throws if no possible effect has that type.
-        StatusEffect statusEffect = currentEffects.Find((StatusEffect item) => item.StatusType == statusType);
-        if ((bool)statusEffect)
+        StatusEffect activeEffect = currentEffects.Find((StatusEffect item) => item.StatusType == statusType);
+        if (activeEffect)
         {
-            statusEffect.ResetTurnCounter();
+            activeEffect.ResetTurnCounter();
             return;
         }
-        StatusEffect statusEffect2 = AllPossibleEffect.First((StatusEffect item) => item.StatusType == statusType);
-        statusEffect2.ResetTurnCounter();
-        statusEffect2.ShowEffectAdded();
-        currentEffects.Add(statusEffect2);
+        StatusEffect newEffect = AllPossibleEffect.First((StatusEffect item) => item.StatusType == statusType);
+        newEffect.ResetTurnCounter();
+        newEffect.ShowEffectAdded();
+        currentEffects.Add(newEffect);
     }
 
     public string AllCurrentEffectNames()
     {
-        string text = string.Empty;
+        string names = string.Empty;
         for (int i = 0; i < currentEffects.Count; i++)
         {
             // Miss and Shock are left out of the names.
             if (!(currentEffects[i] is global::Miss) && !(currentEffects[i] is Shock))
             {
-                text += TranslationManager.Singleton.GetTranslatedString(statusTypeNames[(int)currentEffects[i].StatusType]);
+                names += TranslationManager.Singleton.GetTranslatedString(statusTypeNames[(int)currentEffects[i].StatusType]);
                 if (currentEffects.Count > 1 && i != currentEffects.Count - 1)
                 {
-                    text += ",";
+                    names += ",";
                 }
-                text += " ";
+                names += " ";
             }
         }
-        return text;
+        return names;
     }
 }
