@@ -52,7 +52,7 @@ public class MenuTriggerDetection : MonoBehaviour
             // Stay fires every physics step while the player walks on: one coroutine is enough.
             Closed = false;
             // A UnityEngine.Object cast to bool also treats a destroyed window as absent.
-            if ((bool)ChatWindow)
+            if (ChatWindow)
                 StartCoroutine("OpenChatWindow");
             else
                 StartCoroutine("DisableWindow");
