@@ -34,10 +34,10 @@ public class DefeatEnemiesObjective : Objective
     {
         base.MissionStart();
 
-        RuntimeDungeon ObjectiveScene = GameObject.FindObjectOfType<RuntimeDungeon>();
+        RuntimeDungeon runtimeDungeon = GameObject.FindObjectOfType<RuntimeDungeon>();
         // The true argument includes inactive enemies, so every enemy in the dungeon gets its own
         // Eye copy.
-        EnemyStateController[] enemies = ObjectiveScene.Generator.CurrentDungeon.GetComponentsInChildren<EnemyStateController>(true);
+        EnemyStateController[] enemies = runtimeDungeon.Generator.CurrentDungeon.GetComponentsInChildren<EnemyStateController>(true);
 
         foreach (EnemyStateController enemy in enemies)
         {
