@@ -145,8 +145,7 @@ public class PlayerStateController : CharacterStateController
                 CharacterHP.SetUpHealthDisplay();
             }
 
-            var gadget = GadgetImage.GetComponentInParent<UIAlphaAtlasFixup>();
-            gadget.SetSprite(GadgetImage, equippedGadget.GadgetIcon);
+            GadgetImage.GetComponentInParent<UIAlphaAtlasFixup>().SetSprite(GadgetImage, equippedGadget.GadgetIcon);
 
             UpdateTechpoints(0);
         }
@@ -272,8 +271,8 @@ public class PlayerStateController : CharacterStateController
         {
             if (DummyFadeImage.color.a > 0.4f)
             {
-                ShortcutExtensions.DOKill(Player.DummyFadeImage, false);
-                ShortcutExtensions43.DOFade(DummyFadeImage, 0.4f, 0.3f);
+                Player.DummyFadeImage.DOKill(false);
+                DummyFadeImage.DOFade(0.4f, 0.3f);
             }
         }
     }
@@ -476,8 +475,7 @@ public class PlayerStateController : CharacterStateController
                 {
                     // RazzleDazzle plays the ability animation with false passed in, unlike every
                     // other ability.
-                    var triggerResult = !(equippedGadget.ActivatedAbility is RazzleDazzle);
-                    GetComponent<CharacterAnimController>().Ability(triggerResult);
+                    GetComponent<CharacterAnimController>().Ability(!(equippedGadget.ActivatedAbility is RazzleDazzle));
                 }
                 else
                 {
@@ -489,8 +487,8 @@ public class PlayerStateController : CharacterStateController
                 {
                     Detectable = true;
 
-                    ShortcutExtensions.DOKill(Player.DummyFadeImage, false);
-                    ShortcutExtensions43.DOFade(DummyFadeImage, 1, 0.3f);
+                    Player.DummyFadeImage.DOKill(false);
+                    DummyFadeImage.DOFade(1, 0.3f);
                 }
             }
         }
@@ -513,8 +511,8 @@ public class PlayerStateController : CharacterStateController
 
                 if (!Detectable)
                 {
-                    ShortcutExtensions.DOKill(Player.DummyFadeImage, false);
-                    ShortcutExtensions43.DOFade(DummyFadeImage, 0.4f, 0.3f);
+                    Player.DummyFadeImage.DOKill(false);
+                    DummyFadeImage.DOFade(0.4f, 0.3f);
                 }
             }
         }
