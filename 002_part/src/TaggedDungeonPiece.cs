@@ -137,11 +137,11 @@ public class TaggedDungeonPiece : Tile
                 // Fixed depth for the blocker.
                 pos.z = 0.6f;
                 go.transform.position = pos;
-                var test = go.AddComponent<SpriteRenderer>();
-                test.sprite = blocker;
-                test.GetComponent<SpriteRenderer>().sortingLayerName = "Floor";
-                test.GetComponent<SpriteRenderer>().sortingOrder = 2;
-                test.GetComponent<SpriteRenderer>().sharedMaterial = mapGenerator.androidSpriteMaterial;
+                var blockerRenderer = go.AddComponent<SpriteRenderer>();
+                blockerRenderer.sprite = blocker;
+                blockerRenderer.GetComponent<SpriteRenderer>().sortingLayerName = "Floor";
+                blockerRenderer.GetComponent<SpriteRenderer>().sortingOrder = 2;
+                blockerRenderer.GetComponent<SpriteRenderer>().sharedMaterial = mapGenerator.androidSpriteMaterial;
                 // The floor tile just inside the door sits half a unit back, and the 0.1 tolerance
                 // picks it out. Turning it into a wall, and dropping its LOS tracker and collider,
                 // stops it being walkable.
@@ -276,8 +276,8 @@ public class TaggedDungeonPiece : Tile
 
 
 
-                            MaterialPropertyBlock block2 = new MaterialPropertyBlock();
-                            block2.Clear();
+                            MaterialPropertyBlock fadeBlock = new MaterialPropertyBlock();
+                            fadeBlock.Clear();
                             // Maps u1..u2 to left..right and v1..v2 to down..up. For forward x
                             // above 0.9, left is 1 and right is 0, so alpha runs from 1 at u1 to 0
                             // at u2. Equal up and down give a y multiplier of 0 and an offset of
@@ -285,11 +285,11 @@ public class TaggedDungeonPiece : Tile
                             Vector4 _TexCoordToAlphaMultiply = new Vector4((right - left) / (u2 - u1), (up - down) / (v2 - v1));
                             Vector4 _TexCoordToAlphaOffset = new Vector4(left - u1 * _TexCoordToAlphaMultiply.x, down - v1 * _TexCoordToAlphaMultiply.y);
 
-                            block2.SetVector("_TexCoordToAlphaMultiply", _TexCoordToAlphaMultiply);
-                            block2.SetVector("_TexCoordToAlphaOffset", _TexCoordToAlphaOffset);
+                            fadeBlock.SetVector("_TexCoordToAlphaMultiply", _TexCoordToAlphaMultiply);
+                            fadeBlock.SetVector("_TexCoordToAlphaOffset", _TexCoordToAlphaOffset);
                             if (alphaTex)
-                                block2.SetTexture("_AlphaTex", alphaTex);
-                            sr.SetPropertyBlock(block2);
+                                fadeBlock.SetTexture("_AlphaTex", alphaTex);
+                            sr.SetPropertyBlock(fadeBlock);
                             sr.gameObject.SetActive(false);
                             sr.gameObject.SetActive(true);
 
@@ -357,9 +357,9 @@ public class TaggedDungeonPiece : Tile
             }
         }
 
-        ParticleSystem[] psProperties = GetComponentsInChildren<ParticleSystem>(true);
+        ParticleSystem[] particleSystems = GetComponentsInChildren<ParticleSystem>(true);
 
-        foreach (ParticleSystem ps in psProperties)
+        foreach (ParticleSystem ps in particleSystems)
         {
             ps.gameObject.SetActive(true);
         }
