@@ -12,27 +12,27 @@ public class UIAnimatedImageFixup : MonoBehaviour
 
 	private void Start()
 	{
-		UnityEngine.UI.RawImage component = base.GetComponent<UnityEngine.UI.RawImage>();
-		component.material = (this.material1 = UnityEngine.Object.Instantiate<Material>(component.material));
-		this.material2 = UnityEngine.Object.Instantiate<Material>(component.material);
+		UnityEngine.UI.RawImage image = base.GetComponent<UnityEngine.UI.RawImage>();
+		image.material = (this.material1 = UnityEngine.Object.Instantiate<Material>(image.material));
+		this.material2 = UnityEngine.Object.Instantiate<Material>(image.material);
 	}
 
 	private void LateUpdate()
 	{
 		this.animationState += Time.deltaTime * this.framesPerSecond / this.rgb.Length;
 		this.animationState = this.animationState % 1f;
-		int num = Mathf.Clamp((int)(this.animationState * this.rgb.Length), 0, this.rgb.Length - 1);
-		UnityEngine.UI.RawImage component = base.GetComponent<UnityEngine.UI.RawImage>();
-		component.texture = this.rgb[num];
-		this.material1.SetTexture("_AlphaTex", this.alpha[num]);
-		this.material2.SetTexture("_AlphaTex", this.alpha[num]);
-		if (component.material == this.material1)
+		int frame = Mathf.Clamp((int)(this.animationState * this.rgb.Length), 0, this.rgb.Length - 1);
+		UnityEngine.UI.RawImage image = base.GetComponent<UnityEngine.UI.RawImage>();
+		image.texture = this.rgb[frame];
+		this.material1.SetTexture("_AlphaTex", this.alpha[frame]);
+		this.material2.SetTexture("_AlphaTex", this.alpha[frame]);
+		if (image.material == this.material1)
 		{
-			component.material = this.material2;
+			image.material = this.material2;
 		}
 		else
 		{
-			component.material = this.material1;
+			image.material = this.material1;
 		}
 	}
 
