@@ -66,12 +66,12 @@ public class EnemyLineOfSightTrigger : MonoBehaviour
         {
             // Snaps to the nearest tile centre shifted by tileOffset. For example, x 3.4 with
             // offset 0.5 gives Round(2.9) + 0.5 = 3.5.
-            Vector3 vector = new Vector3(Mathf.Round(owner.transform.position.x - tileOffset.x) + tileOffset.x, Mathf.Round(owner.transform.position.y - tileOffset.y) + tileOffset.y, owner.transform.position.z);
+            Vector3 snappedPosition = new Vector3(Mathf.Round(owner.transform.position.x - tileOffset.x) + tileOffset.x, Mathf.Round(owner.transform.position.y - tileOffset.y) + tileOffset.y, owner.transform.position.z);
             // Moves only when more than about 0.32 units off (squared 0.1), so drift within a tile
             // leaves it in place.
-            if ((vector - base.transform.position).sqrMagnitude > 0.1f)
+            if ((snappedPosition - base.transform.position).sqrMagnitude > 0.1f)
             {
-                base.transform.position = vector;
+                base.transform.position = snappedPosition;
             }
             // When facing changes, every tracked cell is released and the list emptied.
             if (xScale != base.transform.localScale.x)
@@ -101,22 +101,21 @@ public class EnemyLineOfSightTrigger : MonoBehaviour
     /// </summary>
     private bool hasLineOfSightTo(Vector2 cellPosition)
     {
-        Vector2 vector = new Vector2(base.transform.position.x, base.transform.position.y);
-        Vector2 vector2 = cellPosition - vector;
-        Vector2 normalized = vector2.normalized;
-        RaycastHit2D[] array = Physics2D.RaycastAll(vector, normalized, vector2.magnitude, wallMask);
-        foreach (RaycastHit2D raycastHit2D in array)
+        Vector2 origin = new Vector2(base.transform.position.x, base.transform.position.y);
+        Vector2 toCell = cellPosition - origin;
+        Vector2 direction = toCell.normalized;
+        foreach (RaycastHit2D hit in Physics2D.RaycastAll(origin, direction, toCell.magnitude, wallMask))
         {
-            Vector2 p = new Vector2(0f - normalized.y, normalized.x);
-            Vector2 point = new Vector2(raycastHit2D.collider.bounds.min.x, raycastHit2D.collider.bounds.min.y);
-            Vector2 point2 = new Vector2(raycastHit2D.collider.bounds.min.x, raycastHit2D.collider.bounds.max.y);
-            Vector2 point3 = new Vector2(raycastHit2D.collider.bounds.max.x, raycastHit2D.collider.bounds.min.y);
-            Vector2 point4 = new Vector2(raycastHit2D.collider.bounds.max.x, raycastHit2D.collider.bounds.max.y);
-            float num = Vector2.Dot(p, point - vector);
-            float num2 = Vector2.Dot(p, point2 - vector);
-            float num3 = Vector2.Dot(p, point3 - vector);
-            float num4 = Vector2.Dot(p, point4 - vector);
-            if ((num < 0.01f && num2 < 0.01f && num3 < 0.01f && num4 < 0.01f) || (num > -0.01f && num2 > -0.01f && num3 > -0.01f && num4 > -0.01f))
+            Vector2 perpendicular = new Vector2(-direction.y, direction.x);
+            Vector2 bottomLeft = new Vector2(hit.collider.bounds.min.x, hit.collider.bounds.min.y);
+            Vector2 topLeft = new Vector2(hit.collider.bounds.min.x, hit.collider.bounds.max.y);
+            Vector2 bottomRight = new Vector2(hit.collider.bounds.max.x, hit.collider.bounds.min.y);
+            Vector2 topRight = new Vector2(hit.collider.bounds.max.x, hit.collider.bounds.max.y);
+            float sideBottomLeft = Vector2.Dot(perpendicular, bottomLeft - origin);
+            float sideTopLeft = Vector2.Dot(perpendicular, topLeft - origin);
+            float sideBottomRight = Vector2.Dot(perpendicular, bottomRight - origin);
+            float sideTopRight = Vector2.Dot(perpendicular, topRight - origin);
+            if ((sideBottomLeft < 0.01f && sideTopLeft < 0.01f && sideBottomRight < 0.01f && sideTopRight < 0.01f) || (sideBottomLeft > -0.01f && sideTopLeft > -0.01f && sideBottomRight > -0.01f && sideTopRight > -0.01f))
             {
                 continue;
             }
@@ -132,13 +131,13 @@ public class EnemyLineOfSightTrigger : MonoBehaviour
         {
             return;
         }
-        TileLOSTracker component = collider.GetComponent<TileLOSTracker>();
+        TileLOSTracker tracker = collider.GetComponent<TileLOSTracker>();
         // The list stays duplicate-free, but EnemyInRange is called on every qualifying entry.
-        if (!trackerCells.Contains(component))
+        if (!trackerCells.Contains(tracker))
         {
-            trackerCells.Add(component);
+            trackerCells.Add(tracker);
         }
-        component.EnemyInRange(owner);
+        tracker.EnemyInRange(owner);
     }
 
     private void OnTriggerExit2D(Collider2D collider)
@@ -147,9 +146,9 @@ public class EnemyLineOfSightTrigger : MonoBehaviour
         // never got.
         if (collider.gameObject.layer == floorLayer)
         {
-            TileLOSTracker component = collider.GetComponent<TileLOSTracker>();
-            component.EnemyOutOfRange(owner);
-            trackerCells.Remove(component);
+            TileLOSTracker tracker = collider.GetComponent<TileLOSTracker>();
+            tracker.EnemyOutOfRange(owner);
+            trackerCells.Remove(tracker);
         }
     }
 }
