@@ -25,18 +25,18 @@ public class EnemyLootDrop : MonoBehaviour
     {
         for (int i = 0; i < LootValue; i++)
         {
-            Collectable collectable = Object.Instantiate(CoinPrefab);
-            collectable.transform.position = base.transform.position + new Vector3(0f, 0.5f, 0f);
-            collectable.InIt(1);
+            Collectable coin = Object.Instantiate(CoinPrefab);
+            coin.transform.position = base.transform.position + new Vector3(0f, 0.5f, 0f);
+            coin.InIt(1);
             AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.LOOT);
         }
         // A gem drops only when the roll exceeds GemDropChance; at 0.8 that is about one time in
         // five. Gems must not be empty.
         if (Random.value > GemDropChance)
         {
-            Gem original = Gems[Random.Range(0, Gems.Length)];
+            Gem gemPrefab = Gems[Random.Range(0, Gems.Length)];
             string key = string.Empty;
-            switch (original.Type)
+            switch (gemPrefab.Type)
             {
                 case Gem.GemType.ATT:
                     key = "Gem_AttMAX";
@@ -54,9 +54,9 @@ public class EnemyLootDrop : MonoBehaviour
             // A gem whose MAX flag is set is not spawned, and no other gem is drawn instead.
             if (PlayerPrefs.GetInt(key, 0) != 1)
             {
-                Collectable component = Object.Instantiate(original).GetComponent<Collectable>();
-                component.transform.position = base.transform.position + new Vector3(0f, 0.5f, 0f);
-                component.InIt(1);
+                Collectable gem = Object.Instantiate(gemPrefab).GetComponent<Collectable>();
+                gem.transform.position = base.transform.position + new Vector3(0f, 0.5f, 0f);
+                gem.InIt(1);
             }
         }
     }
