@@ -63,9 +63,9 @@ public class Spy : MonoBehaviour {
     {
         if (PlayerPrefs.HasKey(SpyName + "Stats"))
         {
-            JSONObject temp = JSONObject.Parse(PlayerPrefs.GetString(SpyName + "Stats"));
-            SpyStats.CurrentLevel = (int)temp.GetNumber("Level");
-            CurrentXp = (int)temp.GetNumber("Xp");
+            JSONObject savedStats = JSONObject.Parse(PlayerPrefs.GetString(SpyName + "Stats"));
+            SpyStats.CurrentLevel = (int)savedStats.GetNumber("Level");
+            CurrentXp = (int)savedStats.GetNumber("Xp");
         }
     }
 
@@ -105,10 +105,10 @@ public class Spy : MonoBehaviour {
     }
 
     public void SaveStats() {
-        JSONObject temp = new JSONObject();
-        temp.Add("Level", SpyStats.CurrentLevel);
-        temp.Add("Xp", CurrentXp);
-        PlayerPrefs.SetString(SpyName + "Stats", temp.ToString());
+        JSONObject savedStats = new JSONObject();
+        savedStats.Add("Level", SpyStats.CurrentLevel);
+        savedStats.Add("Xp", CurrentXp);
+        PlayerPrefs.SetString(SpyName + "Stats", savedStats.ToString());
     }
 
     public void SetState(Spy.EquippedState state) {
@@ -135,11 +135,11 @@ public class Spy : MonoBehaviour {
     {
         if (PlayerPrefs.HasKey(SpyName + "Mission") && MissionSelect)//play player gets spy to go on a mission
         {
-            JSONObject temp = JSONObject.Parse(PlayerPrefs.GetString(SpyName + "Mission"));
-            currentMissionIndex = (int)temp.GetNumber("currentMissionIndex");
+            JSONObject savedMission = JSONObject.Parse(PlayerPrefs.GetString(SpyName + "Mission"));
+            currentMissionIndex = (int)savedMission.GetNumber("currentMissionIndex");
             // Stored as a FILETIME number through JSON, so the start time round-trips only as
             // precisely as that number parses back.
-            TimeStartMission = DateTime.FromFileTimeUtc((long)temp.GetNumber("TimeStartMission"));
+            TimeStartMission = DateTime.FromFileTimeUtc((long)savedMission.GetNumber("TimeStartMission"));
             // Restores the mission by its index in MissionSelect.PotentialMissions, so reordering
             // that array changes which mission a saved spy is on.
             CurrentMission = MissionSelect.PotentialMissions[currentMissionIndex];
@@ -166,10 +166,10 @@ public class Spy : MonoBehaviour {
 
     public void SaveSpy()
     {
-        JSONObject temp = new JSONObject();
-        temp.Add("currentMissionIndex", currentMissionIndex);
-        temp.Add("TimeStartMission", TimeStartMission.ToFileTimeUtc());
-        PlayerPrefs.SetString(SpyName + "Mission", temp.ToString());
+        JSONObject savedMission = new JSONObject();
+        savedMission.Add("currentMissionIndex", currentMissionIndex);
+        savedMission.Add("TimeStartMission", TimeStartMission.ToFileTimeUtc());
+        PlayerPrefs.SetString(SpyName + "Mission", savedMission.ToString());
     }
 
     public string TimeToCompletion()
@@ -192,8 +192,8 @@ public class Spy : MonoBehaviour {
         }
         // Only hours, minutes and seconds are shown; a remaining time of a day or more loses the
         // days part, e.g. 90000 seconds shows 01:00:00.
-        TimeSpan test = new TimeSpan(0, 0, (int)totalSeconds);
-        ret = test.Hours.ToString("00") + ":" + test.Minutes.ToString("00") + ":" + test.Seconds.ToString("00");
+        TimeSpan remaining = new TimeSpan(0, 0, (int)totalSeconds);
+        ret = remaining.Hours.ToString("00") + ":" + remaining.Minutes.ToString("00") + ":" + remaining.Seconds.ToString("00");
         return ret;
     }
 
