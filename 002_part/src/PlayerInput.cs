@@ -153,10 +153,10 @@ public class PlayerInput : MonoBehaviour
                 PlayerStateController.Player.targetFoe = null;
                 bool isDoor = true;
                 // The foe layer is the opposite of the hero's own layer.
-                Collider2D isFoeInRange = Physics2D.OverlapPoint(destinationPos, gameObject.layer == LayerMask.NameToLayer("Enemy") ? LayerMask.GetMask("Player") : LayerMask.GetMask("Enemy"));
-                if (isFoeInRange != null)
+                Collider2D foeCollider = Physics2D.OverlapPoint(destinationPos, gameObject.layer == LayerMask.NameToLayer("Enemy") ? LayerMask.GetMask("Player") : LayerMask.GetMask("Enemy"));
+                if (foeCollider != null)
                 {
-                    PlayerStateController.Player.targetFoe = isFoeInRange.GetComponentInParent<CharacterStateController>();
+                    PlayerStateController.Player.targetFoe = foeCollider.GetComponentInParent<CharacterStateController>();
                     TutorialManager.Singleton.UpdateCurrentTutorial(TutorialManager.TutorialType.BATTLE);
                 }
                 else
@@ -179,7 +179,7 @@ public class PlayerInput : MonoBehaviour
                     }
                 }
                 // Trigger colliders on a foe target it without starting combat.
-                if (PlayerStateController.Player.targetFoe != null && !isFoeInRange.isTrigger && !GameTurnController.Singleton.StealthMission)
+                if (PlayerStateController.Player.targetFoe != null && !foeCollider.isTrigger && !GameTurnController.Singleton.StealthMission)
                 {
                     PlayerStateController.Player.isInCombat = true;
                 }
