@@ -263,19 +263,19 @@ public class MissionCompleteUI : MonoBehaviour
 			PlayerStateController.Player.DummyFadeImage.DOFade(1, PUNCH_TIME);
 
 			MissionCompleted = true;
-			BossObjective obj = (BossObjective)ObjectiveController.Singleton.CurrentObjective;
-			ChatWindow.ChatText.text = TranslationManager.Singleton.GetTranslatedString (obj.BossWin);
-			alphaFixup.SetSprite(ChatWindow.Protrait, obj.Portrait);
-		    ChatWindow.NameText.text = TranslationManager.Singleton.GetTranslatedString (obj.BossName);
+			BossObjective boss = (BossObjective)ObjectiveController.Singleton.CurrentObjective;
+			ChatWindow.ChatText.text = TranslationManager.Singleton.GetTranslatedString (boss.BossWin);
+			alphaFixup.SetSprite(ChatWindow.Protrait, boss.Portrait);
+		    ChatWindow.NameText.text = TranslationManager.Singleton.GetTranslatedString (boss.BossName);
 			ChatWindow.gameObject.SetActive(true);
 			ChatWindow.AnimateIn(false);
 			// The boss gold is stored directly here because ExitGame skips writing
 			// MissionRunOverGold for boss objectives.
-			PlayerPrefs.SetInt("MissionRunOverGold", obj.BossGoldReward);
+			PlayerPrefs.SetInt("MissionRunOverGold", boss.BossGoldReward);
 
 			// Boss wins skip the tally screens: Continue is rewired to load the boss comic, which
 			// returns to GumballHQ.
-			ComicController.PrefabName = obj.ComicName;
+			ComicController.PrefabName = boss.ComicName;
 			ComicController.SceneOnCompletion = "GumballHQ";
 			// Clears the inspector or earlier listeners so Continue only loads the comic.
 			ContinueButton.onClick.RemoveAllListeners();
