@@ -74,7 +74,7 @@ public class MapGenerator : MonoBehaviour
         if (currentStealth)
             Destroy(currentStealth);
 
-        var newMap = Instantiate(mapPrefab) as GameObject;
+        var newMap = Instantiate(mapPrefab);
         currentStealth = newMap;
         var startTile = newMap.transform.FindChild("StartTile");
         if (startTile)

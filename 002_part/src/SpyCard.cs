@@ -40,7 +40,7 @@ public class SpyCard : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        if ((bool)Effects)
+        if (Effects)
         {
             Effects.transform.position = PlayerStateController.Player.transform.position;
             GetComponent<CanvasGroup>().DOFade(1f, 0.3f);

@@ -47,7 +47,7 @@ public class TrophyUnlock : MonoBehaviour , IPointerClickHandler
     {
         StartCoroutine("ShowAnim");
 
-        HQExtrasTutorial tutorialPanel = Instantiate(Resources.Load<HQExtrasTutorial>("TutorialPopUpHQ")) as HQExtrasTutorial;
+        HQExtrasTutorial tutorialPanel = Instantiate(Resources.Load<HQExtrasTutorial>("TutorialPopUpHQ"));
         tutorialPanel.ShowTrophiesUnlock();
         // Saved at once, before the 2 s door animation ends.
         PlayerPrefs.SetString("TrophiesUnlocked", "Unlocked");
