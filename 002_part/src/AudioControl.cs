@@ -288,7 +288,7 @@ public class AudioControl : MonoBehaviour {
             return;
 
         AudioClip toPlay = null;
-        bool fordce = false;
+        bool forceRestart = false;
         switch (type)
         {
             case MusicType.MENU:
@@ -329,7 +329,7 @@ public class AudioControl : MonoBehaviour {
                 }
                 toPlay = chanax;
                 break;
-            // Combat keeps all cached clips and sets fordce, so the combat track restarts from the
+            // Combat keeps all cached clips and sets forceRestart, so the combat track restarts from the
             // beginning even if it is already on the incoming source.
             case MusicType.COMBAT_SCHOOL:
                 if (combat == null)
@@ -337,7 +337,7 @@ public class AudioControl : MonoBehaviour {
                     combat = Resources.Load(MusicSoundNames[4]) as AudioClip;
                 }
                 toPlay = combat;
-                fordce = true;
+                forceRestart = true;
                 break;
             
             // COMICS drops level and combat clips but keeps the menu clip.
@@ -360,7 +360,7 @@ public class AudioControl : MonoBehaviour {
         // audible; a fade still running is stopped first, so the swap happens once.
         if (!secondaryActive)
         {
-            if (SecondarySource.clip != toPlay || fordce || NewMission)
+            if (SecondarySource.clip != toPlay || forceRestart || NewMission)
             {
                 SecondarySource.clip = toPlay;
                 SecondarySource.Play();
@@ -368,7 +368,7 @@ public class AudioControl : MonoBehaviour {
         }
         else
         {
-            if (AudioSourceOBJ.clip != toPlay || fordce || NewMission)
+            if (AudioSourceOBJ.clip != toPlay || forceRestart || NewMission)
             {
                 AudioSourceOBJ.clip = toPlay;
                 AudioSourceOBJ.Play();
