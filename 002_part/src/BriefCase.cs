@@ -5,7 +5,7 @@ public class BriefCase : LootableObjectObjective
 {
     public UiLoot UiImage;
 
-    Bounds b;
+    Bounds spriteBounds;
 
     public override void Start()
     {
@@ -23,11 +23,11 @@ public class BriefCase : LootableObjectObjective
         UiImage.transform.SetParent(null);
 
         Sprite currentSprite = GetComponent<SpriteRenderer>().sprite;
-        // Without a sprite, b keeps its previous value, which starts as zero-size bounds at the
+        // Without a sprite, spriteBounds keeps its previous value, which starts as zero-size bounds at the
         // origin.
         if(currentSprite)
-            b = currentSprite.bounds;
-        UiImage.UILootAnimation(transform.position, b, Vector3.zero);
+            spriteBounds = currentSprite.bounds;
+        UiImage.UILootAnimation(transform.position, spriteBounds, Vector3.zero);
 
         AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.PICKUP);
         
