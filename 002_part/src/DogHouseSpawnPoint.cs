@@ -18,7 +18,7 @@ public class DogHouseSpawnPoint : MonoBehaviour
             }
             if (ObjectiveController.Singleton.CurrentMissionLevel >= missionThreshold)
             {
-                GameObject dogHouse = Instantiate(DogHouse,transform.position,Quaternion.identity) as GameObject;
+                GameObject dogHouse = Instantiate(DogHouse,transform.position,Quaternion.identity);
                 dogHouse.transform.SetParent(transform);
             }
         }

@@ -91,7 +91,7 @@ public class TrophyMenuInteraction : MenuTriggerDetection
 
             // Needs an object tagged "MainCanvas" and a "TrophyUnlocked" prefab under Resources.
             GameObject canvasObject = GameObject.FindGameObjectWithTag("MainCanvas");
-            TrophyPopUp popup = Instantiate(Resources.Load<TrophyPopUp>("TrophyUnlocked")) as TrophyPopUp;
+            TrophyPopUp popup = Instantiate(Resources.Load<TrophyPopUp>("TrophyUnlocked"));
             popup.transform.SetParent(canvasObject.transform);
 
             canvasObject.GetComponent<UIAlphaAtlasFixup>().UpdateRecursively(popup.gameObject);
