@@ -67,33 +67,33 @@ public class SpyAgencyMissionSelect : MonoBehaviour
     /// </summary>
     public void SetupScreen(Spy spy, int level)
     {
-        List<int> list = new List<int>();
-        List<int> list2 = new List<int>();
+        List<int> usedMissions = new List<int>();
+        List<int> usedNames = new List<int>();
         missionDifficulties = new int[MissionButtons.Length];
         for (int i = 0; i < MissionButtons.Length; i++)
         {
-            int rand = UnityEngine.Random.Range(0, PotentialMissions.Length);
+            int missionIndex = UnityEngine.Random.Range(0, PotentialMissions.Length);
             // Redraws until the index is unused; this only terminates while unused indices remain.
-            while (list.Contains(rand))
+            while (usedMissions.Contains(missionIndex))
             {
-                rand = UnityEngine.Random.Range(0, PotentialMissions.Length);
+                missionIndex = UnityEngine.Random.Range(0, PotentialMissions.Length);
             }
-            list.Add(rand);
-            // The lambda captures this iteration's rand, so each button opens its own mission;
+            usedMissions.Add(missionIndex);
+            // The lambda captures this iteration's missionIndex, so each button opens its own mission;
             // the last setup's handler is removed first.
             MissionButtons[i].onClick.RemoveAllListeners();
             MissionButtons[i].onClick.AddListener(delegate
             {
-                SetupScreen(rand);
+                SetupScreen(missionIndex);
             });
             // Stored zero-based so it can index a button's child objects directly: Difficulty 3
             // shows child 2.
-            missionDifficulties[i] = PotentialMissions[rand].Difficulty - 1;
+            missionDifficulties[i] = PotentialMissions[missionIndex].Difficulty - 1;
             for (int j = 0; j < MissionButtons[i].transform.childCount; j++)
             {
                 // Only the child matching the difficulty stays visible, dimmed to quarter alpha
                 // until the button is picked.
-                if (j == PotentialMissions[rand].Difficulty - 1)
+                if (j == PotentialMissions[missionIndex].Difficulty - 1)
                 {
                     MissionButtons[i].transform.GetChild(j).gameObject.SetActive(true);
                     MissionButtons[i].transform.GetChild(j).gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0.25f);
@@ -103,38 +103,37 @@ public class SpyAgencyMissionSelect : MonoBehaviour
                     MissionButtons[i].transform.GetChild(j).gameObject.SetActive(false);
                 }
             }
-            int num = UnityEngine.Random.Range(0, MissionNames.Length);
-            while (list2.Contains(num))
+            int nameIndex = UnityEngine.Random.Range(0, MissionNames.Length);
+            while (usedNames.Contains(nameIndex))
             {
-                num = UnityEngine.Random.Range(0, MissionNames.Length);
+                nameIndex = UnityEngine.Random.Range(0, MissionNames.Length);
             }
             // Stores the enum member's name, which SetupScreen(int) later parses back into a
             // TranslationType, so the title must stay an exact member name.
-            PotentialMissions[rand].MissionTitle = MissionNames[num].ToString();
-            list2.Add(num);
+            PotentialMissions[missionIndex].MissionTitle = MissionNames[nameIndex].ToString();
+            usedNames.Add(nameIndex);
         }
-        BackButton.SetActive(value: true);
+        BackButton.SetActive(true);
         HQButton.GetComponent<RectTransform>().anchorMin = new Vector2(1f, 0f);
         HQButton.GetComponent<RectTransform>().anchorMax = new Vector2(1f, 0f);
         // Moves the HQ button to the bottom-right corner while this screen is open; Back restores
         // the centred layout.
         HQButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(330f, HQButton.GetComponent<RectTransform>().anchoredPosition.y);
-        GameObject[] stars = QuestDetailsScreen.Stars;
-        foreach (GameObject gameObject in stars)
+        foreach (GameObject star in QuestDetailsScreen.Stars)
         {
-            gameObject.SetActive(value: false);
+            star.SetActive(false);
         }
-        QuestDetailsScreen.SelectMapText.gameObject.SetActive(value: true);
-        QuestDetailsScreen.SendOnMissionButton.gameObject.SetActive(value: false);
+        QuestDetailsScreen.SelectMapText.gameObject.SetActive(true);
+        QuestDetailsScreen.SendOnMissionButton.gameObject.SetActive(false);
         // Odds bonus is the base plus one OddsMultiplier entry per level gained: at level 3 that
         // is base + OddsMultiplier[0] + OddsMultiplier[1]. OddsMultiplier needs at least level - 1
         // entries.
-        float num2 = spy.BaseOddsIncrease;
+        float oddsIncrease = spy.BaseOddsIncrease;
         for (int k = 0; k < level - 1; k++)
         {
-            num2 += spy.OddsMultiplier[k];
+            oddsIncrease += spy.OddsMultiplier[k];
         }
-        spyOddsIncrease = num2;
+        spyOddsIncrease = oddsIncrease;
         QuestDetailsScreen.CoinValueText.text = string.Empty;
         QuestDetailsScreen.XpText.text = string.Empty;
         QuestDetailsScreen.DurationText.text = string.Empty;
@@ -145,7 +144,7 @@ public class SpyAgencyMissionSelect : MonoBehaviour
         // Defaults to the first potential mission, which may not be one of the missions shown on
         // the buttons.
         CurrentSelectedMission = PotentialMissions[0];
-        QuestDetailsScreen.Screen.SetActive(value: true);
+        QuestDetailsScreen.Screen.SetActive(true);
     }
 
     /// <summary>
@@ -197,41 +196,38 @@ public class SpyAgencyMissionSelect : MonoBehaviour
 
     public void SetupScreen(int index)
     {
-        QuestDetailsScreen.SelectMapText.gameObject.SetActive(value: false);
-        QuestDetailsScreen.SendOnMissionButton.gameObject.SetActive(value: true);
-        GameObject[] stars = QuestDetailsScreen.Stars;
-        foreach (GameObject gameObject in stars)
+        QuestDetailsScreen.SelectMapText.gameObject.SetActive(false);
+        QuestDetailsScreen.SendOnMissionButton.gameObject.SetActive(true);
+        foreach (GameObject star in QuestDetailsScreen.Stars)
         {
-            gameObject.SetActive(value: false);
+            star.SetActive(false);
         }
         // Difficulty is one-based, so Stars needs at least as many entries as the highest
         // difficulty.
-        QuestDetailsScreen.Stars[PotentialMissions[index].Difficulty - 1].SetActive(value: true);
+        QuestDetailsScreen.Stars[PotentialMissions[index].Difficulty - 1].SetActive(true);
         QuestDetailsScreen.CoinValueText.text = PotentialMissions[index].GoldReward.ToString();
         QuestDetailsScreen.XpText.text = PotentialMissions[index].XPReward.ToString();
         // Hours field drops whole days: 90061 seconds shows as 01:01:01.
         TimeSpan timeSpan = new TimeSpan(0, 0, PotentialMissions[index].SecondsToComplete);
-        string text = timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
-        QuestDetailsScreen.DurationText.text = text;
+        QuestDetailsScreen.DurationText.text = timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
         // Case-insensitive parse of the stored title; a title that matches no TranslationType
         // member throws.
-        string translatedString = TranslationManager.Singleton.GetTranslatedString((TranslationManager.TranslationType)Enum.Parse(typeof(TranslationManager.TranslationType), PotentialMissions[index].MissionTitle, true));
-        QuestDetailsScreen.TitleText.text = translatedString;
+        QuestDetailsScreen.TitleText.text = TranslationManager.Singleton.GetTranslatedString((TranslationManager.TranslationType)Enum.Parse(typeof(TranslationManager.TranslationType), PotentialMissions[index].MissionTitle, true));
         // Truncates, so a 0.157 bonus shows as +15%.
         QuestDetailsScreen.OddsOfSuccessCharacterText.text = "+" + (int)(spyOddsIncrease * 100f) + "%";
         QuestDetailsScreen.OddsOfSuccessMissionText.text = (PotentialMissions[index].OddsOfSuccess * 100f) + "%";
         CurrentSelectedMission = PotentialMissions[index];
-        QuestDetailsScreen.SelectMapText.gameObject.SetActive(value: false);
+        QuestDetailsScreen.SelectMapText.gameObject.SetActive(false);
     }
 
     public void Back()
     {
-        SpyDetailsScreen.SpyDetailsScreen.Screen.SetActive(value: true);
-        BackButton.SetActive(value: false);
+        SpyDetailsScreen.SpyDetailsScreen.Screen.SetActive(true);
+        BackButton.SetActive(false);
         HQButton.GetComponent<RectTransform>().anchorMin = new Vector2(0.5f, 0f);
         HQButton.GetComponent<RectTransform>().anchorMax = new Vector2(0.5f, 0f);
         HQButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, HQButton.GetComponent<RectTransform>().anchoredPosition.y);
-        base.gameObject.SetActive(value: false);
+        base.gameObject.SetActive(false);
     }
 
     public void SelectMission(int index)
