@@ -43,7 +43,7 @@ public class SpyEquipScreen : MonoBehaviour
 
     public void OnEnable()
     {
-        BackButton.SetActive(value: true);
+        BackButton.SetActive(true);
         HQButton.GetComponent<RectTransform>().anchorMin = new Vector2(1f, 0f);
         HQButton.GetComponent<RectTransform>().anchorMax = new Vector2(1f, 0f);
         HQButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(330f, HQButton.GetComponent<RectTransform>().anchoredPosition.y);
@@ -61,37 +61,37 @@ public class SpyEquipScreen : MonoBehaviour
     public void SelectSlot(bool replace)
     {
         replaceSpy = replace;
-        SpyEquipScreenObj.SetActive(value: true);
-        CharacterSelectScreen.SetActive(value: false);
-        int num = 0;
+        SpyEquipScreenObj.SetActive(true);
+        CharacterSelectScreen.SetActive(false);
+        int cardCount = 0;
         for (int i = 0; i < AllSpys.Length; i++)
         {
             if (AllSpys[i].CurrentEquippedState == Spy.EquippedState.NOT_EQUIPPED)
             {
-                num++;
+                cardCount++;
                 // Content starts tall enough for one card, so it grows by HeightOffset only from
                 // the second free spy on; DeleteAllCards takes the growth back.
-                if (num > 1)
+                if (cardCount > 1)
                 {
                     ScrollViewContent.sizeDelta = new Vector3(ScrollViewContent.sizeDelta.x, ScrollViewContent.sizeDelta.y + HeightOffset);
                 }
             }
         }
-        if (num == 0)
+        if (cardCount == 0)
         {
-            NoAgentsMessageTitle.gameObject.SetActive(value: true);
-            NoAgentsMessage.gameObject.SetActive(value: true);
+            NoAgentsMessageTitle.gameObject.SetActive(true);
+            NoAgentsMessage.gameObject.SetActive(true);
             // With no free spies, the notice stays up for five seconds and then the screen closes
             // itself.
             StartCoroutine("CloseWindow");
         }
         else
         {
-            NoAgentsMessageTitle.gameObject.SetActive(value: false);
-            NoAgentsMessage.gameObject.SetActive(value: false);
+            NoAgentsMessageTitle.gameObject.SetActive(false);
+            NoAgentsMessage.gameObject.SetActive(false);
         }
         halfSizeY = ScrollViewContent.sizeDelta.y / 2f;
-        num = 0;
+        cardCount = 0;
         for (int j = 0; j < AllSpys.Length; j++)
         {
             if (AllSpys[j].CurrentEquippedState == Spy.EquippedState.NOT_EQUIPPED)
@@ -99,21 +99,21 @@ public class SpyEquipScreen : MonoBehaviour
                 SpyCard spyCard = Object.Instantiate(SpyCardPrefab);
                 spyCard.transform.SetParent(ScrollViewContent);
                 spyCard.transform.localScale = Vector3.one;
-                RectTransform component = spyCard.GetComponent<RectTransform>();
+                RectTransform cardRect = spyCard.GetComponent<RectTransform>();
                 // Stacks cards downward from the top of the content, one HeightOffset apart, each
                 // centred in its row: the second card sits at halfSizeY - 1.5 * HeightOffset.
-                component.anchoredPosition = new Vector2((0f - component.sizeDelta.x) / 2f, halfSizeY - HeightOffset * (float)num - HeightOffset / 2f);
-                spyCard.SpyCardObject.SetActive(value: true);
+                cardRect.anchoredPosition = new Vector2(-cardRect.sizeDelta.x / 2f, halfSizeY - HeightOffset * cardCount - HeightOffset / 2f);
+                spyCard.SpyCardObject.SetActive(true);
                 AllSpys[j].SetUpSpyCard(spyCard, false);
                 spyCard.AssociatedSpy = AllSpys[j];
                 spyCard.Popup = false;
-                spyCard.CloseButton.SetActive(value: false);
+                spyCard.CloseButton.SetActive(false);
                 spyCard.EquipScreen = this;
                 // Index is the position in spawnedCard, not in AllSpys, which is what EquipSpy
                 // looks up.
-                spyCard.Index = num;
+                spyCard.Index = cardCount;
                 spawnedCard.Add(spyCard);
-                num++;
+                cardCount++;
             }
         }
     }
@@ -121,9 +121,9 @@ public class SpyEquipScreen : MonoBehaviour
     public void Back()
     {
         DeleteAllCards();
-        SpyEquipScreenObj.SetActive(value: false);
-        CharacterSelectScreen.SetActive(value: true);
-        BackButton.SetActive(value: false);
+        SpyEquipScreenObj.SetActive(false);
+        CharacterSelectScreen.SetActive(true);
+        BackButton.SetActive(false);
         HQButton.GetComponent<RectTransform>().anchorMin = new Vector2(0.5f, 0f);
         HQButton.GetComponent<RectTransform>().anchorMax = new Vector2(0.5f, 0f);
         HQButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, HQButton.GetComponent<RectTransform>().anchoredPosition.y);
