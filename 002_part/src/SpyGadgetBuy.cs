@@ -36,13 +36,13 @@ public class SpyGadgetBuy : MonoBehaviour
 
     private void Start()
     {
-        Vector2 GadgetImagePos = GadgetImage.GetComponent<RectTransform>().anchoredPosition;
+        Vector2 gadgetImagePos = GadgetImage.GetComponent<RectTransform>().anchoredPosition;
         // The tween yoyos practically forever, so it is started once, in Start, not on each
         // enable.
-        GadgetImage.GetComponent<RectTransform>().DOAnchorPos(GadgetImagePos + new Vector2(0, 20), 1.2f).SetLoops(int.MaxValue, LoopType.Yoyo);
+        GadgetImage.GetComponent<RectTransform>().DOAnchorPos(gadgetImagePos + new Vector2(0, 20), 1.2f).SetLoops(int.MaxValue, LoopType.Yoyo);
 
-        Vector2 NewGadgetUnlockedScreenVariablesAblityImagePos = NewGadgetUnlockedScreenVariables.AbilityImage.GetComponent<RectTransform>().anchoredPosition;
-        NewGadgetUnlockedScreenVariables.AbilityImage.GetComponent<RectTransform>().DOAnchorPos(NewGadgetUnlockedScreenVariablesAblityImagePos + new Vector2(0, 20), 1.2f).SetLoops(int.MaxValue, LoopType.Yoyo);
+        Vector2 abilityImagePos = NewGadgetUnlockedScreenVariables.AbilityImage.GetComponent<RectTransform>().anchoredPosition;
+        NewGadgetUnlockedScreenVariables.AbilityImage.GetComponent<RectTransform>().DOAnchorPos(abilityImagePos + new Vector2(0, 20), 1.2f).SetLoops(int.MaxValue, LoopType.Yoyo);
 
         // During the HQ tutorial the first gadget is bought once; the flag stops a repeat. It
         // still needs enough gold and a briefcase.
@@ -110,11 +110,11 @@ public class SpyGadgetBuy : MonoBehaviour
             // Unlocks the gadget with the stats of its first upgrade stage, with 1 passed as the
             // final argument.
             Ability ability = ObjectiveController.Singleton.AllGadgets[gadgetIndex].IncreaseStats(
-                (UpgradeController.GadgetsDetails[gadgetIndex].UpgradeValues[0].MaxHealth),
-                (UpgradeController.GadgetsDetails[gadgetIndex].UpgradeValues[0].MaxTechPoints),
-                (UpgradeController.GadgetsDetails[gadgetIndex].UpgradeValues[0].Defense),
-                (UpgradeController.GadgetsDetails[gadgetIndex].UpgradeValues[0].AttackDamage),
-                (1) );
+                UpgradeController.GadgetsDetails[gadgetIndex].UpgradeValues[0].MaxHealth,
+                UpgradeController.GadgetsDetails[gadgetIndex].UpgradeValues[0].MaxTechPoints,
+                UpgradeController.GadgetsDetails[gadgetIndex].UpgradeValues[0].Defense,
+                UpgradeController.GadgetsDetails[gadgetIndex].UpgradeValues[0].AttackDamage,
+                1);
 
             UpgradeController.CurrentHud.UpdateHudValues();
             UpgradeController.GoldText.text = currentGold.ToString();
