@@ -57,8 +57,7 @@ public class TileLOSTracker : MonoBehaviour {
         // One shared sight sprite per tile, created by the first enemy and kept until the last one
         // leaves.
         if (lineOfSightSprite == null) {
-            GameObject o = Instantiate(character.LOSAnimator);
-            lineOfSightSprite = o.GetComponent<SpriteRenderer>();
+            lineOfSightSprite = Instantiate(character.LOSAnimator).GetComponent<SpriteRenderer>();
             lineOfSightSprite.DOKill();
             lineOfSightSprite.color = new Color(1, 1, 1, .2f);
             lineOfSightSprite.transform.SetParent(transform);
