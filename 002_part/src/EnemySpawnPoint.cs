@@ -36,28 +36,28 @@ public class EnemySpawnPoint : MonoBehaviour
     private void Start()
     {
         // Nothing spawns without an ObjectiveController.
-        if ((bool)ObjectiveController.Singleton)
+        if (ObjectiveController.Singleton)
         {
-            int num = ObjectiveController.Singleton.ChapterIndex;
+            int chapterIndex = ObjectiveController.Singleton.ChapterIndex;
             int currentMissionLevel = ObjectiveController.Singleton.CurrentMissionLevel;
             // Redraws random types up to 1000 times until FirstSpawn ≤ level and, unless -1, level
             // ≤ LastSpawn. For example, FirstSpawn 3 at level 2 is rejected.
-            int num2 = Random.Range(0, Enemies.Length);
-            int num3 = 1000;
-            for (; num3 > 0 && ((Enemies[num2].FirstSpawn[num] > currentMissionLevel) 
-                || ((Enemies[num2].LastSpawn[num] != -1) && (Enemies[num2].LastSpawn[num] < currentMissionLevel))); 
-                num2 = Random.Range(0, Enemies.Length), num3--)
+            int typeIndex = Random.Range(0, Enemies.Length);
+            int triesLeft = 1000;
+            for (; triesLeft > 0 && ((Enemies[typeIndex].FirstSpawn[chapterIndex] > currentMissionLevel) 
+                || ((Enemies[typeIndex].LastSpawn[chapterIndex] != -1) && (Enemies[typeIndex].LastSpawn[chapterIndex] < currentMissionLevel))); 
+                typeIndex = Random.Range(0, Enemies.Length), triesLeft--)
             {
             }
             // The counter is tested before the final draw, so reaching zero spawns nothing even if
             // that draw was eligible.
-            if (num3 == 0)
+            if (triesLeft == 0)
             {
                 Debug.LogWarning("Left while without spawning an enemy");
             }
             else
             {
-                EnemyStateController enemyStateController = (EnemyStateController)Object.Instantiate(Enemies[num2].Enemies[Random.Range(0, Enemies[num2].Enemies.Length)],
+                EnemyStateController enemyStateController = Object.Instantiate(Enemies[typeIndex].Enemies[Random.Range(0, Enemies[typeIndex].Enemies.Length)],
                     base.transform.position + new Vector3(0f, 0f, 0.5f), Quaternion.identity);
                 enemyStateController.transform.SetParent(base.transform);
             }
