@@ -33,7 +33,7 @@ public class DogSpawnerAnimation : MonoBehaviour {
 
         if (AstarPath.active.GetNearest(pos).node.Walkable)
         {
-            parentSpawner.CurrentSpawnedEnemies.Add(Instantiate(Dogs[UnityEngine.Random.Range(0, Dogs.Length)], pos, Quaternion.identity) as EnemyStateController);
+            parentSpawner.CurrentSpawnedEnemies.Add(Instantiate(Dogs[UnityEngine.Random.Range(0, Dogs.Length)], pos, Quaternion.identity));
         }
     }
 }

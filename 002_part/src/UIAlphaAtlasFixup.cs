@@ -28,7 +28,7 @@ public class UIAlphaAtlasFixup : MonoBehaviour
 										if (materialsCache.ContainsKey (image.sprite.associatedAlphaSplitTexture)) {
 												image.material = materialsCache [image.sprite.associatedAlphaSplitTexture];
 										} else {
-												image.material = (Material)Material.Instantiate (material);
+												image.material = Material.Instantiate (material);
 												image.material.SetTexture ("_AlphaTex", image.sprite.associatedAlphaSplitTexture);
 							materialsCache [image.sprite.associatedAlphaSplitTexture] = image.material;
 										}
