@@ -65,12 +65,12 @@ public class ChapterSelectScreen : MissionScreensBasic
 		LoadChapterData();
 		for (int i = 0; i < Buttons.Length; i++)
 		{
-			RectTransform component = Buttons[i].GetComponent<RectTransform>();
+			RectTransform buttonTransform = Buttons[i].GetComponent<RectTransform>();
 			// Kill first: without it each re-enable stacks another endless yoyo tween on the same
 			// button.
-			component.DOKill();
-			component.localScale = Vector3.one;
-			component.DOScale(1.05f, 1f).SetLoops(-1, LoopType.Yoyo);
+			buttonTransform.DOKill();
+			buttonTransform.localScale = Vector3.one;
+			buttonTransform.DOScale(1.05f, 1f).SetLoops(-1, LoopType.Yoyo);
 		}
 		SelectMissionText.color = Color.white;
 	}
@@ -107,33 +107,33 @@ public class ChapterSelectScreen : MissionScreensBasic
 	/// </summary>
 	public void LoadChapterData()
 	{
-		UIAlphaAtlasFixup componentInParent = GetComponentInParent<UIAlphaAtlasFixup>();
+		UIAlphaAtlasFixup alphaFixup = GetComponentInParent<UIAlphaAtlasFixup>();
 		UnlockTitle.text = "Unlock Next Chapter";
 		// ProgressBar, ProgressImage and UnlockTitle are shared. Each later block overwrites them,
 		// so the last chapter that is unlockable and has a predecessor above state 0 decides what
 		// they show.
 		if (BossChapters[0].State == 0 || BossChapters[0].State == 1)
 		{
-			int @int = PlayerPrefs.GetInt("TotalGold");
-			componentInParent.SetSprite(ButtonComp[0].gameObject.GetComponent<Image>(), LockedBackingImages[0]);
-			componentInParent.SetSprite(ProgressImage, PortraitImages[0]);
+			int totalGold = PlayerPrefs.GetInt("TotalGold");
+			alphaFixup.SetSprite(ButtonComp[0].gameObject.GetComponent<Image>(), LockedBackingImages[0]);
+			alphaFixup.SetSprite(ProgressImage, PortraitImages[0]);
 			// Either enough gold or the saved unlock flag swaps the progress bar for the talk
 			// button.
-			if (@int < BossChapters[0].BossInfo.IntelCost && PlayerPrefs.GetInt("BrownUnlocked", 0) == 0)
+			if (totalGold < BossChapters[0].BossInfo.IntelCost && PlayerPrefs.GetInt("BrownUnlocked", 0) == 0)
 			{
 				CostValues[0].gameObject.SetActive(true);
-				string empty = string.Empty;
-				empty = ((@int >= BossChapters[0].BossInfo.IntelCost) ? BossChapters[0].BossInfo.IntelCost.ToString() : @int.ToString());
+				string goldShown = string.Empty;
+				goldShown = ((totalGold >= BossChapters[0].BossInfo.IntelCost) ? BossChapters[0].BossInfo.IntelCost.ToString() : totalGold.ToString());
 				// Example: 150 gold against a cost of 400 shows "150/400".
-				CostValues[0].text = empty + "/" + BossChapters[0].BossInfo.IntelCost;
+				CostValues[0].text = goldShown + "/" + BossChapters[0].BossInfo.IntelCost;
 				ProgressBar.gameObject.SetActive(true);
 				TalkToLarryButton.SetActive(false);
 				// Float casts avoid integer division, which would give 0. The 150/400 case gives
 				// 0.375. A zero IntelCost yields Infinity or NaN here rather than throwing.
-				ProgressBar.value = (float)@int / (float)BossChapters[0].BossInfo.IntelCost;
+				ProgressBar.value = (float)totalGold / (float)BossChapters[0].BossInfo.IntelCost;
 				ButtonComp[0].interactable = false;
 			}
-			else if (@int >= BossChapters[0].BossInfo.IntelCost || PlayerPrefs.GetInt("BrownUnlocked", 0) == 1)
+			else if (totalGold >= BossChapters[0].BossInfo.IntelCost || PlayerPrefs.GetInt("BrownUnlocked", 0) == 1)
 			{
 				ProgressBar.gameObject.SetActive(false);
 				TalkToLarryButton.SetActive(true);
@@ -142,7 +142,7 @@ public class ChapterSelectScreen : MissionScreensBasic
 		else if (BossChapters[0].State > 1)
 		{
 			LockedText[0].text = string.Empty;
-			componentInParent.SetSprite(ButtonComp[0].gameObject.GetComponent<Image>(), UnlockedBackingImages[0]);
+			alphaFixup.SetSprite(ButtonComp[0].gameObject.GetComponent<Image>(), UnlockedBackingImages[0]);
 			ButtonComp[0].interactable = true;
 		}
 		// Runs after the first block, so a locked second entry overrides any unlocked look just
@@ -152,7 +152,7 @@ public class ChapterSelectScreen : MissionScreensBasic
 			LockedImages[0].SetActive(true);
 			CostValues[1].gameObject.SetActive(false);
 			ButtonComp[0].interactable = false;
-			componentInParent.SetSprite(ButtonComp[0].gameObject.GetComponent<Image>(), LockedBackingImages[0]);
+			alphaFixup.SetSprite(ButtonComp[0].gameObject.GetComponent<Image>(), LockedBackingImages[0]);
 			ChapterText[0].text = "????";
 			LockedText[0].text = TranslationManager.Singleton.GetTranslatedString(InstructionText[0]);
 			ButtonComp[0].interactable = false;
@@ -161,20 +161,20 @@ public class ChapterSelectScreen : MissionScreensBasic
 		{
 			if (BossChapters[0].State > 0)
 			{
-				int int2 = PlayerPrefs.GetInt("TotalGold");
-				componentInParent.SetSprite(ButtonComp[1].gameObject.GetComponent<Image>(), LockedBackingImages[1]);
-				componentInParent.SetSprite(ProgressImage, PortraitImages[1]);
-				if (int2 < BossChapters[1].BossInfo.IntelCost && PlayerPrefs.GetInt("MasamiUnlocked", 0) == 0)
+				int totalGold = PlayerPrefs.GetInt("TotalGold");
+				alphaFixup.SetSprite(ButtonComp[1].gameObject.GetComponent<Image>(), LockedBackingImages[1]);
+				alphaFixup.SetSprite(ProgressImage, PortraitImages[1]);
+				if (totalGold < BossChapters[1].BossInfo.IntelCost && PlayerPrefs.GetInt("MasamiUnlocked", 0) == 0)
 				{
 					CostValues[1].gameObject.SetActive(true);
-					string empty2 = string.Empty;
-					empty2 = ((int2 >= BossChapters[1].BossInfo.IntelCost && PlayerPrefs.GetInt("MasamiUnlocked", 0) == 0) ? BossChapters[1].BossInfo.IntelCost.ToString() : int2.ToString());
-					CostValues[1].text = empty2 + "/" + BossChapters[1].BossInfo.IntelCost;
+					string goldShown = string.Empty;
+					goldShown = ((totalGold >= BossChapters[1].BossInfo.IntelCost && PlayerPrefs.GetInt("MasamiUnlocked", 0) == 0) ? BossChapters[1].BossInfo.IntelCost.ToString() : totalGold.ToString());
+					CostValues[1].text = goldShown + "/" + BossChapters[1].BossInfo.IntelCost;
 					ProgressBar.gameObject.SetActive(true);
 					TalkToLarryButton.SetActive(false);
-					ProgressBar.value = (float)int2 / (float)BossChapters[1].BossInfo.IntelCost;
+					ProgressBar.value = (float)totalGold / (float)BossChapters[1].BossInfo.IntelCost;
 				}
-				else if (int2 >= BossChapters[1].BossInfo.IntelCost || PlayerPrefs.GetInt("MasamiUnlocked", 0) == 1)
+				else if (totalGold >= BossChapters[1].BossInfo.IntelCost || PlayerPrefs.GetInt("MasamiUnlocked", 0) == 1)
 				{
 					ProgressBar.gameObject.SetActive(false);
 					TalkToLarryButton.SetActive(true);
@@ -184,7 +184,7 @@ public class ChapterSelectScreen : MissionScreensBasic
 		else if (BossChapters[1].State > 1)
 		{
 			LockedText[1].text = string.Empty;
-			componentInParent.SetSprite(ButtonComp[1].gameObject.GetComponent<Image>(), UnlockedBackingImages[1]);
+			alphaFixup.SetSprite(ButtonComp[1].gameObject.GetComponent<Image>(), UnlockedBackingImages[1]);
 			ButtonComp[1].interactable = true;
 		}
 		if (BossChapters[2].State == -1)
@@ -192,7 +192,7 @@ public class ChapterSelectScreen : MissionScreensBasic
 			LockedImages[1].SetActive(true);
 			CostValues[2].gameObject.SetActive(false);
 			ButtonComp[1].interactable = false;
-			componentInParent.SetSprite(ButtonComp[1].gameObject.GetComponent<Image>(), LockedBackingImages[1]);
+			alphaFixup.SetSprite(ButtonComp[1].gameObject.GetComponent<Image>(), LockedBackingImages[1]);
 			ChapterText[1].text = "????";
 			if (BossChapters[1].State > 0)
 			{
@@ -208,19 +208,19 @@ public class ChapterSelectScreen : MissionScreensBasic
 			if (BossChapters[1].State > 0)
 			{
 				UnlockTitle.text = "Unlock Final Suspect";
-				int int3 = PlayerPrefs.GetInt("TotalGold");
-				componentInParent.SetSprite(ProgressImage, PortraitImages[2]);
-				if (int3 < BossChapters[2].BossInfo.IntelCost && PlayerPrefs.GetInt("GoblinUnlocked", 0) == 0)
+				int totalGold = PlayerPrefs.GetInt("TotalGold");
+				alphaFixup.SetSprite(ProgressImage, PortraitImages[2]);
+				if (totalGold < BossChapters[2].BossInfo.IntelCost && PlayerPrefs.GetInt("GoblinUnlocked", 0) == 0)
 				{
 					CostValues[2].gameObject.SetActive(true);
-					string empty3 = string.Empty;
-					empty3 = ((int3 >= BossChapters[2].BossInfo.IntelCost) ? BossChapters[2].BossInfo.IntelCost.ToString() : int3.ToString());
-					CostValues[2].text = empty3 + "/" + BossChapters[2].BossInfo.IntelCost;
+					string goldShown = string.Empty;
+					goldShown = ((totalGold >= BossChapters[2].BossInfo.IntelCost) ? BossChapters[2].BossInfo.IntelCost.ToString() : totalGold.ToString());
+					CostValues[2].text = goldShown + "/" + BossChapters[2].BossInfo.IntelCost;
 					ProgressBar.gameObject.SetActive(true);
 					TalkToLarryButton.SetActive(false);
-					ProgressBar.value = (float)int3 / (float)BossChapters[2].BossInfo.IntelCost;
+					ProgressBar.value = (float)totalGold / (float)BossChapters[2].BossInfo.IntelCost;
 				}
-				else if (int3 >= BossChapters[2].BossInfo.IntelCost || PlayerPrefs.GetInt("GoblinUnlocked", 0) == 1)
+				else if (totalGold >= BossChapters[2].BossInfo.IntelCost || PlayerPrefs.GetInt("GoblinUnlocked", 0) == 1)
 				{
 					ProgressBar.gameObject.SetActive(false);
 					TalkToLarryButton.SetActive(true);
