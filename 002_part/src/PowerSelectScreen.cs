@@ -32,16 +32,16 @@ public class PowerSelectScreen : MissionScreensBasic
 			if (this.Gadgets[i].StatUpgradeValues.CurrentLevel == -1)
 			{
 				this.Icons[i].Level.text = string.Empty;
-				UnityEngine.UI.Image component = this.Icons[i].transform.FindChild("LockImage").GetComponent<UnityEngine.UI.Image>();
-				component.gameObject.SetActive(true);
+				UnityEngine.UI.Image lockImage = this.Icons[i].transform.FindChild("LockImage").GetComponent<UnityEngine.UI.Image>();
+				lockImage.gameObject.SetActive(true);
 				this.Icons[i].GetComponent<UnityEngine.UI.Button>().enabled = false;
 			}
 			else
 			{
 				this.Icons[i].Level.text = SpyGadgetUpgrade.LevelTextForDisplay(this.Gadgets[i].StatUpgradeValues.CurrentLevel);
 				TranslationManager.Singleton.SetFont(this.Icons[i].Level, true, -1);
-				UnityEngine.UI.Image component2 = this.Icons[i].transform.FindChild("LockImage").GetComponent<UnityEngine.UI.Image>();
-				component2.gameObject.SetActive(false);
+				UnityEngine.UI.Image lockImage = this.Icons[i].transform.FindChild("LockImage").GetComponent<UnityEngine.UI.Image>();
+				lockImage.gameObject.SetActive(false);
 				this.Icons[i].GetComponent<UnityEngine.UI.Button>().enabled = true;
 			}
 		}
@@ -52,71 +52,71 @@ public class PowerSelectScreen : MissionScreensBasic
 	{
 		this.currentSelected = i;
 		Vector3 punch = new Vector3(0.4f, 0.4f, 0.4f);
-		UIAlphaAtlasFixup componentInParent = base.GetComponentInParent<UIAlphaAtlasFixup>();
+		UIAlphaAtlasFixup alphaFixup = base.GetComponentInParent<UIAlphaAtlasFixup>();
 		for (int j = 0; j < this.Icons.Length; j++)
 		{
-			componentInParent.SetSprite(this.Icons[j].Icon, this.Icons[j].NonSelectedSprite);
+			alphaFixup.SetSprite(this.Icons[j].Icon, this.Icons[j].NonSelectedSprite);
 		}
-		componentInParent.SetSprite(this.Icons[i].Icon, this.Icons[i].SelectedSprite);
-		int num = this.Gadgets[i].StatUpgradeValues.MaxHealth;
-		string text = string.Empty;
-		if (num > 0)
+		alphaFixup.SetSprite(this.Icons[i].Icon, this.Icons[i].SelectedSprite);
+		int statValue = this.Gadgets[i].StatUpgradeValues.MaxHealth;
+		string healthSign = string.Empty;
+		if (statValue > 0)
 		{
-			text += "+";
+			healthSign += "+";
 		}
-		if (num == 0)
+		if (statValue == 0)
 		{
-			num = Mathf.Abs(num);
+			statValue = Mathf.Abs(statValue);
 		}
 		this.Health.transform.parent.GetComponent<RectTransform>().localScale = Vector3.one;
-		this.Health.text = text + num;
+		this.Health.text = healthSign + statValue;
 		this.Health.transform.parent.GetComponent<RectTransform>().DOPunchScale(punch, 0.2f, 1, 1f).OnComplete(delegate
 		{
 			this.Health.transform.parent.GetComponent<RectTransform>().localScale = Vector3.one;
 		});
-		num = this.Gadgets[i].StatUpgradeValues.MaxTechPoints;
-		string text2 = string.Empty;
-		if (num > 0)
+		statValue = this.Gadgets[i].StatUpgradeValues.MaxTechPoints;
+		string sign = string.Empty;
+		if (statValue > 0)
 		{
-			text2 += "+";
+			sign += "+";
 		}
-		if (num == 0)
+		if (statValue == 0)
 		{
-			num = Mathf.Abs(num);
+			statValue = Mathf.Abs(statValue);
 		}
-		this.TP.text = text2 + num;
+		this.TP.text = sign + statValue;
 		this.TP.transform.parent.GetComponent<RectTransform>().localScale = Vector3.one;
 		this.TP.transform.parent.GetComponent<RectTransform>().DOPunchScale(punch, 0.2f, 1, 1f).OnComplete(delegate
 		{
 			this.TP.transform.parent.GetComponent<RectTransform>().localScale = Vector3.one;
 		});
-		num = this.Gadgets[i].StatUpgradeValues.Defense;
-		text2 = string.Empty;
-		if (num > 0)
+		statValue = this.Gadgets[i].StatUpgradeValues.Defense;
+		sign = string.Empty;
+		if (statValue > 0)
 		{
-			text2 += "+";
+			sign += "+";
 		}
-		if (num == 0)
+		if (statValue == 0)
 		{
-			num = Mathf.Abs(num);
+			statValue = Mathf.Abs(statValue);
 		}
-		this.Defense.text = text2 + num;
+		this.Defense.text = sign + statValue;
 		this.Defense.transform.parent.GetComponent<RectTransform>().localScale = Vector3.one;
 		this.Defense.transform.parent.GetComponent<RectTransform>().DOPunchScale(punch, 0.2f, 1, 1f).OnComplete(delegate
 		{
 			this.Defense.transform.parent.GetComponent<RectTransform>().localScale = Vector3.one;
 		});
-		num = this.Gadgets[i].StatUpgradeValues.AttackDamage;
-		text2 = string.Empty;
-		if (num > 0)
+		statValue = this.Gadgets[i].StatUpgradeValues.AttackDamage;
+		sign = string.Empty;
+		if (statValue > 0)
 		{
-			text2 += "+";
+			sign += "+";
 		}
-		if (num == 0)
+		if (statValue == 0)
 		{
-			num = Mathf.Abs(num);
+			statValue = Mathf.Abs(statValue);
 		}
-		this.Attack.text = text2 + num;
+		this.Attack.text = sign + statValue;
 		this.Attack.transform.parent.GetComponent<RectTransform>().localScale = Vector3.one;
 		this.Attack.transform.parent.GetComponent<RectTransform>().DOPunchScale(punch, 0.2f, 1, 1f).OnComplete(delegate
 		{
@@ -144,8 +144,7 @@ public class PowerSelectScreen : MissionScreensBasic
 		RectTransform[] shines = this.Shines;
 		for (int i = 0; i < shines.Length; i++)
 		{
-			RectTransform rectTransform = shines[i];
-			rectTransform.Rotate(new Vector3(0f, 0f, 1f), -50f * Time.deltaTime);
+			shines[i].Rotate(new Vector3(0f, 0f, 1f), -50f * Time.deltaTime);
 		}
 	}
 }
