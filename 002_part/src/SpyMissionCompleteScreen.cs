@@ -58,7 +58,7 @@ public class SpyMissionCompleteScreen : MonoBehaviour
             // shown now and is removed.
             missionCompleteQue.RemoveAt(0);
         }
-        if ((bool)spy.CurrentMission)
+        if (spy.CurrentMission)
         {
             Debug.Log("Enable Screen - Calling Load Mission");
             spy.CurrentMission.LoadMission();
@@ -71,21 +71,21 @@ public class SpyMissionCompleteScreen : MonoBehaviour
         }
         Debug.Log("Enable Screen - getting odds of success");
         GetComponentInParent<UIAlphaAtlasFixup>().SetSprite(Portrait, spy.SpyImage);
-        float num = 0f;
+        float levelOddsBonus = 0f;
         for (int i = 0; i < spy.SpyStats.CurrentLevel - 1; i++)
         {
-            num += spy.OddsMultiplier[i];
+            levelOddsBonus += spy.OddsMultiplier[i];
         }
         // Displayed odds add the level bonuses and base bonus to the mission odds, capped at 100%.
-        float num2 = spy.CurrentMission.OddsOfSuccess + num + spy.BaseOddsIncrease;
-        if (num2 > 1f)
+        float odds = spy.CurrentMission.OddsOfSuccess + levelOddsBonus + spy.BaseOddsIncrease;
+        if (odds > 1f)
         {
-            num2 = 1f;
+            odds = 1f;
         }
-        Percentage.text = Mathf.RoundToInt(num2 * 100f) + "%";
+        Percentage.text = Mathf.RoundToInt(odds * 100f) + "%";
         Debug.Log("Enable Screen - Getting Gold");
         // The roll uses the odds shown, spy bonuses included; a total of 100% always succeeds.
-        if (UnityEngine.Random.value <= num2 || num2 == 1f)
+        if (UnityEngine.Random.value <= odds || odds == 1f)
         {
             goldValue = spy.CurrentMission.GoldReward;
             xpValue = spy.CurrentMission.XPReward;
@@ -109,17 +109,17 @@ public class SpyMissionCompleteScreen : MonoBehaviour
         }
         if (xpValue > 0)
         {
-            XpAmountText.gameObject.SetActive(value: true);
+            XpAmountText.gameObject.SetActive(true);
             XpAmountText.text = "+ " + xpValue;
         }
         else
         {
-            XpAmountText.gameObject.SetActive(value: false);
+            XpAmountText.gameObject.SetActive(false);
         }
         Debug.Log("Enable Screen - Gettign XP");
-        int num3 = spy.CurrentXp + xpValue;
-        int num4 = 0;
-        if (spy.SpyStats.CurrentLevel < 10)
+        int xpLeft = spy.CurrentXp + xpValue;
+        int levelsGained = 0;
+        if (spy.SpyStats.CurrentLevel < Spy.MAXLEVEL)
         {
             CurrentLevel.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.LVL) + " " + spy.SpyStats.CurrentLevel;
             CurrentXP.text = spy.CurrentXp + "/" + spy.XpTillNextUpgrade[spy.SpyStats.CurrentLevel - 1];
@@ -127,14 +127,14 @@ public class SpyMissionCompleteScreen : MonoBehaviour
             // exactly on a threshold counts, as in Spy.IncreaseXp: with 50 needed, 50 XP gives one.
             for (int j = spy.SpyStats.CurrentLevel - 1; j < 9; j++)
             {
-                if (num3 <= 0)
+                if (xpLeft <= 0)
                 {
                     break;
                 }
-                num3 -= spy.XpTillNextUpgrade[j];
-                if (num3 >= 0)
+                xpLeft -= spy.XpTillNextUpgrade[j];
+                if (xpLeft >= 0)
                 {
-                    num4++;
+                    levelsGained++;
                     continue;
                 }
                 break;
@@ -146,14 +146,14 @@ public class SpyMissionCompleteScreen : MonoBehaviour
             CurrentXP.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.MAX);
         }
         Debug.Log("Enable Screen - Getting Level Up Info");
-        if (spy.SpyStats.CurrentLevel < 10 && num4 > 0)
+        if (spy.SpyStats.CurrentLevel < Spy.MAXLEVEL && levelsGained > 0)
         {
-            LevelUp.gameObject.SetActive(value: true);
-            LevelUp.text = "+ " + num4;
+            LevelUp.gameObject.SetActive(true);
+            LevelUp.text = "+ " + levelsGained;
         }
         else
         {
-            LevelUp.gameObject.SetActive(value: false);
+            LevelUp.gameObject.SetActive(false);
         }
         Debug.Log("Enable Screen - Finding Mission Title");
         if (!string.IsNullOrEmpty(spy.CurrentMission.MissionTitle))
@@ -166,13 +166,12 @@ public class SpyMissionCompleteScreen : MonoBehaviour
         }
         Debug.Log("Enable Screen - Getting Mission Time");
         TimeSpan timeSpan = new TimeSpan(0, 0, spy.CurrentMission.SecondsToComplete);
-        string text = timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
-        MissionTime.text = text;
+        MissionTime.text = timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
         Debug.Log("Enable Screen - Setting Current Mission to Null");
         // Cleared so the same finished mission cannot be reported twice.
         spy.CurrentMission = null;
         spy.InQueue = false;
-        base.gameObject.SetActive(value: true);
+        base.gameObject.SetActive(true);
         currentSpy = spy;
         AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.SUB_OBJECTIVE);
     }
@@ -183,13 +182,13 @@ public class SpyMissionCompleteScreen : MonoBehaviour
         {
             // Gold is added to the saved total only on dismiss, so closing the app first loses the
             // reward.
-            int num = PlayerPrefs.GetInt("TotalGold") + goldValue;
-            PlayerPrefs.SetInt("TotalGold", num);
-            TotalGold.text = num.ToString();
+            int totalGold = PlayerPrefs.GetInt("TotalGold") + goldValue;
+            PlayerPrefs.SetInt("TotalGold", totalGold);
+            TotalGold.text = totalGold.ToString();
             HUD.UpdateHudValues();
         }
         currentSpy.IncreaseXp(xpValue);
-        base.gameObject.SetActive(value: false);
+        base.gameObject.SetActive(false);
         // Shows the next queued spy; EnableScreen removes it from the front of the queue.
         if (missionCompleteQue.Count > 0)
         {
