@@ -25,7 +25,7 @@ public class ObjectivePopUp : MonoBehaviour
    Vector2 leftStart;
    Vector2 leftIconStart;
 
-   Objective obj;
+   Objective objective;
 
    UIAlphaAtlasFixup alphaFixup;
 
@@ -41,20 +41,20 @@ public class ObjectivePopUp : MonoBehaviour
 
    public void SetupPopUp ()
    {
-      obj = ObjectiveController.Singleton.CurrentObjective;
+      objective = ObjectiveController.Singleton.CurrentObjective;
 
-      ObjectiveDesc.text = TranslationManager.Singleton.GetTranslatedString (obj.ObjectiveTextTranslationType);
+      ObjectiveDesc.text = TranslationManager.Singleton.GetTranslatedString (objective.ObjectiveTextTranslationType);
 
-      if (obj == TutorialManager.Singleton.TutorialObjective)
+      if (objective == TutorialManager.Singleton.TutorialObjective)
       {
       }
 
-      NumberToCollect.text = obj.NumberToCollect.ToString ();
+      NumberToCollect.text = objective.NumberToCollect.ToString ();
 
       alphaFixup = GetComponentInParent<UIAlphaAtlasFixup> ();
 
-      alphaFixup.SetSprite (Icon, obj.ObjectiveIcon);
-      alphaFixup.SetSprite (LeftIcon, obj.ObjectiveIcon);
+      alphaFixup.SetSprite (Icon, objective.ObjectiveIcon);
+      alphaFixup.SetSprite (LeftIcon, objective.ObjectiveIcon);
 
       gameObject.SetActive (true);
 
@@ -87,7 +87,7 @@ public class ObjectivePopUp : MonoBehaviour
    public void ShowNumberLeftPopUp (int numLeft, int numTotal)
    {
       // Does nothing until SetupPopUp has set an objective.
-      if (obj != null)
+      if (objective != null)
       {
          LeftText.text = numLeft.ToString () + "/" + numTotal.ToString ();
 
@@ -131,9 +131,9 @@ public class ObjectivePopUp : MonoBehaviour
 
    public void ShowDeliverIntelPopUp ()
    {
-      if (obj != null)
+      if (objective != null)
       {
-         alphaFixup.SetSprite (LeftIcon, obj.SecondObjectiveIcon);
+         alphaFixup.SetSprite (LeftIcon, objective.SecondObjectiveIcon);
 
          // Timed find-and-deliver objectives are told to deliver data instead of intel.
          if (ObjectiveController.Singleton.CurrentObjective is FindAndDeliverTimedObjective)
