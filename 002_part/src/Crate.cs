@@ -42,7 +42,7 @@ public class Crate : LootableObject
             Spy alanSpy;
             if (alan.SpawnCard(out alanSpy))
             {
-                var newPickUp = (SpyCardPickUp)Instantiate(SpyCardPrefab, transform.position, Quaternion.identity);
+                var newPickUp = Instantiate(SpyCardPrefab, transform.position, Quaternion.identity);
                 newPickUp.AssociatedSpy = alanSpy;
                 newPickUp.Collect();
             }

@@ -65,10 +65,9 @@ public class StudentDesk : LootableObject
                 Spy carrieSpy;
                 // SpawnCard decides whether a card drops and returns the spy for it through
                 // carrieSpy.
-                var dropCard = carrie.SpawnCard(out carrieSpy);
-                if (dropCard)
+                if (carrie.SpawnCard(out carrieSpy))
                 {
-                    var newPickUp = (SpyCardPickUp)Instantiate(SpyCardPrefab, transform.position, Quaternion.identity);
+                    var newPickUp = Instantiate(SpyCardPrefab, transform.position, Quaternion.identity);
                     newPickUp.AssociatedSpy = carrieSpy;
                     newPickUp.Collect();
                 }
