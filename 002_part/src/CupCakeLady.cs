@@ -79,7 +79,7 @@ public class CupCakeLady : EnemyStateController
             {
                 for (int i = 0; i < SpawnedWarningTiles.Count; ++i)
                 {
-                    SpawnedEffects.Add(Instantiate(AttackEffect, SpawnedWarningTiles[i].transform.position, Quaternion.identity) as ParticleSystem);
+                    SpawnedEffects.Add(Instantiate(AttackEffect, SpawnedWarningTiles[i].transform.position, Quaternion.identity));
                     Destroy(SpawnedWarningTiles[i]);
                 }
                 SpawnedWarningTiles.Clear();
@@ -145,12 +145,12 @@ public class CupCakeLady : EnemyStateController
 
         // This untouched copy is used for the path checks, while tilesGrid entries are nulled as
         // they are placed.
-        Vector2?[,] tilesGrid2 = new Vector2?[TileRange,TileRange];
+        Vector2?[,] untouchedGrid = new Vector2?[TileRange,TileRange];
         for(int y =0; y < TileRange ; ++y)
         {
             for(int x=0; x < TileRange ; ++x)
             {
-                tilesGrid2[y,x] = tilesGrid[y,x];
+                untouchedGrid[y,x] = tilesGrid[y,x];
             }
         }
 
@@ -170,7 +170,7 @@ public class CupCakeLady : EnemyStateController
                 {
                     while (newPos != halfRange)
                     {
-                        if (!tilesGrid2[newPos, halfRange + i].HasValue)
+                        if (!untouchedGrid[newPos, halfRange + i].HasValue)
                         {
                             isValidRow = false;
                             break;
@@ -193,7 +193,7 @@ public class CupCakeLady : EnemyStateController
                                 int currentPos = yPos;
                                 while (currentPos != halfRange)
                                 {
-                                    if (!tilesGrid2[xPos, currentPos].HasValue)
+                                    if (!untouchedGrid[xPos, currentPos].HasValue)
                                     {
                                         isValidRow = false;
                                         break;
@@ -209,7 +209,7 @@ public class CupCakeLady : EnemyStateController
                                 if (isValidRow)
                                 {
                                     Vector3 pos = new Vector3(tilesGrid[xPos, yPos].Value.x, tilesGrid[xPos, yPos].Value.y);
-                                    GameObject warningTile = Instantiate(WarningTile, pos, Quaternion.identity) as GameObject;
+                                    GameObject warningTile = Instantiate(WarningTile, pos, Quaternion.identity);
                                     SpawnedWarningTiles.Add(warningTile);  
                                     warningTile.transform.SetParent(transform);
                                     warningTile.transform.DOPunchScale(new Vector3(1.2f, 1.2f, 1.2f), 0.3f);
