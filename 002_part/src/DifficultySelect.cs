@@ -8,7 +8,7 @@ public class DifficultySelect : MonoBehaviour, IEventSystemHandler, IPointerDown
 	public void OnPointerDown(PointerEventData eventData)
 	{
 		// Unity's bool conversion also treats a destroyed object as absent.
-		if ((bool)NextScreen)
+		if (NextScreen)
 		{
 			NextScreen.SetActive(true);
 			base.transform.parent.gameObject.SetActive(false);

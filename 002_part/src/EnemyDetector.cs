@@ -84,15 +84,15 @@ public class EnemyDetector : MonoBehaviour
 
 	private void OnTriggerEnter2D(Collider2D collider)
 	{
-		LootableObject componentInParent = collider.GetComponentInParent<LootableObject>();
+		LootableObject lootable = collider.GetComponentInParent<LootableObject>();
 		// Only the lootable's collider named "TapDetector" counts, so its other colliders don't
 		// add it twice.
-		if (componentInParent != null && collider.name == "TapDetector")
+		if (lootable != null && collider.name == "TapDetector")
 		{
-			componentInParent.SetAdjacencyToCharacter(stateController, OppositeLocation(), auto_harvest: true);
-			adjacentLootables.Add(componentInParent);
+			lootable.SetAdjacencyToCharacter(stateController, OppositeLocation(), auto_harvest: true);
+			adjacentLootables.Add(lootable);
 		}
-		else if (!collider.isTrigger && !(collider.GetComponent<SpriteRenderer>() != null) && !(collider.GetComponent<BakedAnimChooser>() != null))
+		else if (!collider.isTrigger && collider.GetComponent<SpriteRenderer>() == null && collider.GetComponent<BakedAnimChooser>() == null)
 		{
 			// Adjacency is counted only between the Player and Enemy layers, and the collider must
 			// carry a CharacterStateController.
@@ -103,10 +103,10 @@ public class EnemyDetector : MonoBehaviour
 			}
 			if (stateController is EnemyStateController)
 			{
-				EnemyStateController component = collider.gameObject.GetComponent<EnemyStateController>();
-				if ((bool)component)
+				EnemyStateController enemy = collider.gameObject.GetComponent<EnemyStateController>();
+				if (enemy)
 				{
-					((EnemyStateController)stateController).SurroundingEnemies.Add(component);
+					((EnemyStateController)stateController).SurroundingEnemies.Add(enemy);
 				}
 			}
 		}
@@ -114,27 +114,27 @@ public class EnemyDetector : MonoBehaviour
 
 	public void OnTriggerExit2D(Collider2D collider)
 	{
-		LootableObject componentInParent = collider.GetComponentInParent<LootableObject>();
-		if (componentInParent != null && collider.name == "TapDetector")
+		LootableObject lootable = collider.GetComponentInParent<LootableObject>();
+		if (lootable != null && collider.name == "TapDetector")
 		{
 			// Passes the same side as on entry, so the lootable clears the matching adjacency.
-			componentInParent.SetAdjacencyToCharacter(stateController, OppositeLocation(), auto_harvest: false);
-			adjacentLootables.Remove(componentInParent);
+			lootable.SetAdjacencyToCharacter(stateController, OppositeLocation(), auto_harvest: false);
+			adjacentLootables.Remove(lootable);
 		}
-		else if (!collider.isTrigger && !(collider.GetComponent<SpriteRenderer>() != null) && !(collider.GetComponent<BakedAnimChooser>() != null))
+		else if (!collider.isTrigger && collider.GetComponent<SpriteRenderer>() == null && collider.GetComponent<BakedAnimChooser>() == null)
 		{
 			// The Unity null check skips foe bookkeeping once the owner has been destroyed.
-			if ((bool)stateController && ((collider.gameObject.layer == enemyLayer && stateController.gameObject.layer == playerLayer) || (collider.gameObject.layer == playerLayer && stateController.gameObject.layer == enemyLayer)))
+			if (stateController && ((collider.gameObject.layer == enemyLayer && stateController.gameObject.layer == playerLayer) || (collider.gameObject.layer == playerLayer && stateController.gameObject.layer == enemyLayer)))
 			{
 				collider.GetComponent<CharacterStateController>().RemoveTrackedDetector(this);
 				stateController.DecrementAdjacentFoes(location, collider.GetComponent<CharacterStateController>());
 			}
 			if (stateController is EnemyStateController)
 			{
-				EnemyStateController component = collider.gameObject.GetComponent<EnemyStateController>();
-				if ((bool)component)
+				EnemyStateController enemy = collider.gameObject.GetComponent<EnemyStateController>();
+				if (enemy)
 				{
-					((EnemyStateController)stateController).SurroundingEnemies.Remove(component);
+					((EnemyStateController)stateController).SurroundingEnemies.Remove(enemy);
 				}
 			}
 		}
