@@ -361,7 +361,7 @@ public class CharacterStateController : MonoBehaviour
 		CurrentState = State.COMBAT;
 		if(attackOnceCombatIdle.HasValue)
 		{
-			GetComponent<CharacterAnimController>().Attack(attackOnceCombatIdle.GetValueOrDefault(), true);
+			GetComponent<CharacterAnimController>().Attack(attackOnceCombatIdle.Value, true);
 			// The queued attack fires only once.
 			attackOnceCombatIdle = null;
 		}

@@ -64,7 +64,7 @@ public class PatrolPath {
 
 		if (newLength <1) { doneCallback (this,false); return; }
 
-        Vector4 endpoint = (Vector4)p.vectorPath[p.vectorPath.Count - 1];
+        Vector3 endpoint = p.vectorPath[p.vectorPath.Count - 1];
 		// Snaps the waypoint to where pathfinding actually ended, so the next leg starts from a
 		// reachable spot.
 		points[targetPoint] = endpoint;
