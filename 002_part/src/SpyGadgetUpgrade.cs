@@ -144,7 +144,7 @@ public class SpyGadgetUpgrade : MonoBehaviour
         if (internalLevel == -1)
             return string.Empty;
 
-        if (internalLevel >= 5)
+        if (internalLevel >= Gadget.MaxLevel)
             return TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.MAX);
 
         return TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.LVL) + "." + (internalLevel + 1);
@@ -171,12 +171,12 @@ public class SpyGadgetUpgrade : MonoBehaviour
             else
                 details.Lock.gameObject.SetActive(false);
 
-            var requirement2x = 0;
+            var nextUpgradeCost = 0;
             // The bounds check stops the arrow logic at the last priced level; past it no arrow is
             // shown.
             if (currentUpgradeLevel + 1 < details.CoinUnlockRequirement.Length)
             {
-                requirement2x = details.CoinUnlockRequirement[currentUpgradeLevel + 1];
+                nextUpgradeCost = details.CoinUnlockRequirement[currentUpgradeLevel + 1];
 
                 int numGoldBriefCases = 0;
                 if (PlayerPrefs.HasKey("GoldBriefcases"))
@@ -186,7 +186,7 @@ public class SpyGadgetUpgrade : MonoBehaviour
 
                 // An upgrade needs at least one gold briefcase plus enough gold; the same rule is
                 // used for the button colour and in AnyUpgradesAvailable.
-                if (numGoldBriefCases >= 1 && requirement2x <= PlayerPrefs.GetInt("TotalGold", 0))
+                if (numGoldBriefCases >= 1 && nextUpgradeCost <= PlayerPrefs.GetInt("TotalGold", 0))
                 {
                     details.UpgradeArrow.gameObject.SetActive(true);
                     upgradesAvailable = true;
@@ -282,25 +282,25 @@ public class SpyGadgetUpgrade : MonoBehaviour
                     AbilityIcons[1].rectTransform.DOPunchScale(new Vector3(1.2f, 1.2f, 1.2f), 1f, 1);
                 }
 
-                if (currentUpgradeLevel >= 2)
+                if (currentUpgradeLevel >= Gadget.ThirdAbilityLevel)
                 {
                     Level3.SetActive(false);
                     fixup.SetSprite(AbilityIcons[2], GadgetsDetails[GadgetIndex].UnlockedAbility[2]);
                     AbilityIcons[2].GetComponentInParent<Button>().enabled = true;
-                    if (currentUpgradeLevel == 2 && pulseAbility)
+                    if (currentUpgradeLevel == Gadget.ThirdAbilityLevel && pulseAbility)
                     {
                         AbilityIcons[2].rectTransform.DOKill();
                         AbilityIcons[2].rectTransform.localScale = Vector3.one;
                         AbilityIcons[2].rectTransform.DOPunchScale(new Vector3(1.2f, 1.2f, 1.2f), 1f, 1);
                     }
 
-                    if (currentUpgradeLevel >= 5)
+                    if (currentUpgradeLevel >= Gadget.MaxLevel)
                     {
                         Level6.SetActive(false);
                         fixup.SetSprite(AbilityIcons[3], GadgetsDetails[GadgetIndex].UnlockedAbility[3]);
                         AbilityIcons[3].GetComponentInParent<Button>().enabled = true;
 
-                        if (currentUpgradeLevel == 5 && pulseAbility)
+                        if (currentUpgradeLevel == Gadget.MaxLevel && pulseAbility)
                         {
                             AbilityIcons[3].rectTransform.DOKill();
                             AbilityIcons[3].rectTransform.localScale = Vector3.one;
@@ -350,7 +350,7 @@ public class SpyGadgetUpgrade : MonoBehaviour
 
             // Level 5 is treated as the cap here, matching the MAX label threshold in
             // LevelTextForDisplay.
-            if (currentUpgradeLevel == 5)
+            if (currentUpgradeLevel == Gadget.MaxLevel)
             {
                 MaxLevelWindow.SetActive(true);
                 UpgradeWindow.SetActive(false);
@@ -467,7 +467,7 @@ public class SpyGadgetUpgrade : MonoBehaviour
                 AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.PURCHASE);
                 // Levels 2 and 5 are the ability-unlocking levels, so they get the major upgrade
                 // sound.
-                if (currentUpgradeLevel == 2 || currentUpgradeLevel == 5)
+                if (currentUpgradeLevel == Gadget.ThirdAbilityLevel || currentUpgradeLevel == Gadget.MaxLevel)
                 {
                     AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.MAJOR_UPGRADE);
                 }
@@ -476,7 +476,7 @@ public class SpyGadgetUpgrade : MonoBehaviour
                     AudioControl.Singleton.PlayOneShot(AudioControl.SoundType.MINOR_UPGRADE);
                 }
                 
-                if (currentUpgradeLevel == 5 || numberOfGoldBriefcases < 1)
+                if (currentUpgradeLevel == Gadget.MaxLevel || numberOfGoldBriefcases < 1)
                 {
                     GetComponentInParent<UIAlphaAtlasFixup>().SetSprite(UpgradeButton, GreyButton);
                     GadgetsDetails[GadgetIndex].UpgradeArrow.gameObject.SetActive(false);
