@@ -7,22 +7,22 @@ public class FindAndDeliverTimedObjective : FindAndDeliverObjective {
     public float SecsToCompleteMedium;
     public float SecsToCompleteHard;
 	public bool MissionStarted;
-	private float originalTime;
+	private float timeLeft;
     public Text Timer;
 
 	public override void MissionStart()
 	{
-        // A difficulty not listed here leaves originalTime at its previous value.
+        // A difficulty not listed here leaves timeLeft at its previous value.
         switch (ObjectiveController.Singleton.CurrentDifficulty)
         {
             case ObjectiveController.Difficulty.EASY:
-                originalTime = SecsToCompleteEasy;
+                timeLeft = SecsToCompleteEasy;
                 break;
             case ObjectiveController.Difficulty.MEDIUM:
-                originalTime = SecsToCompleteMedium;
+                timeLeft = SecsToCompleteMedium;
                 break;
             case ObjectiveController.Difficulty.HARD:
-                originalTime = SecsToCompleteHard;
+                timeLeft = SecsToCompleteHard;
                 break;
 
         }     
@@ -41,18 +41,18 @@ public class FindAndDeliverTimedObjective : FindAndDeliverObjective {
 	{
 		if (MissionStarted && !PauseMenu.Paused)
 		{
-			originalTime -= Time.deltaTime;
-			if (originalTime <= 0)
+			timeLeft -= Time.deltaTime;
+			if (timeLeft <= 0)
 			{
                 PlayerStateController.Player.MissionFailed();
 			}
 
-			originalTime = Mathf.Max(0, originalTime);
+			timeLeft = Mathf.Max(0, timeLeft);
 
             if (Timer != null) {
                 // Minutes and seconds, two digits each: 125.7 seconds shows as 02:05.
                 Timer.text = TranslationManager.Singleton.GetTranslatedString(
-                    TranslationManager.TranslationType.TIMED) + " " + Mathf.FloorToInt(originalTime / 60).ToString("00") + ":" + Mathf.FloorToInt(originalTime % 60).ToString("00");
+                    TranslationManager.TranslationType.TIMED) + " " + Mathf.FloorToInt(timeLeft / 60).ToString("00") + ":" + Mathf.FloorToInt(timeLeft % 60).ToString("00");
             } else {
                 // Without a timer label, the countdown stops.
                 MissionStarted = false;

@@ -12,7 +12,7 @@ public class StinkBombObjective : CollectObjective
 
     public bool MissionStarted = false;
 
-    float originalTime;
+    float timeLeft;
 
     public Text Timer;
 
@@ -20,17 +20,17 @@ public class StinkBombObjective : CollectObjective
 
     public override void MissionStart()
     {
-        // A difficulty not listed here leaves originalTime at its previous value.
+        // A difficulty not listed here leaves timeLeft at its previous value.
         switch (ObjectiveController.Singleton.CurrentDifficulty)
         {
             case ObjectiveController.Difficulty.EASY:
-                originalTime = SecsToCompleteEasy;
+                timeLeft = SecsToCompleteEasy;
                 break;
             case ObjectiveController.Difficulty.MEDIUM:
-                originalTime = SecsToCompleteMedium;
+                timeLeft = SecsToCompleteMedium;
                 break;
             case ObjectiveController.Difficulty.HARD:
-                originalTime = SecsToCompleteHard;
+                timeLeft = SecsToCompleteHard;
                 break;
         }
         
@@ -58,9 +58,9 @@ public class StinkBombObjective : CollectObjective
     {
         if (MissionStarted && !PauseMenu.Paused)
         {
-            originalTime -= Time.deltaTime;
+            timeLeft -= Time.deltaTime;
 
-            if (originalTime <= 0)
+            if (timeLeft <= 0)
             {
                 StinkEffect.transform.SetParent(PlayerStateController.Player.transform);
                 StinkEffect.transform.position = PlayerStateController.Player.transform.position;
@@ -69,12 +69,12 @@ public class StinkBombObjective : CollectObjective
             }
 
             // Clamped so the display never shows negative time.
-            originalTime = Mathf.Max(0f, originalTime);
+            timeLeft = Mathf.Max(0f, timeLeft);
 
             if (Timer != null)
             {
                 // Shown as minutes:seconds. For example, 125.7 s displays "02:05".
-                Timer.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.TIMED) + " " + Mathf.FloorToInt(originalTime / 60).ToString("00") + ":" + Mathf.FloorToInt((originalTime % 60)).ToString("00");
+                Timer.text = TranslationManager.Singleton.GetTranslatedString(TranslationManager.TranslationType.TIMED) + " " + Mathf.FloorToInt(timeLeft / 60).ToString("00") + ":" + Mathf.FloorToInt((timeLeft % 60)).ToString("00");
             }
             else
             {
